@@ -1,0 +1,43 @@
+using JalriTix.Mathematics.GeoLib;
+using Xbim.Common;
+using Xbim.Ifc;
+using Xbim.IO.Esent;
+
+namespace JalriTix.Cad.IFC
+{
+    /// <summary>
+    /// Every setter except NominalDiameter is internal, so code outside the assembly can only read
+    /// those values.
+    /// </summary>
+    public class FlowSegmentObject
+    {
+        public Point3DCollection Points
+        {
+            get;
+            internal set;
+        }
+
+        public string Systemname
+        {
+            get;
+            internal set;
+        }
+
+        public string Material
+        {
+            get;
+            internal set;
+        }
+
+        /// <summary>
+        /// Publicly settable, unlike the other members.
+        /// </summary>
+        public double NominalDiameter { set; get; }
+
+        public string LevelName 
+        {
+            get;
+            internal set;
+        }
+    }
+}
