@@ -181,7 +181,7 @@ namespace JalriTix.Utils
 	}
 
 	// Token: 0x0200004A RID: 74
-	public class PropertySpecEventArgs : EventArgs
+	public partial class PropertySpecEventArgs : EventArgs
 	{
 		private PropertySpec property;
 
@@ -464,7 +464,7 @@ namespace JalriTix.Utils
 	}
 
 	// Token: 0x0200004E RID: 78
-	public class PropertyRow : PropertyBag
+	public partial class PropertyRow : PropertyBag
 	{
 		/// <summary>
 		/// Maps a property name to its current value; the indexer below adds a matching
