@@ -27,6 +27,11 @@ namespace LicenseManagement.Neo4j.DtoModel
         /// </summary>
         public DateTime DueDateTotal { get; set; }
 
+        /// <summary>
+        /// Past this date the licence no longer counts; the client drops it.
+        /// </summary>
+        public DateTime ExpirationDate { get; set; }
+
         public string LicenseType { get; set; }
 
         public bool SelfReturn { get; set; }

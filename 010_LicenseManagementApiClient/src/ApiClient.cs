@@ -8,7 +8,6 @@ using Newtonsoft.Json;
 using System.Threading.Tasks;
 using System.Net.Http;
 using System.Net.Http.Headers;
-using Microsoft.AspNetCore.Mvc;
 using LicenseManagement.Neo4j.DtoModel;
 using Newtonsoft.Json.Linq;
 namespace LicenseManagement.ApiClient

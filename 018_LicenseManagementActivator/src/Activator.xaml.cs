@@ -120,7 +120,7 @@ namespace LicenseManagement.Activator
         public Activator()
         {
             InitializeComponent();
-
+            InitializeAsync();
         }
 
         /// <summary>

@@ -46,6 +46,28 @@ namespace LicenseManagement.ApiClient.Module
 
         [Display(Name = "ACA Utils", GroupName= "AutoCAD")]
         acautils,
+
+        // The names the Revit add-in tags its commands with; appended, so the numbers above stay.
+        [Display(Name = "AIA", GroupName = "Revit")]
+        AIA,
+        [Display(Name = "AIA Editor", GroupName = "Revit")]
+        AIAEditor,
+        [Display(Name = "Default", GroupName = "Revit")]
+        DEFAULT,
+        [Display(Name = "Pfv Manager", GroupName = "Revit")]
+        PfvManager,
+        [Display(Name = "Prefab", GroupName = "Revit")]
+        Prefab,
+        [Display(Name = "Belmevex Prefab", GroupName = "Revit")]
+        Belmevex_Prefab,
+        [Display(Name = "MEP Station V2", GroupName = "Revit")]
+        MEPStationV2,
+        [Display(Name = "MEP Cutouts", GroupName = "Revit")]
+        Mepcutouts,
+        [Display(Name = "Pipe Fabrication", GroupName = "Revit")]
+        pipefabrication,
+        [Display(Name = "Calc", GroupName = "Revit")]
+        calc,
         /// <summary>
         /// Negative, so it never collides with the implicitly numbered members.
         /// </summary>
@@ -54,6 +76,11 @@ namespace LicenseManagement.ApiClient.Module
 
     public class ModuleAttribute : Attribute
     {
+        public ModuleAttribute(Module module)
+        {
+            Module = module;
+        }
+
         public Module Module { get; set; }
     }
 

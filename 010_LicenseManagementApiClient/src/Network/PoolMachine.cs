@@ -8,6 +8,6 @@ namespace LicenseManagement.ApiClient.Network
         /// One machine and the network licences assigned to it.
         /// </summary>
         public string MachineIdentifier { get; set; }
-        public List<NetworkLicense> NetworkLicenses { get; set; }
+        public List<NetworkLicense> NetworkLicenses { get; set; } = new List<NetworkLicense>();
     }
 }
