@@ -1,7 +1,4 @@
 using JalriTix.Mathematics.GeoLib;
-using Xbim.Common;
-using Xbim.Ifc;
-using Xbim.IO.Esent;
 
 namespace JalriTix.Cad.IFC
 {

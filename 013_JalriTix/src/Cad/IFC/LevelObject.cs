@@ -1,8 +1,3 @@
-using Xbim.Common;
-using Xbim.Ifc;
-using Xbim.IO.Esent;
-using Xbim.Common.Geometry;
-using Xbim.IO;
 using JalriTix.Mathematics.GeoLib;
 
 namespace JalriTix.Cad.IFC

@@ -6,7 +6,7 @@ namespace JalriTix.Utils.Version
     /// <summary>
     /// Windows version, read once per process through GetVersionEx and then cached.
     /// </summary>
-    public class OperatingSystemVersion : OSVersionInfo
+    public partial class OperatingSystemVersion : OSVersionInfo
     {
         private static OperatingSystemVersion current;
 

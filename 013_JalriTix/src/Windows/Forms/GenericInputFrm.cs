@@ -1,6 +1,6 @@
 using System.Windows.Forms;
 namespace JalriTix.Windows.Forms {
- public class GenericInputFrm:Form {private System.ComponentModel.IContainer components;private System.Windows.Forms.Button cmd_Ok;private System.Windows.Forms.TextBox txt_Input;private System.Windows.Forms.Label label1;
+ public partial class GenericInputFrm:Form {private System.ComponentModel.IContainer components;private System.Windows.Forms.Button cmd_Ok;private System.Windows.Forms.TextBox txt_Input;private System.Windows.Forms.Label label1;
   /// <summary>
   /// Reads and writes the text box directly; the form keeps no copy.
   /// </summary>

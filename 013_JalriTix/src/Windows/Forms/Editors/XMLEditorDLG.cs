@@ -6,7 +6,7 @@ namespace JalriTix.Windows.Forms.Editors
     /// <summary>
     /// Dialog hosting an XmlEditor; Filename starts null until the caller sets it.
     /// </summary>
-    public class XMLEditorDLG : Form
+    public partial class XMLEditorDLG : Form
     {
         private XmlEditor xmlEditor1;
         private string oldWindowsText;

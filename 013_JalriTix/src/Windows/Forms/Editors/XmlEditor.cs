@@ -9,7 +9,7 @@ namespace JalriTix.Windows.Forms.Editors
     /// <summary>
     /// User control wrapping a RichTextBox for XML editing, with one colour per token kind.
     /// </summary>
-    public class XmlEditor : UserControl
+    public partial class XmlEditor : UserControl
     {
 
 

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using JalriTix.Utils.Settings;
 using JalriTix.Windows.Forms.Editors;
 
 namespace JalriTix.Windows.Forms.ExplorerTree

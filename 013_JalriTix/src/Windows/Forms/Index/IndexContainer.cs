@@ -10,7 +10,7 @@ namespace JalriTix.Windows.Forms.Index
   /// Der Indexcontainer einer Datei
   /// </summary>
   [XmlRoot()]
-  public class IndexContainer
+  public partial class IndexContainer
   {
     #region Fields
 

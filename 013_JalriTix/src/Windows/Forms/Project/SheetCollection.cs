@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using JalriTix.Utils;
-using belmevex.Cutter.Project;
 
 namespace JalriTix.Windows.Forms.Project
 {
