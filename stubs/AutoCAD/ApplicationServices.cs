@@ -36,7 +36,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         /// <summary>Queues text for the command line; the host runs it after the current command.</summary>
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
         {
-            if (echoCommand) Editor.WriteMessage(command.TrimEnd('\n'));
+            if (echoCommand) Editor.WriteMessage(command.TrimEnd('\n') + "\n");
             Pending.Enqueue(command);
         }
     }

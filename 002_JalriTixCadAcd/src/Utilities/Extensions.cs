@@ -62,8 +62,8 @@ namespace JalriTix.Cad.Acd.Utilities
                     {
                         var xref = (BlockTableRecord)tr.GetObject(refId, OpenMode.ForRead);
                         // The host drawing must already have a file name, or no relative root can
-                        // be found.
-                        string root = Path.GetDirectoryName(db.Filename);
+                        // be found. The trailing separator makes RelativePathTo treat root as a folder.
+                        string root = Path.GetDirectoryName(db.Filename) + Path.DirectorySeparatorChar;
                         if (xref.ChangePathToRelative(root))
                         {
                             idsToReload.Add(refId);

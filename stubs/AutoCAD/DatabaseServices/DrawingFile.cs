@@ -43,7 +43,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             sb.Append(Line("DATABASE", null, db, db)).Append('\n');
             foreach (var obj in db.Objects.Where(o => !o.erased).OrderBy(o => o.handle))
                 sb.Append(Line(obj.handle.ToString("X", Inv), obj.GetType().FullName, obj, db)).Append('\n');
-            File.WriteAllText(path, sb.ToString(), Encoding.UTF8);
+            File.WriteAllText(path, sb.ToString(), new UTF8Encoding(false));
         }
 
         static string Line(string first, string type, object obj, Database db)
@@ -53,7 +53,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
             foreach (var f in Fields(obj.GetType()))
             {
                 var v = f.GetValue(obj);
-                if (v == null) continue;
+                // Nulls, zeros and empty lists are left out: an object is read back from an uninitialised one.
+                if (v == null || v is ICollection c && c.Count == 0 || v.GetType().IsValueType && v.Equals(Activator.CreateInstance(v.GetType()))) continue;
                 parts.Add(f.Name + "=" + Encode(v, db));
             }
             return string.Join("\t", parts);
