@@ -256,6 +256,35 @@ namespace Belmevex.Suite.Tests
         }
 
         [Fact]
+        public void CleanupResetsSelectedEntitiesAndTheContentsOfTheirBlocksToByLayer()
+        {
+            ObjectId circle = ObjectId.Null, inner = ObjectId.Null, bref = ObjectId.Null;
+            var doc = Open("cleanup.dwg", (db, tr, ms) =>
+            {
+                var text = new DBText { TextString = "x", ColorIndex = 2 };
+                var block = AddBlock(db, tr, "B", text);
+                inner = text.ObjectId;
+                circle = ms.AppendEntity(new Circle(Point3d.Origin, new Vector3d(0, 0, 1), 1) { ColorIndex = 1, LineWeight = LineWeight.LineWeight050 });
+                bref = ms.AppendEntity(new BlockReference(Point3d.Origin, block) { ColorIndex = 3 });
+            });
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                ((Entity)tr.GetObject(circle, OpenMode.ForWrite)).Linetype = "Continuous";
+                tr.Commit();
+            }
+
+            foreach (var answer in new[] { "N", "N", circle.Handle + " " + bref.Handle }) doc.Editor.Input.Enqueue(answer);
+            new CleanupDWG().RunCleanUp();
+
+            var c = Get<Circle>(circle);
+            Assert.Equal(256, c.ColorIndex);
+            Assert.Equal("ByLayer", c.Linetype);
+            Assert.Equal(LineWeight.ByLayer, c.LineWeight);
+            Assert.Equal(256, Get<BlockReference>(bref).ColorIndex);
+            Assert.Equal(256, Get<DBText>(inner).ColorIndex);
+        }
+
+        [Fact]
         public void HostRunsAPluginCommandOnADrawingAndSavesIt()
         {
             string file = Save("hosted.dwg", (db, tr, ms) => { AddLayer(db, tr, "Walls"); AddLayer(db, tr, "Base$0$Walls"); });
