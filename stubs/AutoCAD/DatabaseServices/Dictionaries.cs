@@ -135,7 +135,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public override void CopyFrom(PlotSettings source)
         {
-            string name = layoutName;
             base.CopyFrom(source);
             if (source is Layout other) tabOrder = other.tabOrder;
         }

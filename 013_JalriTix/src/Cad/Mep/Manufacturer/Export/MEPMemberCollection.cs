@@ -1,5 +1,7 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace JalriTix.Cad.Mep.Manufacturer.Export
 {
@@ -66,7 +68,7 @@ namespace JalriTix.Cad.Mep.Manufacturer.Export
     {
 
         /// <summary>
-        /// Starts null; nothing here creates the list, so readers must check it or set it first.
+        /// Created empty with the object.
         /// </summary>
         private List<MEPConnector> m_Connectors;
         public List<MEPConnector> Connectors
@@ -80,14 +82,33 @@ namespace JalriTix.Cad.Mep.Manufacturer.Export
         /// </summary>
         private SortedList m_MEPDataFields;
         /// <summary>
-        /// Read-only with no setter and never assigned here, so it stays null unless set from
-        /// inside this class.
+        /// Read-only: fields are added through AddMEPDataField.
         /// </summary>
         [System.Xml.Serialization.XmlIgnore]
         public SortedList MEPDataFields
         {
             get { return m_MEPDataFields; }
         }
+
+        public MEPMemberCollectionObject()
+        {
+            m_Connectors = new List<MEPConnector>();
+            m_MEPDataFields = new SortedList();
+        }
+
+        /// <summary>
+        /// A field added again under the same name takes the later value.
+        /// </summary>
+        public void AddMEPDataField(object name, object value)
+        {
+            m_MEPDataFields[name] = value;
+        }
+
+        /// <summary>
+        /// The mapping row found for this part by the export, null if none.
+        /// </summary>
+        [System.Xml.Serialization.XmlIgnore]
+        internal ManufacturerMapping Mapping { get; set; }
 
         /// <summary>
         /// A unique ID within the current drawing
@@ -172,5 +193,100 @@ namespace JalriTix.Cad.Mep.Manufacturer.Export
         public static string InsulationThicknessName;
         [System.Xml.Serialization.XmlIgnore]
         public static string InsulationTypeName;
+    }
+
+    /// <summary>
+    /// The members of one export. Equal parts marked Combine are counted in one member's Total.
+    /// </summary>
+    public class MEPMemberCollection
+    {
+        /// <summary>
+        /// Position number a member brings from the model (Revit type comments).
+        /// </summary>
+        internal const string PositionField = "Int_PositionNumber";
+
+        /// <summary>
+        /// Running number AddPositionNumber gives each member; written as the privaRo LVNr.
+        /// </summary>
+        internal const string PositionNumberField = "LVNr";
+
+        private List<MEPMemberCollectionObject> m_MyMEPExportObjects = new List<MEPMemberCollectionObject>();
+        public List<MEPMemberCollectionObject> MyMEPExportObjects
+        {
+            get { return m_MyMEPExportObjects; }
+        }
+
+        private SourceManufacturerEnum m_SourceManufacturer;
+        public SourceManufacturerEnum SourceManufacturer
+        {
+            get { return m_SourceManufacturer; }
+            set { m_SourceManufacturer = value; }
+        }
+
+        private TargetManufacturerEnum m_TargetManufacturer;
+        public TargetManufacturerEnum TargetManufacturer
+        {
+            get { return m_TargetManufacturer; }
+            set { m_TargetManufacturer = value; }
+        }
+
+        public void Add(MEPMemberCollectionObject obj)
+        {
+            if (obj.Combine)
+            {
+                foreach (MEPMemberCollectionObject member in m_MyMEPExportObjects)
+                {
+                    if (member.Combine && IsSamePart(member, obj))
+                    {
+                        member.Total++;
+                        return;
+                    }
+                }
+            }
+            obj.Total = 1;
+            m_MyMEPExportObjects.Add(obj);
+        }
+
+        private static bool IsSamePart(MEPMemberCollectionObject a, MEPMemberCollectionObject b)
+        {
+            if (a.PartUniqueID != b.PartUniqueID || a.MEPDataFields.Count != b.MEPDataFields.Count)
+                return false;
+            foreach (DictionaryEntry field in a.MEPDataFields)
+            {
+                if (!b.MEPDataFields.ContainsKey(field.Key) || !Equals(field.Value, b.MEPDataFields[field.Key]))
+                    return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Orders the members by their model position number, numerically where both are numbers;
+        /// members without one follow in the order they were added.
+        /// </summary>
+        public void SortByPosition()
+        {
+            m_MyMEPExportObjects = m_MyMEPExportObjects.OrderBy(m => Convert.ToString(m.MEPDataFields[PositionField]), Comparer<string>.Create(ComparePositions)).ToList();
+        }
+
+        private static int ComparePositions(string a, string b)
+        {
+            double x, y;
+            if (String.IsNullOrEmpty(a) || String.IsNullOrEmpty(b))
+                return String.IsNullOrEmpty(a).CompareTo(String.IsNullOrEmpty(b));
+            if (Double.TryParse(a, out x) && Double.TryParse(b, out y))
+                return x.CompareTo(y);
+            return String.CompareOrdinal(a, b);
+        }
+
+        /// <summary>
+        /// Numbers the members 1, 2, ... in their current order.
+        /// </summary>
+        public void AddPositionNumber()
+        {
+            for (int i = 0; i < m_MyMEPExportObjects.Count; i++)
+            {
+                m_MyMEPExportObjects[i].AddMEPDataField(PositionNumberField, (i + 1).ToString());
+            }
+        }
     }
 }

@@ -757,6 +757,20 @@ namespace JalriTix.Cad.Mep.Manufacturer.Export.privaRo
                 this.standardField = value;
             }
         }
+
+        /// <summary>
+        /// Status of the newest history entry; a position without history is not ordered.
+        /// </summary>
+        public string GetLatestProductionHistory()
+        {
+            privaRo.ProductionHistory latest = null;
+            foreach (privaRo.ProductionHistory history in this.productionHistoryField ?? new System.Collections.Generic.List<privaRo.ProductionHistory>())
+            {
+                if (latest == null || history.ExportDate >= latest.ExportDate)
+                    latest = history;
+            }
+            return (latest == null ? privaRo.ProductionHistory.orderStatus.notOrdered : latest.Status).ToString();
+        }
     }
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("xsd", "4.0.30319.33440")]
@@ -957,6 +971,10 @@ namespace JalriTix.Cad.Mep.Manufacturer.Export.privaRo
             winKlimaxPressureTested,
 
             winKlimaxInvoiced,
+
+            notOrdered,
+
+            ordered,
         }
     }
 
