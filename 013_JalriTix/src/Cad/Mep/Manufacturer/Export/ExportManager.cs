@@ -56,7 +56,7 @@ namespace JalriTix.Cad.Mep.Manufacturer.Export
         }
 
         /// <summary>
-        /// Both stay null unless code inside this class assigns them.
+        /// Opened by the constructor: the .config file beside this library.
         /// </summary>
         private JalriTix.ConfigManager.Manager m_ConfigManager;
         private System.Configuration.Configuration m_Configuration;
