@@ -6,7 +6,7 @@ namespace JalriTix.Cad.IFC
     /// Every setter except NominalDiameter is internal, so code outside the assembly can only read
     /// those values.
     /// </summary>
-    public class FlowSegmentObject
+    public partial class FlowSegmentObject
     {
         public Point3DCollection Points
         {
