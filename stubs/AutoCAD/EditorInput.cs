@@ -31,11 +31,16 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public PromptStringOptions(string message) : base(message) { }
         public bool AllowSpaces { get; set; }
+        /// <summary>The answer to an empty reply.</summary>
+        public string DefaultValue { get; set; } = "";
+        public bool UseDefaultValue { get; set; }
     }
 
     public class KeywordCollection : List<string>
     {
         public new void Add(string globalName) => base.Add(globalName);
+        /// <summary>The keyword an empty reply picks.</summary>
+        public string Default { get; set; }
     }
 
     public class PromptKeywordOptions : PromptOptions
@@ -55,6 +60,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptEntityOptions(string message) : base(message) { }
         public bool AllowNone { get; set; }
         public void SetRejectMessage(string message) => RejectMessage = message;
+        public bool AllowObjectOnLockedLayer { get; set; }
         public void AddAllowedClass(Type type, bool exactMatch) => Allowed.Add((type, exactMatch));
     }
 
@@ -69,6 +75,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public string MessageForAdding { get; set; } = "Select objects";
         public string MessageForRemoval { get; set; } = "Remove objects";
         public bool SingleOnly { get; set; }
+        public bool AllowSubSelections { get; set; }
         public bool AllowDuplicates { get; set; }
         public bool RejectObjectsFromNonCurrentSpace { get; set; }
     }
@@ -138,6 +145,7 @@ namespace Autodesk.AutoCAD.EditorInput
         {
             var s = Next(options.Message);
             if (s == null) return new PromptResult(PromptStatus.Cancel, "");
+            if (s.Length == 0) s = options.DefaultValue ?? "";
             if (!options.AllowSpaces && s.Contains(' ')) s = s.Substring(0, s.IndexOf(' '));
             return new PromptResult(PromptStatus.OK, s);
         }
@@ -150,6 +158,7 @@ namespace Autodesk.AutoCAD.EditorInput
             {
                 var s = Next(prompt);
                 if (s == null) return new PromptResult(PromptStatus.Cancel, "");
+                if (s.Length == 0 && options.Keywords.Default != null) return new PromptResult(PromptStatus.OK, options.Keywords.Default);
                 if (s.Length == 0)
                 {
                     if (options.AllowNone) return new PromptResult(PromptStatus.None, "");
@@ -237,8 +246,12 @@ namespace Autodesk.AutoCAD.EditorInput
             return ids.Length == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(ids));
         }
 
+        /// <summary>Makes the objects the pickfirst set.</summary>
+        public void SetImpliedSelection(ObjectId[] selectedObjects) => PickFirst = (ObjectId[])selectedObjects.Clone();
+
         /// <summary>The stand-in has no viewports.</summary>
         public ObjectId ActiveViewportId => ObjectId.Null;
+        public ObjectId CurrentViewportObjectId => ObjectId.Null;
 
         public void SetCurrentView(ViewTableRecord value)
         {

@@ -11,6 +11,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y => y;
         public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.x - b.x, a.y - b.y);
         public static Point2d operator +(Point2d a, Vector2d v) => new Point2d(a.x + v.X, a.y + v.Y);
+        public double GetDistanceTo(Point2d p) => Math.Sqrt((x - p.x) * (x - p.x) + (y - p.y) * (y - p.y));
         public override string ToString() => $"({x},{y})";
     }
 
@@ -34,6 +35,10 @@ namespace Autodesk.AutoCAD.Geometry
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Point3d operator +(Point3d a, Vector3d v) => new Point3d(a.x + v.X, a.y + v.Y, a.z + v.Z);
         public Point3d TransformBy(Matrix3d m) => m.Apply(this);
+        public Point3d Add(Vector3d v) => this + v;
+        public Vector3d GetAsVector() => new Vector3d(x, y, z);
+        public double DistanceTo(Point3d p) => (this - p).Length;
+        public bool IsEqualTo(Point3d p) => (this - p).Length <= Tolerance.Global.EqualPoint;
         public override string ToString() => $"({x},{y},{z})";
     }
 
@@ -45,6 +50,8 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y => y;
         public double Z => z;
         public double Length => Math.Sqrt(x * x + y * y + z * z);
+        public static Vector3d ZAxis => new Vector3d(0, 0, 1);
+        public Vector3d CrossProduct(Vector3d v) => new Vector3d(y * v.z - z * v.y, z * v.x - x * v.z, x * v.y - y * v.x);
     }
 
     public struct Scale3d
@@ -58,7 +65,7 @@ namespace Autodesk.AutoCAD.Geometry
     }
 
     /// <summary>Affine transformation: a 3x3 linear part and a translation.</summary>
-    public struct Matrix3d
+    public partial struct Matrix3d
     {
         readonly double[] m; // row-major 3x4
 

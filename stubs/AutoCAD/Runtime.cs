@@ -73,7 +73,8 @@ namespace Autodesk.AutoCAD.Runtime
 
         RXClass(Type type) { this.type = type; }
 
-        public string Name => "AcDb" + type.Name;
+        /// <summary>AcDb, AecDb (Architecture) or AecbDb (MEP) and the class name.</summary>
+        public string Name => (type.Namespace.StartsWith("Autodesk.Aec.Building") ? "AecbDb" : type.Namespace.StartsWith("Autodesk.Aec") ? "AecDb" : "AcDb") + type.Name;
 
         public static RXClass GetClass(Type type)
         {

@@ -7,7 +7,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using Acaa = Autodesk.AutoCAD.ApplicationServices;
 using Aec = Autodesk.Aec.DatabaseServices;
-using JalriTix.Cad.Acd.Jigs;
 using JalriTix.Cad.Acd.Utilities;
 using JalriTix.Cad.Aca.PropertyManager;
 using Autodesk.AutoCAD.Geometry;

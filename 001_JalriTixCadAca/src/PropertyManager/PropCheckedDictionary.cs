@@ -8,7 +8,7 @@ using Autodesk.Aec.DatabaseServices;
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using Utils = JalriTix.Cad.Aca.Utils.Utils;
+using Utils = JalriTix.Cad.Aca.PropertyManager.Utils;
 
 
 namespace JalriTix.Cad.Aca.PropertyManager

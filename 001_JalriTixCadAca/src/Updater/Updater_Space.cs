@@ -1,6 +1,5 @@
 using Autodesk.AutoCAD.EditorInput;
 using JalriTix.Cad.Aca.PropertyManager;
-using JalriTix.Cad.Acd.Storage;
 using JalriTix.Cad.Acd.Utilities;
 using System;
 using System.Collections.Generic;

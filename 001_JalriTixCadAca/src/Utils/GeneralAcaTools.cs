@@ -2,7 +2,6 @@ using Acaa = Autodesk.AutoCAD.ApplicationServices;
 using Acbr = Autodesk.AutoCAD.Runtime       ;
 using Acg = Autodesk.AutoCAD.Geometry;
 using Acgi = Autodesk.AutoCAD.GraphicsInterface;
-using Accc = Autodesk.Aec.Constraints;
 using Aec = Autodesk.Aec.DatabaseServices;
 using Aecaa = Autodesk.Aec.ApplicationServices;
 using System.Windows.Forms;

@@ -103,7 +103,7 @@ namespace JalriTix.Cad.Aca.Utils {
 													// A point on the boundary counts as inside.
 													if (RoomRelationTools.isPointInside(bRefPos, spaceP) ==
 													    PointResult.PointInsideCurve ||
-													    RoomRelationTools.isPointInside(bRefPos, spaceP) == PointResult.OnCurve) {
+													    RoomRelationTools.isPointInside(bRefPos, spaceP) == PointResult.PointOnCurve) {
 														pointIsInside = true;
 													} else if (usePlus) {
 														Acd.Extents3d blkExt = bRef.GeometricExtents;
@@ -117,7 +117,7 @@ namespace JalriTix.Cad.Aca.Utils {
 														if (RoomRelationTools.isPointInside(blkRefPos, spaceP) ==
 														    PointResult.PointInsideCurve ||
 														    RoomRelationTools.isPointInside(blkRefPos, spaceP) ==
-														    PointResult.OnCurve) {
+														    PointResult.PointOnCurve) {
 															pointIsInside = true;
 														}
 													}

@@ -57,6 +57,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     foreach (var e in sourceBlock.Entities) Clone(e.ObjectId, newId, mapping, cloning);
                 return newId;
             }
+            if (owner is DBDictionary dict && source is Aec.DatabaseServices.DictionaryRecord named)
+            {
+                // AEC styles and definitions join their dictionary under their name; a name there is kept unless Replace
+                if (dict.Contains(named.Name) && cloning != DuplicateRecordCloning.Replace) return mapping.Map[sourceId] = dict.GetAt(named.Name);
+                var copy = (DBObject)source.Clone();
+                mapping.Map[sourceId] = dict.SetAt(named.Name, copy);
+                Remap(copy, mapping, cloning);
+                return copy.ObjectId;
+            }
             var clone = (DBObject)source.Clone();
             ObjectId cloneId;
             if (owner is BlockTableRecord space && clone is Entity entity) cloneId = space.AppendEntity(entity);

@@ -42,6 +42,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsWriteEnabled => writeEnabled;
         public bool IsErased => erased;
         public bool IsNewObject => db == null;
+        public RXClass GetRXClass() => RXClass.GetClass(GetType());
 
         public void UpgradeOpen()
         {

@@ -78,6 +78,28 @@ namespace Autodesk.AutoCAD.DatabaseServices
             new Layout { LayoutName = "Layout1", TabOrder = 1 }.AddToLayoutDictionary(this, paper);
         }
 
+        /// <summary>An empty database, as Database(false, true).</summary>
+        public Database() : this(false, true) { }
+
+        /// <summary>The drawing's identity, kept with the drawing.</summary>
+        public Guid FingerprintGuid
+        {
+            get { if (fingerprint.Length == 0) fingerprint = Guid.NewGuid().ToString("B"); return new Guid(fingerprint); }
+            set => fingerprint = value.ToString("B");
+        }
+        string fingerprint = "";
+
+        /// <summary>Model space is current (no paper-space layout).</summary>
+        public bool TileMode => string.Equals(currentLayout, "Model", StringComparison.OrdinalIgnoreCase);
+        public ObjectId PaperSpaceVportId => ObjectId.Null;
+        /// <summary>The user coordinate system: the world's in the stand-in.</summary>
+        public Geometry.Point3d Ucsorg => Geometry.Point3d.Origin;
+        public Geometry.Vector3d Ucsxdir => new Geometry.Vector3d(1, 0, 0);
+        public Geometry.Vector3d Ucsydir => new Geometry.Vector3d(0, 1, 0);
+        public Geometry.Point3d Pucsorg => Geometry.Point3d.Origin;
+        public Geometry.Vector3d Pucsxdir => new Geometry.Vector3d(1, 0, 0);
+        public Geometry.Vector3d Pucsydir => new Geometry.Vector3d(0, 1, 0);
+
         public TransactionManager TransactionManager => transactionManager;
         public string Filename => filename;
         public ObjectId BlockTableId => blockTableId;

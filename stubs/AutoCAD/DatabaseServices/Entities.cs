@@ -124,6 +124,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public virtual void TransformBy(Matrix3d transform) { }
 
+        /// <summary>The simpler entities this one is made of; none for a basic entity.</summary>
+        public virtual void Explode(DBObjectCollection entitySet) { }
+
+        public virtual void GetStretchPoints(Point3dCollection stretchPoints)
+        {
+            var ext = Extents();
+            if (!ext.IsEmpty) stretchPoints.Add(ext.MinPoint);
+        }
+
+        /// <summary>Layer and linetype of the working drawing.</summary>
+        public void SetDatabaseDefaults() => SetDatabaseDefaults(HostApplicationServices.WorkingDatabase);
+
         public bool IsHighlighted => highlighted;
         public void Highlight() => highlighted = true;
         public void Unhighlight() => highlighted = false;
@@ -133,6 +145,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public virtual Point3d StartPoint { get; set; }
         public virtual Point3d EndPoint { get; set; }
+        public virtual bool Closed { get => false; set => throw new Runtime.Exception(ErrorStatus.NotApplicable, GetType().Name + " cannot be closed"); }
+        public virtual double EndParam => 1;
+        public virtual Point3d GetPointAtParameter(double value) => value <= 0 ? StartPoint : EndPoint;
+        public virtual Point3d GetClosestPointTo(Point3d givenPoint, bool extend) => throw new Runtime.Exception(ErrorStatus.NotApplicable, "not supported for " + GetType().Name);
+        public virtual double GetParameterAtPoint(Point3d point) => throw new Runtime.Exception(ErrorStatus.NotApplicable, "not supported for " + GetType().Name);
     }
 
     public class Circle : Curve
@@ -259,6 +276,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal Point3d position;
         internal ObjectId blockTableRecordId;
         internal Scale3d scaleFactors = new Scale3d(1);
+        internal double rotation;
+        internal List<ObjectId> attributes = new List<ObjectId>();
 
         public BlockReference(Point3d position, ObjectId blockTableRecord)
         {
@@ -269,6 +288,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d Position { get => position; set => position = value; }
         public ObjectId BlockTableRecord { get => blockTableRecordId; set => blockTableRecordId = value; }
         public Scale3d ScaleFactors { get => scaleFactors; set => scaleFactors = value; }
+        public double Rotation { get => rotation; set => rotation = value; }
+        public AttributeCollection AttributeCollection => new AttributeCollection(this);
         public string Name => Definition?.Name ?? "";
 
         BlockTableRecord Definition => blockTableRecordId.IsNull ? null : blockTableRecordId.Database.Find(blockTableRecordId.Value) as BlockTableRecord;
@@ -288,6 +309,21 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             return ext;
         }
+
+        /// <summary>Copies of the block's entities, placed as the reference shows them.</summary>
+        public override void Explode(DBObjectCollection entitySet)
+        {
+            var def = Definition;
+            if (def == null) return;
+            foreach (var e in def.Entities)
+            {
+                var copy = (Entity)e.Clone();
+                copy.TransformBy(Matrix3d.Displacement(position.GetAsVector()));
+                entitySet.Add(copy);
+            }
+        }
+
+        public override void GetStretchPoints(Point3dCollection stretchPoints) => stretchPoints.Add(position);
 
         Point3d Place(Point3d p) => new Point3d(position.X + p.X * scaleFactors.X, position.Y + p.Y * scaleFactors.Y, position.Z + p.Z * scaleFactors.Z);
 

@@ -112,6 +112,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public DBObject GetObject(ObjectId id, OpenMode mode) => GetObject(id, mode, false);
+        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) => GetObject(id, mode, openErased);
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased)
         {
             var top = TopTransaction;

@@ -137,7 +137,7 @@ namespace JalriTix.Cad.Aca.Property.Exchange
                         ent.UpgradeOpen();
                     foreach (AutomaticPropertyData data in propDef.GetAutomaticData())
                     {
-                        string className = Utils.GetClassName(data.ClassName);
+                        string className = PropertyManager.Utils.GetClassName(data.ClassName);
                         // The object's runtime type name must equal the class name from the
                         // automatic data. Any other source class is skipped without a message.
                         if ((ent.GetType()).Name != className)
@@ -368,7 +368,7 @@ namespace JalriTix.Cad.Aca.Property.Exchange
                     // The fingerprint cell is cast to string even when UseFingerprintID is off. A
                     // non-text cell in that column throws, and the row is logged and skipped.
                     string sFingerPrintGuid = (string)dataRow[FingerprintColumn];
-                    if (UseFingerprintID && !Utils.StrEqual(sFingerPrintGuid, fingerGuid))
+                    if (UseFingerprintID && !PropertyManager.Utils.StrEqual(sFingerPrintGuid, fingerGuid))
                     {
                         abort = true;
                     }
@@ -512,11 +512,11 @@ namespace JalriTix.Cad.Aca.Property.Exchange
                         if (null != propSetDef)
                         {
                           
-                            if (Utils.StrEqual(propSetDef.Name, propertySetName))
+                            if (PropertyManager.Utils.StrEqual(propSetDef.Name, propertySetName))
                             {
                                 foreach (PropertyDefinition def in propSetDef.Definitions)
                                 {
-                                    if (Utils.StrEqual(def.Name, propertyName))
+                                    if (PropertyManager.Utils.StrEqual(def.Name, propertyName))
                                     {
                                         ApplyDataTableRow(tm, dbObj, dtValue, propSetDefId, def.Id, logMan);
                                         return true;
