@@ -19,7 +19,7 @@ using JalriTix.Cad.Mep.Manufacturer.Export;
 using JalriTix.Cad.Mep.Manufacturer.Export.privaRo;
 using System.Collections;
 using Autodesk.Aec.PropertyData.DatabaseServices;
-using Autodesk.AutoCAD.PlottingServices;
+using Autodesk.Aec.DatabaseServices;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using Exception = System.Exception;
 

@@ -129,14 +129,17 @@ namespace Autodesk.Aec.PropertyData.DatabaseServices
         {
             var d = new PropertyDefinition { Id = ids[index], Name = names[index], DataType = types[index] };
             // a property without a default starts empty, zero or false
-            d.DefaultData = d.Convert(defaults[index]) ?? (d.DataType == DataType.Real ? 0.0 : d.DataType == DataType.TrueFalse ? (object)false : d.DataType == DataType.Text ? "" : (object)0);
-            if (automatic[index].Length > 0)
+            d.DefaultData = d.Convert(At(defaults, index)) ?? (d.DataType == DataType.Real ? 0.0 : d.DataType == DataType.TrueFalse ? (object)false : d.DataType == DataType.Text ? "" : (object)0);
+            if (At(automatic, index).Length > 0)
             {
-                var parts = automatic[index].Split(new[] { ':' }, 2);
+                var parts = At(automatic, index).Split(new[] { ':' }, 2);
                 d.SetAutomaticData(parts[0], parts[1]);
             }
             return d;
         }
+
+        /// <summary>A text of a list; a stored list of empty texts reads back shorter.</summary>
+        static string At(List<string> list, int index) => index < list.Count ? list[index] : "";
 
         internal PropertyDefinition ById(int id)
         {

@@ -1,0 +1,101 @@
+using System;
+using System.Collections.Specialized;
+using System.IO;
+using System.Linq;
+using Autodesk.Aec.ApplicationServices;
+using Autodesk.Aec.Building.ApplicationServices;
+using Autodesk.Aec.Building.Hvac.DatabaseServices;
+using Autodesk.Aec.DatabaseServices;
+using Autodesk.Aec.PropertyData.DatabaseServices;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using JalriTix.Cad.Aca.PropertyManager;
+using JalriTix.Cad.Ame.privaRo;
+using JalriTix.Cad.Mep.Manufacturer.Export;
+using Xunit;
+using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+
+namespace Belmevex.Suite.Tests
+{
+    /// <summary>003's privaRo export of ducts drawn in the AutoCAD stand-in, through 013's export manager.</summary>
+    public class AmeTests : IDisposable
+    {
+        static readonly string Folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ExportManager).Assembly.CodeBase).LocalPath), "privaRo");
+
+        public AmeTests() { File.WriteAllText(Path.Combine(Folder, "UserMapping.txt"), ""); }
+
+        public void Dispose()
+        {
+            foreach (string name in new[] { "UserMapping.txt", "Export.imp" })
+                File.Delete(Path.Combine(Folder, name));
+        }
+
+        /// <summary>A millimetre drawing with the privaRo set definition and two rectangular ducts, the first with the set.</summary>
+        static (Document doc, Duct withSet, Duct without) Drawing(bool definition = true)
+        {
+            var doc = Application.DocumentManager.Add(null);
+            var db = doc.Database;
+            Duct a, b;
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                DrawingSetupVariables.GetInstance(db, true);
+                if (definition)
+                {
+                    var psd = new PropertySetDefinition();
+                    psd.SetAppliesToFilter(new StringCollection { "AecbDbDuct", "AecbDbDuctFitting" }, false);
+                    new DictionaryPropertySetDefinitions(db).AddNewRecord("privaRo", psd);
+                    psd.Definitions.Add(new PropertyDefinition { Name = "productionHistory", DataType = DataType.Text });
+                }
+                var style = new DictionaryRecord();
+                ((DBDictionary)tr.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForWrite)).SetAt("Rectangular", style);
+                var part = new DataRecord();
+                part.DataFields.Add(new DataField("PartSizeName", "Rectangular Duct"));
+                PartManager.SetPartData(style, part);
+                var ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite);
+                a = new Duct { StyleId = style.ObjectId, StartPoint = Point3d.Origin, EndPoint = new Point3d(1500, 0, 0) };
+                b = new Duct { StyleId = style.ObjectId, StartPoint = Point3d.Origin, EndPoint = new Point3d(0, 800, 0) };
+                foreach (var duct in new[] { a, b })
+                {
+                    ms.AppendEntity(duct);
+                    var eng = new DataRecord();
+                    eng.DataFields.Add(new DataField("Width", 400.0));
+                    eng.DataFields.Add(new DataField("Height", 300.0));
+                    PartManager.SetEngineeringData(duct, eng);
+                }
+                if (definition) PropertyDataServices.AddPropertySet(a, new DictionaryPropertySetDefinitions(db).GetAt("privaRo"));
+                tr.Commit();
+            }
+            return (doc, a, b);
+        }
+
+        [Fact]
+        public void SelectedDuctsAreExportedToTheImpFileAndMarkedNotOrdered()
+        {
+            var (doc, duct, _) = Drawing();
+            doc.Editor.Input.Enqueue(duct.Handle.ToString());
+
+            Assert.Empty(AcaTests.Dismissing(() => new KlimaxExporter_MemberDataCollection().StartExport(FileFormat.IMP)));
+
+            Assert.Equal(new[] { "1;1000;1;KR;Kanal rechteckig;" + duct.Handle + ";A=400;B=300;L=1500" }, File.ReadAllLines(Path.Combine(Folder, "Export.imp")));
+            Assert.Equal("notOrdered", new MyPropertyManager().GetPropertyValue(duct, "privaRo", "productionHistory"));
+        }
+
+        [Fact]
+        public void PropertySetIsImportedFromTheShippedDrawingAndAddedToTheSelectedMembers()
+        {
+            var (doc, a, b) = Drawing(definition: false);
+            // the job reads the drawing beside the library as loaded (the runner's shadow copy)
+            var ame = typeof(KlimaxExporter_MemberDataCollection).Assembly;
+            string shipped = Path.Combine(Path.GetDirectoryName(new Uri(ame.CodeBase).LocalPath), "privaRo_PSet.dwg");
+            File.Copy(shipped, Path.Combine(Path.GetDirectoryName(ame.Location), "privaRo_PSet.dwg"), true);
+            doc.Editor.Input.Enqueue(a.Handle + " " + b.Handle);
+
+            Assert.Empty(AcaTests.Dismissing(new KlimaxExporter_MemberDataCollection().AddPSetToSelectedMembers));
+
+            Assert.True(new DictionaryPropertySetDefinitions(doc.Database).Has("privaRo", null));
+            Assert.Single(PropertyDataServices.GetPropertySets(a));
+            Assert.Equal("", new MyPropertyManager().GetPropertyValue(b, "privaRo", "productionHistory"));
+        }
+    }
+}
