@@ -67,7 +67,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
             // Both the database and the document come from the active document at call time, so a
             // document must be open.
             Database db = Application.DocumentManager.MdiActiveDocument.Database;
-            Document doc = Application.DocumentManager.MdiActiveDocument;
+            Autodesk.AutoCAD.ApplicationServices.Document doc = Application.DocumentManager.MdiActiveDocument;
 
             using (Transaction transaction = db.TransactionManager.StartTransaction())
             {

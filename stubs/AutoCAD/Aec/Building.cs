@@ -9,6 +9,35 @@ using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.Aec.Building.DatabaseServices
 {
+    public enum BuiltInShape
+    {
+        Undefined = 0,
+        Round = 1,
+        Rectangular = 2,
+        Rectangle = 3,
+        Square = 4,
+        Ellipse = 5,
+        Eccentric = 6,
+        DoublePanel = 7,
+        FloatingPanel = 8
+    }
+
+    /// <summary>The cross-section of a connection: shape and nominal sizes.</summary>
+    public class ProfileDefinition : DictionaryRecord
+    {
+        internal BuiltInShape shape;
+        internal double nominalWidth, nominalHeight;
+        public BuiltInShape ProfileShape { get => shape; set => shape = value; }
+        public double NominalWidth { get => nominalWidth; set => nominalWidth = value; }
+        public double NominalHeight { get => nominalHeight; set => nominalHeight = value; }
+    }
+
+    /// <summary>A connection of a member, with the profile of its cross-section.</summary>
+    public class ConnectionComponentMember
+    {
+        public ObjectId ProfileId { get; set; }
+    }
+
     /// <summary>A member of a building system (duct, pipe, fitting ...).</summary>
     public abstract class Member : Geo
     {

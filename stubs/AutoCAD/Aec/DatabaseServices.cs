@@ -170,12 +170,15 @@ namespace Autodesk.Aec.DatabaseServices
     public class MultiViewBlockReference : Geo
     {
         internal bool annotative;
+        internal ObjectId anchoredTo;
 
         public MultiViewBlockReference() { }
 
         /// <summary>The multi-view block definition (the reference's style).</summary>
         public ObjectId BlockDefId { get => styleId; set => styleId = value; }
         public bool HasAttributes => false;
+        /// <summary>Whether the block (a tag) is anchored to an object.</summary>
+        public bool IsAnchored => !anchoredTo.IsNull;
 
         public void UpdateViewInstances() { }
         public void UpdateViewInstancesAttributesIncludeWidth(bool includeWidth) { }

@@ -76,6 +76,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
+        /// <summary>The extended data of one application (its 1001 name first), or null when it has none.</summary>
+        public ResultBuffer GetXDataForApplication(string applicationName)
+        {
+            var group = Groups(xdata.ToArray()).FirstOrDefault(g => string.Equals((string)g[0].Value, applicationName, StringComparison.OrdinalIgnoreCase));
+            return group == null ? null : new ResultBuffer(group.ToArray());
+        }
+
         static List<List<TypedValue>> Groups(TypedValue[] values)
         {
             var groups = new List<List<TypedValue>>();
