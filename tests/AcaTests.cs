@@ -93,7 +93,7 @@ namespace Belmevex.Suite.Tests
         }
 
         /// <summary>Runs the job, closing the modal dialogs it opens; gives their texts.</summary>
-        internal static List<string> Dismissing(Action job)
+        internal static List<string> Dismissing(Action job, Func<System.Windows.Forms.Form, string> describe = null)
         {
             var shown = new List<string>();
             using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
@@ -102,7 +102,7 @@ namespace Belmevex.Suite.Tests
                 {
                     foreach (var f in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.Modal).ToList())
                     {
-                        shown.Add(string.Join(" ", new[] { f.Text }.Concat(f.Controls.Cast<System.Windows.Forms.Control>().Select(c => c.Text))));
+                        shown.Add(describe != null ? describe(f) : string.Join(" ", new[] { f.Text }.Concat(f.Controls.Cast<System.Windows.Forms.Control>().Select(c => c.Text))));
                         f.Close();
                     }
                 };
@@ -232,6 +232,14 @@ namespace Belmevex.Suite.Tests
             Assert.Equal(PointResult.PointOnCurve, RoomRelationTools.isPointInside(new Point3d(4, 1, 0), pl));
             Assert.Equal(PointResult.PointOutsideCurve, RoomRelationTools.isPointInside(new Point3d(2, 3, 0), pl));
             Assert.Equal(PointResult.PointOutsideCurve, RoomRelationTools.isPointInside(new Point3d(9, 1, 0), pl));
+        }
+
+        [Fact]
+        public void ConfigurationEditorOpensOnTheLibrarysSettings()
+        {
+            var shown = Dismissing(JalriTix.Cad.Aca.ACAConfiguration.EditConfiguration, f => ((JalriTix.ConfigManager.Editor.ConfigEditor)f).ConfigFilename);
+            Assert.Equal(JalriTix.Cad.Aca.ACAConfiguration.ConfigMan.MyConfiguration.FilePath, shown.Single());
+            Assert.EndsWith("JalriTix.Cad.Aca.dll.config", shown.Single());
         }
 
         [Fact]
