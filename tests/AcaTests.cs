@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Data;
+using System.IO;
 using System.Linq;
 using Autodesk.Aec.Arch.DatabaseServices;
 using Autodesk.Aec.DatabaseServices;
@@ -232,6 +233,54 @@ namespace Belmevex.Suite.Tests
             Assert.Equal(PointResult.PointOnCurve, RoomRelationTools.isPointInside(new Point3d(4, 1, 0), pl));
             Assert.Equal(PointResult.PointOutsideCurve, RoomRelationTools.isPointInside(new Point3d(2, 3, 0), pl));
             Assert.Equal(PointResult.PointOutsideCurve, RoomRelationTools.isPointInside(new Point3d(9, 1, 0), pl));
+        }
+
+        [Fact]
+        public void CodesOfThePickedLocationAreDrawnAsImagesIntoTheTitleBlock()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "aca-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            ObjectId xrefRef = ObjectId.Null, location = ObjectId.Null, title = ObjectId.Null;
+            var built = NewDrawing((db, tr, ms) =>
+            {
+                var bt = (BlockTable)tr.GetObject(db.BlockTableId, OpenMode.ForWrite);
+                ((RegAppTable)tr.GetObject(db.RegAppTableId, OpenMode.ForWrite)).Add(new RegAppTableRecord { Name = "TELRATEC" });
+                var frame = new BlockTableRecord { Name = "SAVE_ZKOPF" };
+                bt.Add(frame);
+                foreach (var (type, x) in new[] { ("DOTMATRIX", 10.0), ("QRCODE", 50.0) })
+                    frame.AppendEntity(new DBPoint(new Point3d(x, 5, 0)) { XData = new ResultBuffer(new TypedValue(1001, "TELRATEC"), new TypedValue(1000, type)) });
+                var paper = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockPaperSpaceId(db), OpenMode.ForWrite);
+                var titleRef = new BlockReference(new Point3d(100, 0, 0), frame.ObjectId);
+                title = paper.AppendEntity(titleRef);
+                titleRef.AttributeCollection.AppendAttribute(new AttributeReference { Tag = "READOUT_FMS_NUMMER" });
+                xrefRef = ms.AppendEntity(new BlockReference(Point3d.Origin, bt.Add(new BlockTableRecord { Name = "Plan", PathName = "Plan.dwg" })));
+                new DictionaryMultiViewBlockDefinition(db).AddNewRecord("Standort", new MultiViewBlockDefinition());
+                var mv = new MultiViewBlockReference { BlockDefId = Style<DictionaryMultiViewBlockDefinition>(db, "Standort") };
+                location = ms.AppendEntity(mv);
+                PropertyDataServices.AddPropertySet(mv, new DictionaryPropertySetDefinitions(db).GetAt("DeviceToRoom"));
+                Set(mv, "Spacename", "4711");
+            });
+            string file = Path.Combine(dir, "A1.dwg");
+            built.Database.SaveAs(file, DwgVersion.Current);
+            var doc = Application.DocumentManager.Open(file);
+            LayoutManager.Current.CurrentLayout = "Layout1";
+            doc.Editor.Input.Enqueue(xrefRef.Handle.ToString());
+            doc.Editor.Input.Enqueue(location.Handle.ToString());
+
+            new JalriTix.Cad.Aca.Tags.TagHandler().GenerateCodes();
+
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                var paper = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockPaperSpaceId(doc.Database), OpenMode.ForRead);
+                var images = paper.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<RasterImage>().ToList();
+                Assert.Equal(new[] { new Point3d(110, 5, 0), new Point3d(150, 5, 0) }, images.Select(i => i.Orientation.Origin));
+                Assert.All(images, i => Assert.Equal(36, i.Orientation.Xaxis.X));
+                var defs = images.Select(i => (RasterImageDef)tr.GetObject(i.ImageDefId, OpenMode.ForRead)).ToList();
+                Assert.Equal(new[] { "A1.4711.DOTMATRIX.png", "A1.4711.QRCODE.png" }, defs.Select(d => Path.GetFileName(d.SourceFileName)));
+                Assert.All(defs, d => Assert.True(d.IsLoaded));
+                var readout = (AttributeReference)tr.GetObject(((BlockReference)tr.GetObject(doc.Database.GetObjectId(false, title.Handle, 0), OpenMode.ForRead)).AttributeCollection.Cast<ObjectId>().Single(), OpenMode.ForRead);
+                Assert.Equal("4711", readout.TextString);
+            }
         }
 
         [Fact]

@@ -7,6 +7,7 @@ using System.Globalization;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
 
 namespace Autodesk.AutoCAD.EditorInput
 {
@@ -68,6 +69,9 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public PromptNestedEntityOptions(string message) : base(message) { }
         public bool AllowNone { get; set; }
+        /// <summary>A pick point given by the program; the stand-in's host still answers the prompt from its input.</summary>
+        public Point3d NonInteractivePickPoint { get; set; }
+        public bool UseNonInteractivePickPoint { get; set; }
     }
 
     public class PromptSelectionOptions
@@ -91,6 +95,16 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         internal PromptEntityResult(PromptStatus status, ObjectId id) : base(status, null) { ObjectId = id; }
         public ObjectId ObjectId { get; }
+        /// <summary>Where the entity was picked: the middle of its extents (its origin when it has none).</summary>
+        public Point3d PickedPoint
+        {
+            get
+            {
+                var e = ObjectId.IsNull ? null : ObjectId.Database.Find(ObjectId.Value) as Entity;
+                var ext = e?.Extents() ?? new Extents3d();
+                return ext.IsEmpty ? Point3d.Origin : new Point3d((ext.MinPoint.X + ext.MaxPoint.X) / 2, (ext.MinPoint.Y + ext.MaxPoint.Y) / 2, (ext.MinPoint.Z + ext.MaxPoint.Z) / 2);
+            }
+        }
     }
 
     public class PromptNestedEntityResult : PromptEntityResult

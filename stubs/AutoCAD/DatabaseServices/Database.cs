@@ -89,6 +89,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
         string fingerprint = "";
 
+        /// <summary>English (inch) drawings for imperial insertion units, metric otherwise.</summary>
+        public MeasurementValue Measurement => insunits == UnitsValue.Inches || insunits == UnitsValue.Feet || insunits == UnitsValue.Miles ? MeasurementValue.English : MeasurementValue.Metric;
+
         /// <summary>Model space is current (no paper-space layout).</summary>
         public bool TileMode => string.Equals(currentLayout, "Model", StringComparison.OrdinalIgnoreCase);
         public ObjectId PaperSpaceVportId => ObjectId.Null;
@@ -235,6 +238,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         Meters = 6,
         Kilometers = 7,
         Decimeters = 14
+    }
+
+    public enum MeasurementValue
+    {
+        English = 0,
+        Metric = 1
     }
 
     public static class UnitsConverter

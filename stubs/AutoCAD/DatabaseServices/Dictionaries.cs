@@ -158,6 +158,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
+        public ObjectId GetLayoutId(string name)
+        {
+            var layouts = (DBDictionary)Db.Find(Db.LayoutDictionaryId.Value);
+            return layouts.Contains(name) ? layouts.GetAt(name) : ObjectId.Null;
+        }
+
         /// <summary>A new paper-space layout with its own block record, placed after the others.</summary>
         public ObjectId CreateLayout(string newName)
         {
