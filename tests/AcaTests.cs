@@ -113,6 +113,8 @@ namespace Belmevex.Suite.Tests
             return shown;
         }
 
+        static T Same<T>(Database db, T obj) where T : DBObject => (T)db.GetObjectId(false, obj.Handle, 0).GetObject(OpenMode.ForRead);
+
         static object Value(DBObject obj, string set, string prop) => new MyPropertyManager().GetPropertyValue(obj, set, prop);
 
         [Fact]
@@ -131,7 +133,13 @@ namespace Belmevex.Suite.Tests
                 twin2 = AddSpace(db, ms, "102", 20, 3, 3);
             });
 
+            // run on the drawing as saved and opened again (the stand-in's text form)
+            string file = Path.Combine(Path.GetTempPath(), "spaces-" + Guid.NewGuid().ToString("N") + ".dwg");
+            doc.Database.SaveAs(file, DwgVersion.Current);
+            var opened = Application.DocumentManager.Open(file).Database;
+            (room, twin1, twin2) = (Same(opened, room), Same(opened, twin1), Same(opened, twin2));
             var dialogs = Dismissing(Updater_Space.UpdateSpaceAreas);
+            File.Delete(file);
 
             // net 20 (automatic, from the outline) + addon 2 - fixed 3 = 19; cleaning 22 - 3 - 4.5 = 14.5
             Assert.Equal("20", Value(room, "BeltalioCAFM", "NettoFlaeche"));

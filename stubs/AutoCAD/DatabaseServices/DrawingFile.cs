@@ -89,6 +89,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
+        static Type ItemType(Type listType) => listType.IsGenericType ? listType.GetGenericArguments()[0] : typeof(object);
+        static bool IsStruct(Type t) => t.IsValueType && !t.IsPrimitive && !t.IsEnum && t != typeof(ObjectId) && t != typeof(Handle) && t != typeof(TypedValue);
+
         static bool IsList(Type t) => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>);
 
         static string Esc(string s) => s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r").Replace(",", "\\c");
@@ -117,6 +120,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 case Enum e: return e.ToString();
                 case IFormattable n when v.GetType().IsPrimitive: return n.ToString(null, Inv);
                 case List<TypedValue> tvs: return string.Join(",", tvs.Select(tv => tv.TypeCode.ToString(Inv) + "," + Kind(tv.Value) + "," + Encode(tv.Value ?? "", db)));
+                // a list of points or other structs: items separated by ';', their fields by ','
+                case IList list when IsStruct(ItemType(list.GetType())): return string.Join(";", list.Cast<object>().Select(x => Encode(x, db)));
                 case IList list: return string.Join(",", list.Cast<object>().Where(x => !(x is ObjectId i) || !i.IsErased).Select(x => Encode(x, db)));
             }
             if (v.GetType().IsValueType)
@@ -145,6 +150,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     tvs.Add(new TypedValue(int.Parse(parts[i], Inv), Decode(parts[i + 2], vt, db)));
                 }
                 return tvs;
+            }
+            if (IsList(t) && IsStruct(ItemType(t)))
+            {
+                var items = (IList)Activator.CreateInstance(t);
+                if (s.Length > 0) foreach (var p in s.Split(';')) items.Add(Decode(p, ItemType(t), db));
+                return items;
             }
             if (IsList(t))
             {
