@@ -69,6 +69,66 @@ namespace Belmevex.Suite.Tests
             return (doc, a, b);
         }
 
+        /// <summary>The jobs read their files beside the library as loaded (the runner's shadow copy).</summary>
+        static void Shipped(string name)
+        {
+            var ame = typeof(KlimaxExporter_MemberDataCollection).Assembly;
+            File.Copy(Path.Combine(Path.GetDirectoryName(new Uri(ame.CodeBase).LocalPath), name), Path.Combine(Path.GetDirectoryName(ame.Location), name), true);
+        }
+
+        [Fact]
+        public void InsulationIsShownByADisplayOverrideAndRemovedAgain()
+        {
+            var (doc, duct, _) = Drawing();
+            var db = doc.Database;
+            ObjectId plan;
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var props = new DisplayProperties();
+                props.AddDisplayComponent("Body");
+                props.AddDisplayComponent("Insulation");
+                ((DBDictionary)tr.GetObject(db.NamedObjectsDictionaryId, OpenMode.ForWrite)).SetAt("DuctPlanProps", props);
+                var rep = new DisplayRepresentation { DefaultDisplayPropertiesId = props.ObjectId };
+                rep.Classes.Add("AecbDbDuct");
+                new DictionaryDisplayRepresentation(db).AddNewRecord("Plan", rep);
+                plan = rep.ObjectId;
+                var psd = new PropertySetDefinition();
+                psd.SetAppliesToFilter(new StringCollection { "AecbDbDuct" }, false);
+                new DictionaryPropertySetDefinitions(db).AddNewRecord("Insulation", psd);
+                psd.Definitions.Add(new PropertyDefinition { Name = "InsulationType", DataType = DataType.Text });
+                tr.Commit();
+            }
+            Shipped("Insulation.xml");
+            var insulation = new JalriTix.Cad.Ame.Insulation.Insulation();
+            Func<System.Windows.Forms.DialogResult, Func<System.Windows.Forms.Form, string>> answer = result => f =>
+            {
+                ((System.Windows.Forms.ListBox)f.Controls[0]).SelectedIndex = 1;
+                f.DialogResult = result;
+                return f.GetType().Name;
+            };
+
+            doc.Editor.Input.Enqueue(duct.Handle.ToString());
+            Assert.Equal("IsoDLG", AcaTests.Dismissing(insulation.SetInsulationForMember, answer(System.Windows.Forms.DialogResult.OK)).Single());
+
+            Assert.Equal(50, duct.InsulationThickness);
+            Assert.Equal("Mineralwolle 50 mm", new MyPropertyManager().GetPropertyValue(duct, "Insulation", "InsulationType"));
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var rep = (DisplayRepresentation)tr.GetObject(plan, OpenMode.ForRead);
+                var shown = (DisplayProperties)tr.GetObject(rep.GetDisplayPropertiesId(duct), OpenMode.ForRead);
+                Assert.NotEqual(rep.DefaultDisplayPropertiesId, shown.ObjectId);
+                var component = (DisplayComponentEntity)shown.GetDisplayComponents(out var names)[names.IndexOf("Insulation")];
+                Assert.Equal(3, component.ColorIndex);
+                Assert.Equal("Isolierung", ((LayerTableRecord)tr.GetObject(component.LayerId, OpenMode.ForRead)).Name);
+                Assert.Equal(256, ((DisplayComponentEntity)shown.GetDisplayComponents(out names)[0]).ColorIndex);
+            }
+
+            doc.Editor.Input.Enqueue(duct.Handle.ToString());
+            AcaTests.Dismissing(insulation.SetInsulationForMember, answer(System.Windows.Forms.DialogResult.No));
+            Assert.Equal(0, duct.InsulationThickness);
+            Assert.Equal(0, duct.Overrides.Count);
+        }
+
         [Fact]
         public void SelectedDuctsAreExportedToTheImpFileAndMarkedNotOrdered()
         {
@@ -85,10 +145,7 @@ namespace Belmevex.Suite.Tests
         public void PropertySetIsImportedFromTheShippedDrawingAndAddedToTheSelectedMembers()
         {
             var (doc, a, b) = Drawing(definition: false);
-            // the job reads the drawing beside the library as loaded (the runner's shadow copy)
-            var ame = typeof(KlimaxExporter_MemberDataCollection).Assembly;
-            string shipped = Path.Combine(Path.GetDirectoryName(new Uri(ame.CodeBase).LocalPath), "privaRo_PSet.dwg");
-            File.Copy(shipped, Path.Combine(Path.GetDirectoryName(ame.Location), "privaRo_PSet.dwg"), true);
+            Shipped("privaRo_PSet.dwg");
             doc.Editor.Input.Enqueue(a.Handle + " " + b.Handle);
 
             Assert.Empty(AcaTests.Dismissing(new KlimaxExporter_MemberDataCollection().AddPSetToSelectedMembers));

@@ -88,6 +88,12 @@ namespace Autodesk.AutoCAD.Runtime
         public bool IsDerivedFrom(RXClass other) => other.type.IsAssignableFrom(type);
     }
 
+    /// <summary>Runtime classes by managed type.</summary>
+    public static class RXObject
+    {
+        public static RXClass GetClass(Type type) => RXClass.GetClass(type);
+    }
+
     public static class SystemObjects
     {
         public static DynamicLinker DynamicLinker { get; } = new DynamicLinker();

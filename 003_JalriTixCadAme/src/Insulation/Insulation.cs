@@ -386,7 +386,7 @@ namespace JalriTix.Cad.Ame.Insulation
         #endregion
 
         #region Interface ICustomTypeDescriptor
-        public AttributeCollection GetAttributes()
+        public System.ComponentModel.AttributeCollection GetAttributes()
         {
             return TypeDescriptor.GetAttributes(this, true);
         }

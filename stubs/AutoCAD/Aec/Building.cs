@@ -42,8 +42,16 @@ namespace Autodesk.Aec.Building.DatabaseServices
     public abstract class Member : Geo
     {
         internal ObjectId systemId;
+        internal double insulationThickness;
         public ObjectId SystemId { get => systemId; set => systemId = value; }
+        public double InsulationThickness { get => insulationThickness; set => insulationThickness = value; }
     }
+}
+
+namespace Autodesk.Aec.Building.Piping.DatabaseServices
+{
+    public class Pipe : Building.DatabaseServices.Member { }
+    public class PipeFitting : Building.DatabaseServices.Member { }
 }
 
 namespace Autodesk.Aec.Building.Hvac.DatabaseServices

@@ -57,6 +57,19 @@ namespace Autodesk.Aec.DatabaseServices
         readonly Geo owner;
         internal OverrideCollection(Geo owner) { this.owner = owner; }
         public int Count => owner.overrides.Count;
+
+        /// <summary>Stores the override with the object.</summary>
+        public void Add(OverrideDisplayProperties displayOverride)
+        {
+            var db = owner.Database;
+            if (displayOverride.Database == null)
+            {
+                db.AddObject(displayOverride, owner.ObjectId);
+                db.TransactionManager.TopTransaction?.AddNewlyCreatedDBObject(displayOverride, true);
+            }
+            owner.overrides.Add(displayOverride.ObjectId);
+        }
+
         public void Clear()
         {
             foreach (var id in owner.overrides) if (id.IsValid) id.Database.Find(id.Value).Erase();

@@ -55,17 +55,69 @@ namespace Autodesk.Aec.DatabaseServices
 
     public abstract class Override : DBObject
     {
-        /// <summary>Attaches the override to the object.</summary>
-        public void AddToOverrideExtensionDictionaryAndClose(Geo geo)
+        /// <summary>Stores the display properties with the object (owned by it) and gives their id.</summary>
+        public static ObjectId AddToOverrideExtensionDictionaryAndClose(Geo geo, DisplayProperties displayProperties)
         {
             var db = geo.Database;
-            if (this.db == null) db.AddObject(this, geo.ObjectId);
-            geo.overrides.Add(ObjectId);
+            var id = db.AddObject(displayProperties, geo.ObjectId);
+            db.TransactionManager.TopTransaction?.AddNewlyCreatedDBObject(displayProperties, true);
+            displayProperties.writeEnabled = false;
+            return id;
         }
     }
 
+    /// <summary>The look of an object in a representation: named display components with colour, layer and linetype.</summary>
+    public class DisplayProperties : DBObject
+    {
+        internal List<string> names = new List<string>();
+        internal List<short> colors = new List<short>();
+        internal List<ObjectId> layers = new List<ObjectId>();
+        internal List<ObjectId> linetypes = new List<ObjectId>();
+        internal List<bool> visible = new List<bool>();
+        internal List<bool> applicable = new List<bool>();
+        internal List<bool> byMaterial = new List<bool>();
+
+        /// <summary>Adds a component (visible, coloured by layer).</summary>
+        public void AddDisplayComponent(string name)
+        {
+            names.Add(name); colors.Add(256); layers.Add(ObjectId.Null); linetypes.Add(ObjectId.Null);
+            visible.Add(true); applicable.Add(true); byMaterial.Add(false);
+        }
+
+        /// <summary>The components, with their names in the same order.</summary>
+        public DisplayComponent[] GetDisplayComponents(out System.Collections.Specialized.StringCollection componentNames)
+        {
+            componentNames = new System.Collections.Specialized.StringCollection();
+            componentNames.AddRange(names.ToArray());
+            return Enumerable.Range(0, names.Count).Select(i => (DisplayComponent)new DisplayComponentEntity(this, i)).ToArray();
+        }
+    }
+
+    public abstract class DisplayComponent
+    {
+        internal readonly DisplayProperties owner;
+        internal readonly int index;
+        internal DisplayComponent(DisplayProperties owner, int index) { this.owner = owner; this.index = index; }
+        public string Name => owner.names[index];
+    }
+
+    /// <summary>A component drawn as entities; changes go to its display properties, which must be open for write.</summary>
+    public class DisplayComponentEntity : DisplayComponent
+    {
+        internal DisplayComponentEntity(DisplayProperties owner, int index) : base(owner, index) { }
+
+        void Check() { if (!owner.IsWriteEnabled) throw new Autodesk.AutoCAD.Runtime.Exception(ErrorStatus.NotApplicable, "display properties are not open for write"); }
+
+        public short ColorIndex { get => owner.colors[index]; set { Check(); owner.colors[index] = value; } }
+        public ObjectId LayerId { get => owner.layers[index]; set { Check(); owner.layers[index] = value; } }
+        public ObjectId LinetypeId { get => owner.linetypes[index]; set { Check(); owner.linetypes[index] = value; } }
+        public bool IsVisible { get => owner.visible[index]; set { Check(); owner.visible[index] = value; } }
+        public bool IsApplicable { get => owner.applicable[index]; set { Check(); owner.applicable[index] = value; } }
+        public bool ByMaterial { get => owner.byMaterial[index]; set { Check(); owner.byMaterial[index] = value; } }
+    }
+
     /// <summary>Display properties an object uses in one representation instead of the default ones.</summary>
-    public class OverrideDisplayProperties : Override
+    public class OverrideDisplayProperties : DBObject
     {
         internal ObjectId viewId, displayPropertyId;
         public ObjectId ViewId { get => viewId; set => viewId = value; }
