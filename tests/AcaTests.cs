@@ -292,6 +292,35 @@ namespace Belmevex.Suite.Tests
         }
 
         [Fact]
+        public void DisplayThemeGetsAComponentPerFloorKeepingKnownColours()
+        {
+            ObjectId theme = ObjectId.Null, style = ObjectId.Null;
+            var doc = NewDrawing((db, tr, ms) =>
+            {
+                var dts = new DisplayThemeStyle();
+                new DictionaryDisplayThemeStyle(db).AddNewRecord("Geschosse", dts);
+                var old = new DisplayThemeComponentBase { Name = "DE1" };
+                ((DisplayComponentEntity)old.DisplayProperties).ColorIndex = 5;
+                dts.DisplayThemeComponents.Add(old);
+                dts.DisplayThemeComponents.Add(new DisplayThemeComponentBase { Name = "DE9" });
+                style = dts.ObjectId;
+                theme = ms.AppendEntity(new DisplayTheme { StyleId = style });
+                int i = 0;
+                foreach (var floor in new[] { 2, 1, 2, 0 })
+                    Set(AddSpace(db, ms, "R" + i, 10 * i++, 2, 2), "Geschoss", floor);
+            });
+            doc.Editor.Input.Enqueue(theme.Handle.ToString());
+
+            new Updater_DisplayThemes().UpdateDisplaytheme();
+
+            var components = ((DisplayThemeStyle)style.GetObject(OpenMode.ForRead)).DisplayThemeComponents.Cast<DisplayThemeComponentBase>().ToList();
+            Assert.Equal(new[] { "DE1", "DE2" }, components.Select(c => c.Name));
+            Assert.Equal(new short[] { 5, 7 }, components.Select(c => ((DisplayComponentEntity)c.DisplayProperties).ColorIndex));
+            var rule = components[1].Rules.DisplayThemeRules.Single();
+            Assert.Equal(("BeltalioCAFM", "Geschoss", "2"), (rule.PropertyOwnerName, rule.PropertyName, rule.Value));
+        }
+
+        [Fact]
         public void ConfigurationEditorOpensOnTheLibrarysSettings()
         {
             var shown = Dismissing(JalriTix.Cad.Aca.ACAConfiguration.EditConfiguration, f => ((JalriTix.ConfigManager.Editor.ConfigEditor)f).ConfigFilename);

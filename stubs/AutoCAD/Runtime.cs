@@ -88,6 +88,12 @@ namespace Autodesk.AutoCAD.Runtime
         public bool IsDerivedFrom(RXClass other) => other.type.IsAssignableFrom(type);
     }
 
+    /// <summary>Ownership of the native objects behind managed wrappers; the stand-in has only managed objects.</summary>
+    public static class Interop
+    {
+        public static void SetAutoDelete(object wrapper, bool autoDelete) { }
+    }
+
     /// <summary>Runtime classes by managed type.</summary>
     public static class RXObject
     {
