@@ -130,6 +130,46 @@ namespace Belmevex.Suite.Tests
         }
 
         [Fact]
+        public void EngineeringDataComesFromThePartAndRoutingSizeAndNameAreReported()
+        {
+            var (doc, duct, other) = Drawing();
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                var routing = new DictionaryRecord();
+                ((DBDictionary)tr.GetObject(doc.Database.NamedObjectsDictionaryId, OpenMode.ForWrite)).SetAt("Verzinkt", routing);
+                routing.Name = "Verzinkt";
+                var part = new DataRecord();
+                part.DataFields.Add(new DataField("PartSizeName", "Kanal 400x300", Context.PartSizeName));
+                part.DataFields.Add(new DataField("Shape", "Rectangle", Context.Shape));
+                part.DataFields.Add(new DataField("Width", 400.0, Context.Width));
+                part.DataFields.Add(new DataField("Height", 300.0, Context.Height));
+                PartManager.SetPartData(duct, part);
+                PartManager.SetPartData((DBObject)tr.GetObject(duct.StyleId, OpenMode.ForWrite), part);
+                var eng = PartManager.GetEngineeringData(duct);
+                eng.DataFields.Add(new DataField("Routing", routing.ObjectId, Context.RoutingDefinition) { CalculatedType = CatalogDataType.Lookup });
+                PartManager.SetEngineeringData(duct, eng);
+                tr.Commit();
+            }
+
+            new JalriTix.Cad.Ame.EngineeringData().GetEngineeringData(other.ObjectId, out DataField size, "PartSizeName", true);
+            Assert.Equal("Kanal 400x300", size.ValueString);
+            Assert.Equal("Kanal 400x300", PartManager.GetEngineeringData(other).DataFields.FindByName("PartSizeName", false).ValueString);
+
+            var output = new StringWriter();
+            var console = Console.Out;
+            Console.SetOut(output);
+            try
+            {
+                doc.Editor.Input.Enqueue(duct.Handle.ToString());
+                JalriTix.Cad.Ame.EngineeringData.GetRoutingDefinitionName();
+            }
+            finally { Console.SetOut(console); }
+            Assert.Contains("The RoutingDefinitionName is: Verzinkt", output.ToString());
+            Assert.Contains("The Crosssize is: 300x400", output.ToString());
+            Assert.Contains("The PartSizeName is: Kanal 400x300", output.ToString());
+        }
+
+        [Fact]
         public void SelectedDuctsAreExportedToTheImpFileAndMarkedNotOrdered()
         {
             var (doc, duct, _) = Drawing();

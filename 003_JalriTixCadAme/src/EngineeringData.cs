@@ -9,6 +9,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.Aec.Building.ApplicationServices;
 
 using Autodesk.Aec.Building.DatabaseServices;
+using Autodesk.Aec.DatabaseServices;
 
 
 

@@ -43,9 +43,27 @@ namespace Autodesk.Aec.Building.DatabaseServices
     {
         internal ObjectId systemId;
         internal double insulationThickness;
+        internal string partSubType = "";
         public ObjectId SystemId { get => systemId; set => systemId = value; }
+        public string PartSubType { get => partSubType; set => partSubType = value ?? ""; }
         public double InsulationThickness { get => insulationThickness; set => insulationThickness = value; }
     }
+}
+
+namespace Autodesk.Aec.Building.DatabaseServices
+{
+    /// <summary>A straight run of a system (duct, pipe, cable tray ...).</summary>
+    public abstract class Segment : Member { }
+
+    public class BuildingException : System.Exception
+    {
+        public BuildingException(string message) : base(message) { }
+    }
+}
+
+namespace Autodesk.Aec.Building.Elec.DatabaseServices
+{
+    public class CableTray : Building.DatabaseServices.Segment { }
 }
 
 namespace Autodesk.Aec.Building.Piping.DatabaseServices
@@ -57,7 +75,7 @@ namespace Autodesk.Aec.Building.Piping.DatabaseServices
 namespace Autodesk.Aec.Building.Hvac.DatabaseServices
 {
     /// <summary>A straight duct from its start to its end point.</summary>
-    public class Duct : Building.DatabaseServices.Member
+    public class Duct : Building.DatabaseServices.Segment
     {
         internal Point3d start, end;
         internal ObjectId routingPreferenceId;
@@ -75,17 +93,67 @@ namespace Autodesk.Aec.Building.Hvac.DatabaseServices
 
 namespace Autodesk.Aec.Building.ApplicationServices
 {
+    /// <summary>What a catalog field means for the part.</summary>
+    public enum Context
+    {
+        Unknown = 0,
+        PartSizeName = 1,
+        RoutingDefinition = 2,
+        Shape = 3,
+        Width = 4,
+        Height = 5,
+        Diameter = 6,
+        MajorAxis = 7,
+        MinorAxis = 8
+    }
+
+    public enum CatalogDataType
+    {
+        eString = 0,
+        eDouble = 1,
+        eInteger = 2,
+        eBoolean = 3,
+        eObjectId = 4,
+        Lookup = 5
+    }
+
     public class DataField
     {
-        public DataField(string name, object value) { Name = name; Value = value; }
+        public DataField(string name, object value) : this(name, value, Context.Unknown) { }
+
+        /// <summary>A field of the value's type (text, number, yes/no or object id).</summary>
+        public DataField(string name, object value, Context context)
+        {
+            Name = name;
+            Value = value;
+            Context = context;
+            CalculatedType = value is double ? CatalogDataType.eDouble : value is int ? CatalogDataType.eInteger : value is bool ? CatalogDataType.eBoolean
+                : value is ObjectId ? CatalogDataType.eObjectId : CatalogDataType.eString;
+        }
+
         public string Name { get; }
+        public Context Context { get; set; }
+        public CatalogDataType CalculatedType { get; set; }
         public object Value { get; set; }
         public string ValueString => System.Convert.ToString(Value, CultureInfo.InvariantCulture) ?? "";
+        public double ValueDouble => System.Convert.ToDouble(Value, CultureInfo.InvariantCulture);
+        public ObjectId ValueObjectId => Value is ObjectId id ? id : ObjectId.Null;
+    }
+
+    public class DataFieldCollection : List<DataField>
+    {
+        /// <summary>The field of the name, or null.</summary>
+        public DataField FindByName(string name, bool ignoreCase) =>
+            this.FirstOrDefault(f => string.Equals(f.Name, name, ignoreCase ? System.StringComparison.OrdinalIgnoreCase : System.StringComparison.Ordinal));
+
+        /// <summary>The field of the meaning, or null.</summary>
+        public DataField FindByContext(Context context) => this.FirstOrDefault(f => f.Context == context);
     }
 
     public class DataRecord
     {
-        public List<DataField> DataFields { get; } = new List<DataField>();
+        public DataFieldCollection DataFields { get; } = new DataFieldCollection();
+        public DataField FindByContext(Context context) => DataFields.FindByContext(context);
     }
 
     /// <summary>Part data (of a part style) and engineering data (of a member), stored with the object.</summary>
@@ -104,7 +172,17 @@ namespace Autodesk.Aec.Building.ApplicationServices
             var record = new DataRecord();
             var data = Find(obj, kind);
             if (data != null)
-                for (int i = 0; i < data.names.Count; i++) record.DataFields.Add(new DataField(data.names[i], data.values[i]));
+                for (int i = 0; i < data.names.Count; i++)
+                {
+                    var type = data.types[i];
+                    string v = data.values.Count > i ? data.values[i] : "";
+                    object value = type == CatalogDataType.eDouble ? double.Parse(v, CultureInfo.InvariantCulture)
+                        : type == CatalogDataType.eInteger ? int.Parse(v, CultureInfo.InvariantCulture)
+                        : type == CatalogDataType.eBoolean ? bool.Parse(v)
+                        : type == CatalogDataType.eObjectId || type == CatalogDataType.Lookup ? obj.Database.GetObjectId(true, new Handle(long.Parse(v, NumberStyles.HexNumber, CultureInfo.InvariantCulture)), 0)
+                        : (object)v;
+                    record.DataFields.Add(new DataField(data.names[i], value, data.contexts[i]) { CalculatedType = type });
+                }
             return record;
         }
 
@@ -113,7 +191,9 @@ namespace Autodesk.Aec.Building.ApplicationServices
             var data = Find(obj, kind);
             if (data == null) obj.Database.AddObject(data = new PartData { kind = kind }, obj.ObjectId);
             data.names = record.DataFields.Select(f => f.Name).ToList();
-            data.values = record.DataFields.Select(f => f.ValueString).ToList();
+            data.values = record.DataFields.Select(f => f.Value is ObjectId id ? id.Handle.ToString() : f.ValueString).ToList();
+            data.contexts = record.DataFields.Select(f => f.Context).ToList();
+            data.types = record.DataFields.Select(f => f.CalculatedType).ToList();
         }
 
         class PartData : DBObject
@@ -121,6 +201,8 @@ namespace Autodesk.Aec.Building.ApplicationServices
             internal string kind = "";
             internal List<string> names = new List<string>();
             internal List<string> values = new List<string>();
+            internal List<Context> contexts = new List<Context>();
+            internal List<CatalogDataType> types = new List<CatalogDataType>();
         }
     }
 }
