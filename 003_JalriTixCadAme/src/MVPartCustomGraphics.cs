@@ -13,7 +13,6 @@ using Autodesk.AutoCAD.EditorInput;
 
 using Autodesk.Aec.Building.DatabaseServices;
 
-using Autodesk.Aec.Building.Geometry;
 
 using Autodesk.Aec.Building.ApplicationServices;
 

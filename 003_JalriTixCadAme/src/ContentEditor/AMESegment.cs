@@ -1,8 +1,6 @@
 using System.Windows.Forms;
 
 using JalriTix.Cad.Ame;
-using JalriTix.Cad.Ame.XML;
-using JalriTix.Cad.Aca.TypeSearch;
 
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.Aec.DatabaseServices;

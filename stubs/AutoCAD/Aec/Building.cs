@@ -55,6 +55,11 @@ namespace Autodesk.Aec.Building.DatabaseServices
     /// <summary>A straight run of a system (duct, pipe, cable tray ...).</summary>
     public abstract class Segment : Member { }
 
+    /// <summary>A part built from the views of its style (devices, equipment ...).</summary>
+    public class MultiViewPart : Member { }
+
+    public class MultiViewPartStyle : DictionaryRecord { }
+
     public class BuildingException : System.Exception
     {
         public BuildingException(string message) : base(message) { }

@@ -88,6 +88,8 @@ namespace Autodesk.Aec.DatabaseServices
         /// <summary>The display name; the record's name unless set otherwise.</summary>
         public string AlternateName { get => alternateName.Length == 0 ? name : alternateName; set => alternateName = value ?? ""; }
         public string Description { get => description; set => description = value ?? ""; }
+        /// <summary>The name shown to the user: the alternate name.</summary>
+        public string DisplayName => AlternateName;
         public void SetToStandard(Database database) { }
         public void SubSetDatabaseDefaults(Database database) { }
     }

@@ -44,6 +44,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsNewObject => db == null;
         public RXClass GetRXClass() => RXClass.GetClass(GetType());
 
+        /// <summary>Marks the object's graphics as changed (to be drawn again); the stand-in draws nothing.</summary>
+        public void RecordGraphicsModified(bool setModified) { }
+
         public void UpgradeOpen()
         {
             if (db != null && !writeEnabled) db.TransactionManager.TopTransaction?.Snapshot(this);
