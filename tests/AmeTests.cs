@@ -170,6 +170,33 @@ namespace Belmevex.Suite.Tests
         }
 
         [Fact]
+        public void LayersTakeTheLookOfTheirLayerKeys()
+        {
+            var (doc, _, _) = Drawing();
+            var db = doc.Database;
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                ((LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForWrite)).Add(new LayerTableRecord { Name = "M-Zuluft" });
+                var keys = new LayerKeyStyle();
+                new DictionaryLayerKeyStyle(db).AddNewRecord("AIA", keys);
+                keys.AddKeyDefinition("SUPPLY", "M-Zuluft", "Continuous", 3, LineWeight.LineWeight035, false);
+                keys.AddKeyDefinition("RETURN", "M-Abluft", "Continuous", 5, LineWeight.LineWeight035, true);
+                tr.Commit();
+            }
+            doc.Editor.Input.Enqueue("AIA");
+
+            new JalriTix.Cad.Ame.ContentEditor.Layer.LayerKey().CompareLayerWithLayerKey("");
+
+            using (var tr = db.TransactionManager.StartTransaction())
+            {
+                var layers = (LayerTable)tr.GetObject(db.LayerTableId, OpenMode.ForRead);
+                var supply = (LayerTableRecord)tr.GetObject(layers["M-Zuluft"], OpenMode.ForRead);
+                Assert.Equal((3, LineWeight.LineWeight035, false), (supply.Color.ColorIndex, supply.LineWeight, supply.IsPlottable));
+                Assert.False(layers.Has("M-Abluft"));
+            }
+        }
+
+        [Fact]
         public void SelectedDuctsAreExportedToTheImpFileAndMarkedNotOrdered()
         {
             var (doc, duct, _) = Drawing();

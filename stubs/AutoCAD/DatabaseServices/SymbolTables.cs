@@ -160,7 +160,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal short colorIndex = 7;
         internal bool frozen;
         internal bool off;
+        internal bool notPlottable;
         internal LineWeight lineWeight = LineWeight.ByLineWeightDefault;
+
+        public bool IsPlottable { get => !notPlottable; set => notPlottable = !value; }
         internal ObjectId linetypeId;
 
         public Color Color
