@@ -99,3 +99,31 @@ namespace Autodesk.Aec.Arch.DatabaseServices
         public DictionaryMassElementStyle(Database database) : base(database, "AEC_MASS_ELEM_STYLES", typeof(MassElementStyle)) { }
     }
 }
+
+namespace Autodesk.Aec.Arch.DatabaseServices
+{
+    public class WallStyle : DictionaryRecord { }
+    public class DoorStyle : DictionaryRecord { }
+    public class SlabStyle : DictionaryRecord { }
+    public class WindowStyle : DictionaryRecord { }
+
+    public class DictionaryWallStyle : Dictionary
+    {
+        public DictionaryWallStyle(Database database) : base(database, "AEC_WALL_STYLES", typeof(WallStyle)) { }
+    }
+
+    public class DictionaryDoorStyle : Dictionary
+    {
+        public DictionaryDoorStyle(Database database) : base(database, "AEC_DOOR_STYLES", typeof(DoorStyle)) { }
+    }
+
+    public class DictionarySlabStyle : Dictionary
+    {
+        public DictionarySlabStyle(Database database) : base(database, "AEC_SLAB_STYLES", typeof(SlabStyle)) { }
+    }
+
+    public class DictionaryWindowStyle : Dictionary
+    {
+        public DictionaryWindowStyle(Database database) : base(database, "AEC_WINDOW_STYLES", typeof(WindowStyle)) { }
+    }
+}

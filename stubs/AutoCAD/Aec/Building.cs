@@ -55,6 +55,15 @@ namespace Autodesk.Aec.Building.DatabaseServices
     /// <summary>A straight run of a system (duct, pipe, cable tray ...).</summary>
     public abstract class Segment : Member { }
 
+    /// <summary>A schematic line between two points.</summary>
+    public class Schematic : Member
+    {
+        internal Point3d start, end;
+        public Point3d StartPoint { get => start; set => start = value; }
+        public Point3d EndPoint { get => end; set => end = value; }
+        internal override Extents3d Extents() => new Extents3d(start, end);
+    }
+
     /// <summary>A part built from the views of its style (devices, equipment ...).</summary>
     public class MultiViewPart : Member { }
 
@@ -69,6 +78,25 @@ namespace Autodesk.Aec.Building.DatabaseServices
 namespace Autodesk.Aec.Building.Elec.DatabaseServices
 {
     public class CableTray : Building.DatabaseServices.Segment { }
+
+    public class DeviceStyle : DictionaryRecord { }
+    public class PanelStyle : DictionaryRecord { }
+    public class ElectricalSystemDefinition : Building.DatabaseServices.SystemDefinition { }
+
+    public class DictionaryDeviceStyle : Dictionary
+    {
+        public DictionaryDeviceStyle(Database database) : base(database, "AEC_DEVICE_STYLES", typeof(DeviceStyle)) { }
+    }
+
+    public class DictionaryPanelStyle : Dictionary
+    {
+        public DictionaryPanelStyle(Database database) : base(database, "AEC_PANEL_STYLES", typeof(PanelStyle)) { }
+    }
+
+    public class DictionaryElectricalSystemDefinition : Dictionary
+    {
+        public DictionaryElectricalSystemDefinition(Database database) : base(database, "AEC_ELEC_SYSTEM_DEFS", typeof(ElectricalSystemDefinition)) { }
+    }
 }
 
 namespace Autodesk.Aec.Building.Piping.DatabaseServices
@@ -94,6 +122,13 @@ namespace Autodesk.Aec.Building.Hvac.DatabaseServices
     }
 
     public class DuctFitting : Building.DatabaseServices.Member { }
+
+    public class DuctSystemDefinition : Building.DatabaseServices.SystemDefinition { }
+
+    public class DictionaryDuctSystemDefinition : Dictionary
+    {
+        public DictionaryDuctSystemDefinition(Database database) : base(database, "AEC_DUCT_SYSTEM_DEFS", typeof(DuctSystemDefinition)) { }
+    }
 }
 
 namespace Autodesk.Aec.Building.ApplicationServices

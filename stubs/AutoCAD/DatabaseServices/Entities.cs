@@ -375,6 +375,27 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public SweepOptions ToSweepOptions() => new SweepOptions { align = Align, basePoint = BasePoint, bank = Bank };
     }
 
+    /// <summary>A surface swept from a profile along a direction: it fills the profile's extents moved along it.</summary>
+    public class ExtrudedSurface : Entity
+    {
+        internal Point3d min, max;
+        internal bool hasBody;
+
+        public void CreateExtrudedSurface(Entity sweepEntity, Vector3d directionVec, SweepOptions sweepOptions)
+        {
+            var profile = sweepEntity.Extents();
+            if (profile.IsEmpty || directionVec.Length == 0) throw new Runtime.Exception(ErrorStatus.InvalidInput, "profile has no extent or direction is zero");
+            var ext = profile;
+            ext.AddPoint(profile.MinPoint + directionVec);
+            ext.AddPoint(profile.MaxPoint + directionVec);
+            min = ext.MinPoint;
+            max = ext.MaxPoint;
+            hasBody = true;
+        }
+
+        internal override Extents3d Extents() => hasBody ? new Extents3d(min, max) : new Extents3d();
+    }
+
     public class Solid3d : Entity
     {
         internal Point3d min, max;
