@@ -78,6 +78,9 @@ namespace Autodesk.Aec.Building.DatabaseServices
 namespace Autodesk.Aec.Building.Elec.DatabaseServices
 {
     public class CableTray : Building.DatabaseServices.Segment { }
+    public class Wire : Building.DatabaseServices.Segment { }
+    public class Device : Building.DatabaseServices.Member { }
+    public class Panel : Building.DatabaseServices.Member { }
 
     public class DeviceStyle : DictionaryRecord { }
     public class PanelStyle : DictionaryRecord { }
@@ -101,8 +104,9 @@ namespace Autodesk.Aec.Building.Elec.DatabaseServices
 
 namespace Autodesk.Aec.Building.Piping.DatabaseServices
 {
-    public class Pipe : Building.DatabaseServices.Member { }
+    public class Pipe : Building.DatabaseServices.Segment { }
     public class PipeFitting : Building.DatabaseServices.Member { }
+    public class PipeFlex : Building.DatabaseServices.Segment { }
 }
 
 namespace Autodesk.Aec.Building.Hvac.DatabaseServices
@@ -122,6 +126,7 @@ namespace Autodesk.Aec.Building.Hvac.DatabaseServices
     }
 
     public class DuctFitting : Building.DatabaseServices.Member { }
+    public class DuctFlex : Building.DatabaseServices.Segment { }
 
     public class DuctSystemDefinition : Building.DatabaseServices.SystemDefinition { }
 
