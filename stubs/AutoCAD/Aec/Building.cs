@@ -1,4 +1,4 @@
-// Stand-in for AutoCAD MEP's building members (Autodesk.Aec.Building.*): members (ducts, fittings) and the part
+// Stand-in for AutoCAD MEP's building members (Autodesk.Aec.Building.*): members (ducts, pipes, fittings, devices ...), systems, style dictionaries and the part
 // and engineering data that the part manager keeps for an object (its style or the member itself).
 using System.Collections.Generic;
 using System.Globalization;
