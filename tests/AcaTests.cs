@@ -321,6 +321,32 @@ namespace Belmevex.Suite.Tests
         }
 
         [Fact]
+        public void WallIsGeneratedBetweenTwoParallelLines()
+        {
+            var lines = new[] { new Line(new Point3d(0, 0, 0), new Point3d(5000, 0, 0)), new Line(new Point3d(0, 240, 0), new Point3d(5000, 240, 0)) };
+            var doc = NewDrawing((db, tr, ms) => { foreach (var l in lines) ms.AppendEntity(l); });
+            var settings = new JalriTix.Cad.Aca.GeoLib.Settings();
+            var borders = new JalriTix.Cad.Aca.GeoLib.Borders();
+            var neighbours = new JalriTix.Cad.Aca.GeoLib.Neighbours();
+            var handler = new JalriTix.Cad.Aca.BuildingEditor.BuildingHandler();
+            foreach (var l in lines) handler.CollectLines(l, borders, neighbours, settings);
+            var geo = new JalriTix.Cad.Aca.GeoLib.GeoUtils { MySettings = settings };
+            geo.FindNeighboursFromBorders(borders, neighbours);
+            geo.FindColinearNeighbours(neighbours);
+            geo.ExtendMasterNeigbours(neighbours);
+
+            handler.GenerateWalls(neighbours, settings);
+
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                var ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(doc.Database), OpenMode.ForRead);
+                var wall = ms.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<Wall>().Single();
+                Assert.Equal(240, wall.InstanceWidth);
+                Assert.Equal(new[] { 120.0, 120.0, 5000.0 }, new[] { wall.StartPoint.Y, wall.EndPoint.Y, wall.Length });
+            }
+        }
+
+        [Fact]
         public void ConfigurationEditorOpensOnTheLibrarysSettings()
         {
             var shown = Dismissing(JalriTix.Cad.Aca.ACAConfiguration.EditConfiguration, f => ((JalriTix.ConfigManager.Editor.ConfigEditor)f).ConfigFilename);

@@ -74,6 +74,18 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool UseNonInteractivePickPoint { get; set; }
     }
 
+    public class PromptPointOptions : PromptOptions
+    {
+        public PromptPointOptions(string message) : base(message) { }
+        public bool AllowNone { get; set; }
+    }
+
+    public class PromptPointResult : PromptResult
+    {
+        internal PromptPointResult(PromptStatus status, Point3d value) : base(status, null) { Value = value; }
+        public Point3d Value { get; }
+    }
+
     public class PromptSelectionOptions
     {
         public string MessageForAdding { get; set; } = "Select objects";
@@ -194,6 +206,22 @@ namespace Autodesk.AutoCAD.EditorInput
                 return id.IsErased ? ObjectId.Null : id;
             }
             catch (System.Exception) { return ObjectId.Null; }
+        }
+
+        /// <summary>The answer is "x,y" or "x,y,z"; anything else is asked again.</summary>
+        public PromptPointResult GetPoint(PromptPointOptions options)
+        {
+            while (true)
+            {
+                var s = Next(options.Message);
+                if (s == null) return new PromptPointResult(PromptStatus.Cancel, Point3d.Origin);
+                if (s.Length == 0 && options.AllowNone) return new PromptPointResult(PromptStatus.None, Point3d.Origin);
+                var parts = s.Split(',');
+                var values = new double[3];
+                if (parts.Length >= 2 && parts.Length <= 3 && parts.Select((p, i) => double.TryParse(p.Trim(), NumberStyles.Float, CultureInfo.InvariantCulture, out values[i])).All(ok => ok))
+                    return new PromptPointResult(PromptStatus.OK, new Point3d(values[0], values[1], values[2]));
+                WriteMessage("Invalid point.\n");
+            }
         }
 
         /// <summary>The answer is the entity's handle; an entity of a class not allowed is rejected and asked again.</summary>

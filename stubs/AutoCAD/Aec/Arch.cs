@@ -17,6 +17,13 @@ namespace Autodesk.Aec.Arch.DatabaseServices
         Polyface = 2
     }
 
+    public enum SpaceOpeningType
+    {
+        Opening = 0,
+        Door = 1,
+        Window = 2
+    }
+
     public enum SpaceProfileType
     {
         Base = 0,
@@ -30,6 +37,11 @@ namespace Autodesk.Aec.Arch.DatabaseServices
         internal string name = "", description = "";
         internal double height = 2500;
         internal SpaceGeometryType geometryType = SpaceGeometryType.Extrusion;
+        // openings of the surfaces: surface index, name, type and sizes
+        internal List<int> openingSurfaces = new List<int>();
+        internal List<string> openingNames = new List<string>();
+        internal List<SpaceOpeningType> openingTypes = new List<SpaceOpeningType>();
+        internal List<double> openingSizes = new List<double>();
 
         public Space() { }
 
@@ -46,6 +58,17 @@ namespace Autodesk.Aec.Arch.DatabaseServices
         }
 
         public Profile GetProfile(SpaceProfileType type) => BaseProfile;
+
+        /// <summary>A surface (wall side) per edge of the outline.</summary>
+        public SpaceSurfaceCollection Surfaces
+        {
+            get
+            {
+                var c = new SpaceSurfaceCollection();
+                for (int i = 0; i < outline.Count && outline.Count > 1; i++) c.Add(new SpaceSurface(this, i));
+                return c;
+            }
+        }
 
         /// <summary>The outline as a closed polyline in the drawing.</summary>
         public Curve BaseCurve
@@ -72,6 +95,67 @@ namespace Autodesk.Aec.Arch.DatabaseServices
         public override void Explode(DBObjectCollection entitySet) => entitySet.Add(BaseCurve);
     }
 
+    public class SpaceSurfaceCollection : List<SpaceSurface> { }
+
+    public class SpaceSurface
+    {
+        readonly Space space;
+        readonly int index;
+        internal SpaceSurface(Space space, int index) { this.space = space; this.index = index; }
+
+        Point2d Start => space.outline[index];
+        Point2d End => space.outline[(index + 1) % space.outline.Count];
+
+        /// <summary>Whether the point (relative to the space's location) lies on the surface within the tolerance.</summary>
+        public bool IsOn(Point2d point, Tolerance tolerance) => new LineSegment2d(Start, End).GetDistanceTo(point) <= tolerance.EqualPoint;
+
+        public SpaceSurfaceComponentCollection Components => new SpaceSurfaceComponentCollection(space, index);
+    }
+
+    /// <summary>The openings of one surface; Add stores a new one with the space.</summary>
+    public class SpaceSurfaceComponentCollection : IEnumerable<SpaceSurfaceComponent>
+    {
+        readonly Space space;
+        readonly int surface;
+        internal SpaceSurfaceComponentCollection(Space space, int surface) { this.space = space; this.surface = surface; }
+
+        public int Count => space.openingSurfaces.Count(s => s == surface);
+
+        public void Add(SpaceSurfaceComponent component)
+        {
+            space.openingSurfaces.Add(surface);
+            space.openingNames.Add(component.Name);
+            space.openingTypes.Add(component.OpeningType);
+            space.openingSizes.AddRange(new[] { component.Width, component.Height, component.BaseHeight, component.StartOffset });
+        }
+
+        public IEnumerator<SpaceSurfaceComponent> GetEnumerator()
+        {
+            for (int i = 0; i < space.openingSurfaces.Count; i++)
+                if (space.openingSurfaces[i] == surface)
+                    yield return new SpaceSurfaceComponent
+                    {
+                        Name = space.openingNames[i], OpeningType = space.openingTypes[i], Width = space.openingSizes[4 * i],
+                        Height = space.openingSizes[4 * i + 1], BaseHeight = space.openingSizes[4 * i + 2], StartOffset = space.openingSizes[4 * i + 3]
+                    };
+        }
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    /// <summary>An opening (window, door) in a space surface: offset along the surface, width, height above the base.</summary>
+    public class SpaceSurfaceComponent
+    {
+        public string Name { get; set; } = "";
+        public SpaceOpeningType OpeningType { get; set; }
+        public double Width { get; set; }
+        public double Height { get; set; }
+        public double BaseHeight { get; set; }
+        public double StartOffset { get; set; }
+        public void SetToStandard(Database database) { }
+        public void SetStyleStandard(Database database, bool setStyle) { }
+    }
+
     public class SpaceStyle : DictionaryRecord { }
 
     public class DictionarySpaceStyle : Dictionary
@@ -93,6 +177,42 @@ namespace Autodesk.Aec.Arch.DatabaseServices
     }
 
     public class MassElementStyle : DictionaryRecord { }
+
+    /// <summary>A straight wall from its start to its end point, of a width and height.</summary>
+    public class Wall : Geo
+    {
+        internal Point3d start, end;
+        internal Vector3d normal = new Vector3d(0, 0, 1);
+        internal double width = 200, baseHeight = 2500, cleanupRadius;
+
+        public Wall() { }
+
+        public Vector3d Normal { get => normal; set => normal = value; }
+        public double InstanceWidth { get => width; set => width = value; }
+        public double BaseHeight { get => baseHeight; set => baseHeight = value; }
+        public double CleanupRadius { get => cleanupRadius; set => cleanupRadius = value; }
+        public Point3d StartPoint => start;
+        public Point3d EndPoint => end;
+        public double Length => (end - start).Length;
+
+        public void Set(Point3d startPoint, Point3d endPoint, Vector3d normal)
+        {
+            start = startPoint;
+            end = endPoint;
+            this.normal = normal;
+            location = startPoint;
+        }
+
+        /// <summary>Puts the wall on the drawing's current layer.</summary>
+        public void SetDefaultLayer() => layerId = (Database ?? HostApplicationServices.WorkingDatabase).Clayer;
+
+        internal override Extents3d Extents()
+        {
+            var ext = new Extents3d(start, end);
+            ext.AddPoint(end + new Vector3d(0, 0, baseHeight));
+            return ext;
+        }
+    }
 
     public class DictionaryMassElementStyle : Dictionary
     {

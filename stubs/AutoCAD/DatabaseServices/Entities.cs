@@ -68,7 +68,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         [NonSerialized] bool highlighted;
 
         /// <summary>Layer and linetype default to the current layer and ByLayer when the entity joins a database.</summary>
-        internal void SetDatabaseDefaults(Database database)
+        public void SetDatabaseDefaults(Database database)
         {
             if (layerId.IsNull) layerId = database.Clayer;
             if (linetypeId.IsNull) linetypeId = Table<LinetypeTable>(database, database.LinetypeTableId).Lookup("ByLayer")?.ObjectId ?? ObjectId.Null;
@@ -195,6 +195,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public override void TransformBy(Matrix3d transform) => vertices = vertices.Select(transform.Apply).ToList();
+
+        /// <summary>One line per segment.</summary>
+        public override void Explode(DBObjectCollection entitySet)
+        {
+            for (int i = 0; i + 1 < vertices.Count; i++) entitySet.Add(new Line(vertices[i], vertices[i + 1]) { layerId = layerId });
+        }
     }
 
     public class Leader : Curve { }
