@@ -23,6 +23,7 @@ namespace JalriTix.Rvt.AIA.Editor.UI.Classifier
         
         public ClassifierMainWindow()
         {
+            InitializeComponent();
         }
 
         /// <summary>
