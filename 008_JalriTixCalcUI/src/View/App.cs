@@ -6,7 +6,9 @@ namespace JalriTix.Calc.UI.View
         [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
         public void InitializeComponent()
         {
-            this.StartupUri = new System.Uri("View/ConfigurationsWindow.xaml", System.UriKind.Relative);
+            // The window takes the host's categories (none when it runs alone) and edits the shared configurations that import and export use.
+            JalriTix.Calc.UI.DataStructure.StaticDataStructureVM.ParameterCalculationConfigs = new JalriTix.Calc.UI.DataStructure.ParameterCalculationConfigs();
+            this.Startup += (s, e) => new ConfigurationsWindow(new System.Collections.Generic.List<JalriTix.Calc.UI.Models.BuiltInCategoryModel>()) { CalculationConfigsVM = new JalriTix.Calc.UI.DataStructure.DataStructureViewModel { ParameterCalculationConfigs = JalriTix.Calc.UI.DataStructure.StaticDataStructureVM.ParameterCalculationConfigs } }.ShowDialog();
         }
         
         /// <summary>
