@@ -8,10 +8,5 @@ namespace JalriTix.Calc.UI.Models
     {
         public string BuiltInCategory { get; set; }
         public string CategoryDisplayName { get; set; }
-
-        public override string ToString()
-        {
-            return string.IsNullOrEmpty(CategoryDisplayName) ? BuiltInCategory : CategoryDisplayName;
-        }
     }
 }
