@@ -14,14 +14,21 @@ namespace Autodesk.Windows
     {
         public string Id { get; set; }
         public string Text { get; set; }
+        public bool ShowText { get; set; }
+        public RibbonItemSize Size { get; set; }
+        public bool IsVisible { get; set; } = true;
     }
 
+    /// <summary>A button; pressing it calls CommandHandler.Execute with the button.</summary>
     public class RibbonButton : RibbonItem
     {
+        public System.Windows.Input.ICommand CommandHandler { get; set; }
+        public object CommandParameter { get; set; }
     }
 
     public class RibbonSplitButton : RibbonButton
     {
+        public RibbonItemCollection Items { get; } = new RibbonItemCollection();
     }
 
     public class RibbonItemCollection : Collection<RibbonItem> { }
@@ -35,6 +42,7 @@ namespace Autodesk.Windows
     public class RibbonPanel
     {
         public RibbonPanelSource Source { get; set; }
+        public bool IsVisible { get; set; } = true;
     }
 
     public class RibbonPanelCollection : Collection<RibbonPanel> { }
@@ -44,6 +52,19 @@ namespace Autodesk.Windows
         public string Id { get; set; }
         public string Title { get; set; }
         public RibbonPanelCollection Panels { get; } = new RibbonPanelCollection();
+    }
+
+    public class RibbonTabCollection : Collection<RibbonTab> { }
+
+    /// <summary>The host's ribbon with its tabs.</summary>
+    public class RibbonControl
+    {
+        public RibbonTabCollection Tabs { get; } = new RibbonTabCollection();
+    }
+
+    public static class ComponentManager
+    {
+        public static RibbonControl Ribbon { get; } = new RibbonControl();
     }
 }
 

@@ -2,8 +2,10 @@
 //   AcadHost <plugin.dll> [--open <drawing>] [--select <handles>] [--input <answer>]... [--save [<file>]] COMMAND...
 // Loads the plug-in, calls Initialize on its IExtensionApplication, raises Idle, opens the drawing (the stand-in's
 // text form; a new drawing otherwise), runs the commands by their global names ([CommandMethod]) with the prompts
-// answered from --input in order and --select as the pickfirst set, prints the command line, saves if asked and
-// calls Terminate. Exit code 1 when a command is unknown or fails.
+// answered from --input in order (file prompts too) and --select as the pickfirst set, prints the command line, saves
+// if asked and calls Terminate. An exception thrown by a plug-in's Idle handler is printed and the host goes on.
+// It keeps the user folders AutoCAD MEP has (its local data folder and acad.ini). Exit code 1 when a command is
+// unknown or fails.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -52,10 +54,11 @@ namespace AcadHost
                 doc.Editor.PickFirst = select.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(h => doc.Database.GetObjectId(false, new Handle(Convert.ToInt64(h, 16)), 0)).ToArray();
 
+            UserFolders();
             var apps = plugin.GetTypes().Where(t => typeof(IExtensionApplication).IsAssignableFrom(t) && t.IsClass && !t.IsAbstract)
                 .Select(t => (IExtensionApplication)Activator.CreateInstance(t)).ToList();
             foreach (var app in apps) app.Initialize();
-            CoreApp.RaiseIdle();
+            Idle();
 
             var table = CommandTable(plugin);
             int rc = 0;
@@ -92,7 +95,7 @@ namespace AcadHost
                     Console.WriteLine("Command failed: " + ex.InnerException);
                     rc = 1;
                 }
-                CoreApp.RaiseIdle();
+                Idle();
             }
 
             if (doSave)
@@ -104,6 +107,24 @@ namespace AcadHost
             }
             foreach (var app in apps) app.Terminate();
             return rc;
+        }
+
+        static void Idle()
+        {
+            try { CoreApp.RaiseIdle(); }
+            catch (System.Exception ex) { Console.WriteLine("Idle handler failed: " + ex.GetType().FullName + ": " + ex.Message); }
+        }
+
+        /// <summary>The user's AutoCAD MEP data folder and its acad.ini, as the product's installation leaves them.</summary>
+        static void UserFolders()
+        {
+            const string product = "AutoCAD MEP 2024";
+            string appData = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "AppData");
+            System.IO.Directory.CreateDirectory(System.IO.Path.Combine(appData, "LocalLow", "Autodesk", product));
+            string support = System.IO.Path.Combine(appData, "Roaming", "AppCore", "Autodesk", product, "R24.3", "enu", "Support");
+            System.IO.Directory.CreateDirectory(support);
+            string ini = System.IO.Path.Combine(support, "acad.ini");
+            if (!System.IO.File.Exists(ini)) System.IO.File.WriteAllText(ini, "[General]\n");
         }
 
         /// <summary>The plug-in's commands by global name (case-insensitive).</summary>

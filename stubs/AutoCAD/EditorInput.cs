@@ -86,6 +86,30 @@ namespace Autodesk.AutoCAD.EditorInput
         public Point3d Value { get; }
     }
 
+    /// <summary>A file prompt (open or save): the answer is the file name.</summary>
+    public class PromptFileOptions : PromptOptions
+    {
+        protected PromptFileOptions(string message) : base(message) { }
+        public string Filter { get; set; }
+        public string InitialFileName { get; set; }
+        public string InitialDirectory { get; set; }
+    }
+
+    public class PromptOpenFileOptions : PromptFileOptions
+    {
+        public PromptOpenFileOptions(string message) : base(message) { }
+    }
+
+    public class PromptSaveFileOptions : PromptFileOptions
+    {
+        public PromptSaveFileOptions(string message) : base(message) { }
+    }
+
+    public class PromptFileNameResult : PromptResult
+    {
+        internal PromptFileNameResult(PromptStatus status, string file) : base(status, file) { }
+    }
+
     public class PromptSelectionOptions
     {
         public string MessageForAdding { get; set; } = "Select objects";
@@ -246,6 +270,24 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         public PromptEntityResult GetEntity(string message) => GetEntity(new PromptEntityOptions(message));
+
+        /// <summary>The answer is the name of an existing file; another is asked again.</summary>
+        public PromptFileNameResult GetFileNameForOpen(PromptOpenFileOptions options)
+        {
+            while (true)
+            {
+                var s = Next(options.Message);
+                if (s == null) return new PromptFileNameResult(PromptStatus.Cancel, null);
+                if (System.IO.File.Exists(s)) return new PromptFileNameResult(PromptStatus.OK, System.IO.Path.GetFullPath(s));
+                WriteMessage("File not found.\n");
+            }
+        }
+
+        public PromptFileNameResult GetFileNameForSave(PromptSaveFileOptions options)
+        {
+            var s = Next(options.Message);
+            return s == null || s.Length == 0 ? new PromptFileNameResult(PromptStatus.Cancel, null) : new PromptFileNameResult(PromptStatus.OK, System.IO.Path.GetFullPath(s));
+        }
 
         /// <summary>The answer is the handle of an entity, which may lie inside a block definition.</summary>
         public PromptNestedEntityResult GetNestedEntity(PromptNestedEntityOptions options)

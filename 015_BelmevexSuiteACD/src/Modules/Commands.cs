@@ -4,8 +4,6 @@ using Autodesk.AutoCAD.Runtime;
 using Belmevex.Suite.ACD.Modules.PropertyExchange;
 using Belmevex.Suite.ACD.Modules.AMEUtils;
 using Belmevex.Suite.ACD.Services;
-using Belmevex.Suite.ACD.UI.Log;
-using Belmevex.Suite.ACD.UI.Configuration;
 using System.Windows;
 using Belmevex.Suite.ACD.Properties;
 using Belmevex.Suite.ACD.Modules.CAFMTools;
@@ -19,10 +17,10 @@ namespace Belmevex.Suite.ACD.Modules
         /// Only this one has a setter, so the EULA link can be replaced at run time. The other two
         /// links are fixed.
         /// </summary>
-        private string EulaUrl { get; set; } = "https://vendor.example/bim/suite-tos/#eula";
+        internal string EulaUrl { get; set; } = "https://vendor.example/bim/suite-tos/#eula";
 
-        private string ReleaseNotesUrl { get; } = "https://vendor.example/bim/suite-release-notes/";
+        internal string ReleaseNotesUrl { get; } = "https://vendor.example/bim/suite-release-notes/";
 
-        private string UpdatePageUrl { get; } = "https://vendor.example/suite-bim-mep-page/#id_download_sections";
+        internal string UpdatePageUrl { get; } = "https://vendor.example/suite-bim-mep-page/#id_download_sections";
     }
 }

@@ -1,13 +1,10 @@
 using Autodesk.Windows;
-using ComponentOwner;
 using Belmevex.Suite.ACD.Services;
 using Belmevex.Suite.ACD.Utils;
 using System.Windows;
 using static Belmevex.Suite.ACD.Modules.CommandBase;
 using Autodesk.AutoCAD.ApplicationServices;
 using LicenseManagement.ApiClient;
-using Belmevex.Suite.ACD.Modules.Installation;
-using Belmevex.Suite.Common.WpfWindows;
 using Belmevex.Suite.ACD.UI;
 
 namespace Belmevex.Suite.ACD.Modules

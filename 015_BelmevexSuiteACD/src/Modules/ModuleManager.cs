@@ -7,11 +7,10 @@ using static Belmevex.Suite.ACD.Modules.CommandBase;
 using AME = Belmevex.Suite.ACD.Modules.AMEUtils;
 using CAFM = Belmevex.Suite.ACD.Modules.CAFMTools;
 using privaRo = Belmevex.Suite.ACD.Modules.privaRo;
-using ACA = Belmevex.Suite.ACD.Modules.ACAUtils;
-using ACD = Belmevex.Suite.ACD.Modules.ACDUtils;
 using PropEx = Belmevex.Suite.ACD.Modules.PropertyExchange;
 using System.ComponentModel.DataAnnotations;
 using Ninject;
+using System.Threading.Tasks;
 
 namespace Belmevex.Suite.ACD.Modules
 {
@@ -67,5 +66,41 @@ namespace Belmevex.Suite.ACD.Modules
         internal static Belmevex.Tracker.ILogManager LogService { get; } = IoC.Kernel.Get<Belmevex.Tracker.ILogManager>(Belmevex.Tracker.LocalLogManager.LOCAL_LOG_SERVICE_BINDING_NAME);
 
         internal static Belmevex.Tracker.ILocalLogManager LocalLogService { get; } = IoC.Kernel.Get<Belmevex.Tracker.ILocalLogManager>(Belmevex.Tracker.LocalLogManager.LOCAL_LOG_SERVICE_BINDING_NAME);
+
+        /// <summary>
+        /// Fetches this computer's licences through the licence client (logging to the plug-in's
+        /// log); LicenseFetched is set once the answer, or the cache, is in.
+        /// </summary>
+        internal static async Task FetchLicenses()
+        {
+            LicenseService.BindLogService(LogService);
+            await LicenseService.GetLicences();
+            LicenseFetched = true;
+        }
+
+        /// <summary>
+        /// Applied only when the user has saved at least one visible module: then a module's panel
+        /// shows when the list names it.
+        /// </summary>
+        internal static void SetPanelVisibilities()
+        {
+            if (Properties.Settings.Default.VisibleModules.Count > 0)
+            {
+                SetVisibility(PropertyExchangePanel, AutoCADModule.propertyexchange);
+                SetVisibility(PrivaRoPanel, AutoCADModule.ameprivaro);
+                SetVisibility(CAFMToolsPanel, AutoCADModule.cafmtools);
+                SetVisibility(AMEUtilsPanel, AutoCADModule.ameutils);
+                SetVisibility(ACAUtilsPanel, AutoCADModule.acautils);
+                SetVisibility(ACDUtilsPanel, AutoCADModule.acadutils);
+            }
+        }
+
+        private static void SetVisibility(RibbonPanel panel, AutoCADModule module)
+        {
+            if (panel != null)
+            {
+                panel.IsVisible = Properties.Settings.Default.VisibleModules.Contains(module.ToString());
+            }
+        }
     }
 }

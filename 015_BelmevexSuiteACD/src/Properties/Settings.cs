@@ -8,7 +8,7 @@ namespace Belmevex.Suite.ACD.Properties
     [GeneratedCode("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.8.1.0")]
     internal sealed class Settings : ApplicationSettingsBase
     {
-        private static Settings defaultInstance;
+        private static Settings defaultInstance = ((Settings)(Synchronized(new Settings())));
 
         public static Settings Default
         {

@@ -3,6 +3,7 @@ using Belmevex.Suite.ACD.Services;
 using Belmevex.Suite.ACD.UI.CAFMTools.ConfigurationEditor;
 using Belmevex.Suite.ACD.UI.CAFMTools.Export.TwoDee;
 using System;
+using TwoDee = Belmevex.Suite.ACD.UI.CAFMTools.Export.TwoDee;
 using Ninject;
 using static Belmevex.Suite.ACD.Modules.CommandBase;
 
@@ -20,9 +21,8 @@ namespace Belmevex.Suite.ACD.Modules.CAFMTools
         {
             try
             {
-                // Services here is the CAFMTools type imported by a using directive, not
-                // Belmevex.Suite.ACD.Services.
-                new Services().UpdateSpaceAreas();
+                // Qualified: a plain Services names the namespace Belmevex.Suite.ACD.Services here.
+                new TwoDee.Services().UpdateSpaceAreas();
             }
             catch (System.Exception ex)
             {
@@ -50,7 +50,7 @@ namespace Belmevex.Suite.ACD.Modules.CAFMTools
             {
                 // Each command builds a new Services object, so no state carries over between
                 // runs.
-                new Services().ExportBlocksToCsv();
+                new TwoDee.Services().ExportBlocksToCsv();
             }
             catch (System.Exception ex)
             {
@@ -63,7 +63,7 @@ namespace Belmevex.Suite.ACD.Modules.CAFMTools
         {
             try
             {
-                 new Services().FindRoomRelationsForBlocks();              
+                 new TwoDee.Services().FindRoomRelationsForBlocks();              
             }
             catch (System.Exception ex)
             {

@@ -4,7 +4,6 @@ using Autodesk.AutoCAD.Runtime;
 using Belmevex.Suite.ACD.Services;
 using Belmevex.Suite.ACD.UI.PropertyExchange;
 using System;
-using Belmevex.Suite.ACD.UI.PropertyExchange.ToExcel;
 using Belmevex.Suite.ACD.UI.PropertyExchange.FromExcel;
 using System.Windows;
 using Ninject;
