@@ -24,7 +24,7 @@ namespace Belmevex.Suite.Tests
     public class AcaTests
     {
         /// <summary>A new active drawing (metres) with the CAFM property-set definitions and styles of the shipped settings.</summary>
-        static Document NewDrawing(Action<Database, Transaction, BlockTableRecord> build)
+        internal static Document NewDrawing(Action<Database, Transaction, BlockTableRecord> build)
         {
             var doc = Application.DocumentManager.Add(null);
             var db = doc.Database;
@@ -64,7 +64,7 @@ namespace Belmevex.Suite.Tests
         static ObjectId Style<T>(Database db, string name) where T : Dictionary => ((Dictionary)Activator.CreateInstance(typeof(T), db)).GetAt(name);
 
         /// <summary>A w x h space at (x, y) with its room number.</summary>
-        static Space AddSpace(Database db, BlockTableRecord ms, string code, double x, double w, double h)
+        internal static Space AddSpace(Database db, BlockTableRecord ms, string code, double x, double w, double h)
         {
             var space = new Space { Name = "Raum " + code, StyleId = Style<DictionarySpaceStyle>(db, "Raum"), Location = new Point3d(x, 0, 0) };
             space.BaseProfile = Autodesk.Aec.Geometry.Profile.CreateRectangle(w, h, 0, 0, false, new Point2d(0, 0));
@@ -115,7 +115,7 @@ namespace Belmevex.Suite.Tests
 
         static T Same<T>(Database db, T obj) where T : DBObject => (T)db.GetObjectId(false, obj.Handle, 0).GetObject(OpenMode.ForRead);
 
-        static object Value(DBObject obj, string set, string prop) => new MyPropertyManager().GetPropertyValue(obj, set, prop);
+        internal static object Value(DBObject obj, string set, string prop) => new MyPropertyManager().GetPropertyValue(obj, set, prop);
 
         [Fact]
         public void SpaceAreasSubtractFixedAndMovableFurnitureAndAddAddonArea()

@@ -21,7 +21,7 @@ namespace Belmevex.Suite.Tests
     /// <summary>003's privaRo export of ducts drawn in the AutoCAD stand-in, through 013's export manager.</summary>
     public class AmeTests : IDisposable
     {
-        static readonly string Folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ExportManager).Assembly.CodeBase).LocalPath), "privaRo");
+        internal static readonly string Folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ExportManager).Assembly.CodeBase).LocalPath), "privaRo");
 
         public AmeTests() { File.WriteAllText(Path.Combine(Folder, "UserMapping.txt"), ""); }
 
@@ -32,7 +32,7 @@ namespace Belmevex.Suite.Tests
         }
 
         /// <summary>A millimetre drawing with the privaRo set definition and two rectangular ducts, the first with the set.</summary>
-        static (Document doc, Duct withSet, Duct without) Drawing(bool definition = true)
+        internal static (Document doc, Duct withSet, Duct without) Drawing(bool definition = true)
         {
             var doc = Application.DocumentManager.Add(null);
             var db = doc.Database;
@@ -70,7 +70,7 @@ namespace Belmevex.Suite.Tests
         }
 
         /// <summary>The jobs read their files beside the library as loaded (the runner's shadow copy).</summary>
-        static void Shipped(string name)
+        internal static void Shipped(string name)
         {
             var ame = typeof(KlimaxExporter_MemberDataCollection).Assembly;
             File.Copy(Path.Combine(Path.GetDirectoryName(new Uri(ame.CodeBase).LocalPath), name), Path.Combine(Path.GetDirectoryName(ame.Location), name), true);
