@@ -195,7 +195,7 @@ namespace JalriTix.Utils
                             {
                                 // Numbers are also read as meters and converted to feet, unlike
                                 // SetParameterValue.
-                                var dv = MathUtils.MeterToFeet(Convert.ToDouble(val));
+                                var dv = JalriTix.Cad.Rme.Utils.UnitConversion.ConvertFromMToFeet(Convert.ToDouble(val));
                                 famman.Set(par, dv);
                                 ret = true;
                             }

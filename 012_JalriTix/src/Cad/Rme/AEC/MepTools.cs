@@ -8,7 +8,6 @@ using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
 
-using JalriTix.Cad.Rme.Model;
 
 using g3;
 using static JalriTix.Cad.Rme.Utils.UtilRvt;

@@ -188,7 +188,7 @@ namespace JalriTix.Cad.Rme.Hangers
             }
             #endregion
 
-            if (placementType == HangerPlacementType.Single)
+            if (placementType == HangerPlacementType.Singular)
             {
                 using (Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(RevitDoc))
                 {

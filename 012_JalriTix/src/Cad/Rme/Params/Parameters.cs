@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace JalriTix.Cad.Rme.Params
 {
-    public class Parameters
+    public static class Parameters
     {
         /// <summary>
         /// These characters mark a value as text rather than a number. The check is "contains any",
@@ -419,7 +419,7 @@ namespace JalriTix.Cad.Rme.Params
             return val;
         }
 
-        public static Parameter GetParameter(Element el, String parameterName)
+        public static Parameter GetParameter(this Element el, String parameterName)
         {
             // Several parameters can share a name, and only the first is returned. The result is
             // null when none match.

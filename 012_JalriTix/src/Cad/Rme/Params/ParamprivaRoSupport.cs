@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 
 using Autodesk.Revit.DB;
+using Autodesk.Revit.ApplicationServices;
 
 using JalriTix.Cad.Mep.Manufacturer.Export;
 using JalriTix.Cad.Rme.Utils;
@@ -209,7 +210,7 @@ namespace JalriTix.Cad.Rme.Params
                             double rad = part.GetDimensionValue(def);
                             // Angles come in radians and are written as whole degrees, e.g. 1.5708
                             // rad gives 90.
-                            objMEP.AddMEPDataField(def.Name, Math.Round(Angel.RadToDegree(rad)).ToString());
+                            objMEP.AddMEPDataField(def.Name, Math.Round(UnitConversion.RadToDegree(rad)).ToString());
                         }
                         else if (def.UnitType == FabricationDimensionUnitType.Geometry)
                         {

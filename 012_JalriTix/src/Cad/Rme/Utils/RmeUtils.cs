@@ -8,10 +8,8 @@ using Result = Autodesk.Revit.UI.Result;
 using System.Windows.Forms;
 using JalriTix.Cad.Rme.UI;
 using Belmevex.Tracker;
-using JalriTix.PropertyManagement.Automation;
 using Autodesk.Revit.DB.Structure;
 using JalriTix.Mathematics.GeoLib;
-using JalriTix.Mathematics.LinearAlgebra.Matrices;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.ApplicationServices;
 using JalriTix.Localizator;
@@ -480,7 +478,7 @@ namespace JalriTix.Cad.Rme.Utils
         /// </summary>
         /// <param name="inputFeet"></param>
         /// <returns></returns>
-        public static double ConvertFromFeetToMM(double inputFeet)
+        public static double ConvertFromFeetToMM(this double inputFeet)
         {
             return inputFeet * m_feetToMM;
         }
@@ -495,7 +493,7 @@ namespace JalriTix.Cad.Rme.Utils
         /// </summary>
         /// <param name="inputRadian"></param>
         /// <returns></returns>
-        public static double RadToDegree(double inputRadian)
+        public static double RadToDegree(this double inputRadian)
         {
             // For example, π/2 rad gives 90°.
             return inputRadian * (180 / Math.PI);

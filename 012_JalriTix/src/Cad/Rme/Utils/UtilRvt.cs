@@ -16,7 +16,7 @@ namespace JalriTix.Cad.Rme.Utils
 	/// Static helpers over the Revit API; none of them opens a transaction, so callers that change
 	/// the document must already have one open.
 	/// </summary>
-	public class UtilRvt
+	public static class UtilRvt
 	{
 		#region Selected Element(s)
 
@@ -494,7 +494,7 @@ namespace JalriTix.Cad.Rme.Utils
 			return type?.FamilyName ?? "";
 		}
 
-		public static void ActivateSymbol(FamilySymbol symbol)
+		public static void ActivateSymbol(this FamilySymbol symbol)
         {
 			// A type must be active before instances of it can be placed; Activate changes the
 			// document, so it needs an open transaction.
@@ -542,7 +542,7 @@ namespace JalriTix.Cad.Rme.Utils
 			return new FilteredElementCollector(doc).OfClass(targetType).FirstOrDefault<Element>(e => e.Name.Equals(targetName));
 		}
 
-		public static Element FindElementById(Document doc, Type targetType, int id)
+		public static Element FindElementById(this Document doc, Type targetType, int id)
 		{
 			var elemId = new ElementId(id);
 			// Scans every element of the class rather than looking up the id directly, so null is
@@ -589,7 +589,7 @@ namespace JalriTix.Cad.Rme.Utils
 			}
 		}
 
-		public static List<Element> ConvertReferencesToElements(Document doc, List<Reference> references)
+		public static List<Element> ConvertReferencesToElements(this Document doc, List<Reference> references)
 		{
 			List<Element> elements = new List<Element>();
 

@@ -99,7 +99,7 @@ namespace JalriTix.Cad.Rme.MEP.Vob.Prefabrication
 		public static Result CreateOrSelectPrefabJobs(bool isPrefabJobConfiguration, bool isPipesConfiguration, UIDocument uiDoc)
 		{
 			var prefabJobsDlg = new PrefabJobsWindow(isPrefabJobConfiguration);
-			prefabJobsDlg.ConfigurationType = isPipesConfiguration ? PrefabJobType.PIPE : PrefabJobType.TUNNEL;
+			prefabJobsDlg.ConfigurationType = isPipesConfiguration ? PrefabJobType.Pipes : PrefabJobType.Ducts;
 			prefabJobsDlg.PrefabJobs = CollectionUtils.Convert(PrefabricationJobs.Instance.PrefabJobs
 				.Where(j => j.PrefabJobConfigType == prefabJobsDlg.ConfigurationType));
 			var output = prefabJobsDlg.ShowDialog();
@@ -138,7 +138,7 @@ namespace JalriTix.Cad.Rme.MEP.Vob.Prefabrication
 		public static Result SelectPrefabJobForExport(bool isPrefabJobConfiguration, bool isPipesConfiguration)
 		{
 			var prefabJobsDlg = new PrefabJobsWindow(isPrefabJobConfiguration);
-			prefabJobsDlg.ConfigurationType = isPipesConfiguration ? PrefabJobType.PIPE : PrefabJobType.TUNNEL;
+			prefabJobsDlg.ConfigurationType = isPipesConfiguration ? PrefabJobType.Pipes : PrefabJobType.Ducts;
 			prefabJobsDlg.PrefabJobs = CollectionUtils.Convert(PrefabricationJobs.Instance.PrefabJobs
 				.Where(j => j.PrefabJobConfigType == prefabJobsDlg.ConfigurationType));
 			var output = prefabJobsDlg.ShowDialog();
