@@ -125,6 +125,7 @@ namespace Autodesk.Revit.UI
     {
         public UIDocument(Document document) { Document = document; }
         public Document Document { get; }
+        public UIApplication Application => new UIApplication(Document.Application);
         public Selection.Selection Selection => Selection_.For(Document);
         public View ActiveView
         {

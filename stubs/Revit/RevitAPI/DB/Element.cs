@@ -197,6 +197,7 @@ namespace Autodesk.Revit.DB
         public Category Parent => null;
         public bool AllowsBoundParameters => CategoryType == CategoryType.Model;
         public bool IsCuttable => false;
+        public bool IsTagCategory => Name.EndsWith(" Tags");
         public bool HasMaterialQuantities => CategoryType == CategoryType.Model;
         public CategoryNameMap SubCategories => new CategoryNameMap();
         internal BuiltInCategory BuiltIn => (BuiltInCategory)Id.IntegerValue;

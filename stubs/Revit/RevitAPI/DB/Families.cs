@@ -347,6 +347,8 @@ namespace Autodesk.Revit.DB
         internal View() { }
         public ViewType ViewType { get; internal set; } = ViewType.FloorPlan;
         public bool IsTemplate { get; internal set; }
+        public bool IsAssemblyView => Document.GetElement(AssociatedAssemblyInstanceId) is AssemblyInstance;
+        public ElementId AssociatedAssemblyInstanceId { get; internal set; } = ElementId.InvalidElementId;
         public int Scale { get; set; } = 100;
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
         public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;
@@ -505,6 +507,7 @@ namespace Autodesk.Revit.DB
             v.Category = Category.GetCategory(document, BuiltInCategory.OST_Views);
             v.OwnerViewId = ElementId.InvalidElementId;
             v.CropBox = document.GetElement(assemblyInstanceId)?.get_BoundingBox(null) ?? new BoundingBoxXYZ();
+            v.AssociatedAssemblyInstanceId = assemblyInstanceId;
             document.AddElement(v);
             return v;
         }

@@ -132,6 +132,14 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public void Clear(string fieldName) => values.Remove(fieldName);
     }
 
+    /// <summary>Passes the elements that hold an entity of the schema.</summary>
+    public class ExtensibleStorageFilter : ElementQuickFilter
+    {
+        readonly Guid schemaGuid;
+        public ExtensibleStorageFilter(Guid schemaGuid) : base(false) { this.schemaGuid = schemaGuid; }
+        internal override bool Test(Element e) => e.entities.ContainsKey(schemaGuid);
+    }
+
     public class DataStorage : Element
     {
         internal DataStorage() { }
