@@ -39,6 +39,8 @@ namespace Autodesk.Revit.UI
     /// <summary>What the UI holds for the whole session: the ribbon, the panes and the handlers of the events.</summary>
     internal static class Session
     {
+        internal static string TabOf(RibbonPanel p) => p.Tab;
+        internal static void RaiseIdling(UIApplication app) => Idling?.Invoke(app, new IdlingEventArgs());
         internal static readonly List<string> Tabs = new List<string>();
         internal static readonly List<RibbonPanel> Panels = new List<RibbonPanel>();
         internal static readonly Dictionary<Guid, DockablePane> Panes = new Dictionary<Guid, DockablePane>();
@@ -164,8 +166,8 @@ namespace Autodesk.Revit.UI
 
     public class ExternalEvent : IDisposable
     {
-        internal readonly IExternalEventHandler handler;
-        ExternalEvent(IExternalEventHandler handler) { this.handler = handler; }
+        internal readonly IExternalEventHandler Handler;
+        ExternalEvent(IExternalEventHandler handler) { Handler = handler; }
         public static ExternalEvent Create(IExternalEventHandler handler) => new ExternalEvent(handler);
         public bool IsPending => Session.Raised.Contains(this);
         public ExternalEventRequest Raise()

@@ -1,6 +1,7 @@
 // Stand-in for Revit's ribbon: tabs, panels and their buttons recorded as plain objects (the host program prints
 // them); a push button names the command class it runs and, optionally, the class that says whether it is available.
-// Images are WPF ImageSources as in Revit.
+// Images are WPF ImageSources as in Revit, kept in fields of type object: under Mono (no WPF) a field of a WPF type
+// would stop the ribbon classes from loading at all.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -40,7 +41,8 @@ namespace Autodesk.Revit.UI
         public string Name { get; }
         public string ToolTip { get; set; }
         public string LongDescription { get; set; }
-        public ImageSource ToolTipImage { get; set; }
+        public ImageSource ToolTipImage { get => (ImageSource)toolTipImage; set => toolTipImage = value; }
+        internal object toolTipImage;
         internal ContextualHelp help;
         public void SetContextualHelp(ContextualHelp contextualHelp) => help = contextualHelp;
     }
@@ -49,8 +51,9 @@ namespace Autodesk.Revit.UI
     {
         protected ButtonData(string name, string text) : base(name) { Text = text; }
         public string Text { get; set; }
-        public ImageSource Image { get; set; }
-        public ImageSource LargeImage { get; set; }
+        public ImageSource Image { get => (ImageSource)image; set => image = value; }
+        public ImageSource LargeImage { get => (ImageSource)largeImage; set => largeImage = value; }
+        internal object image, largeImage;
     }
 
     public class PushButtonData : ButtonData
@@ -77,7 +80,8 @@ namespace Autodesk.Revit.UI
         public string ItemText { get; set; }
         public string ToolTip { get; set; }
         public string LongDescription { get; set; }
-        public ImageSource ToolTipImage { get; set; }
+        public ImageSource ToolTipImage { get => (ImageSource)toolTipImage; set => toolTipImage = value; }
+        internal object toolTipImage;
         public bool Visible { get; set; } = true;
         public bool Enabled { get; set; } = true;
         public RibbonItemType ItemType { get; internal set; }
@@ -99,7 +103,7 @@ namespace Autodesk.Revit.UI
             var b = (ButtonData)data;
             item.Name = data.Name; item.ItemText = b.Text; item.ToolTip = data.ToolTip; item.LongDescription = data.LongDescription; item.help = data.help;
             var rb = (RibbonButton)item;
-            rb.Image = b.Image; rb.LargeImage = b.LargeImage; item.ToolTipImage = data.ToolTipImage;
+            rb.image = b.image; rb.largeImage = b.largeImage; item.toolTipImage = data.toolTipImage;
             return item;
         }
     }
@@ -108,8 +112,9 @@ namespace Autodesk.Revit.UI
 
     public abstract class RibbonButton : RibbonItem
     {
-        public ImageSource Image { get; set; }
-        public ImageSource LargeImage { get; set; }
+        public ImageSource Image { get => (ImageSource)image; set => image = value; }
+        public ImageSource LargeImage { get => (ImageSource)largeImage; set => largeImage = value; }
+        internal object image, largeImage;
     }
 
     public class PushButton : RibbonButton

@@ -42,6 +42,7 @@ namespace Autodesk.Revit.ApplicationServices
             if (existing != null) return existing;
             var doc = DocumentFile.Read(this, fileName);
             documents.Add(doc);
+            ActiveDocument = doc;
             DocumentOpened?.Invoke(this, new DocumentOpenedEventArgs(doc));
             return doc;
         }
@@ -49,6 +50,7 @@ namespace Autodesk.Revit.ApplicationServices
         {
             var doc = new Document(this) { units = new Units(unitSystem) };
             documents.Add(doc);
+            ActiveDocument = doc;
             DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(doc));
             return doc;
         }
@@ -104,7 +106,7 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized { add => Application.ApplicationInitialized += value; remove => Application.ApplicationInitialized -= value; }
         public event EventHandler<FailuresProcessingEventArgs> FailuresProcessing { add => Application.FailuresProcessing += value; remove => Application.FailuresProcessing -= value; }
         public static ControlledApplication Of(Application app) => new ControlledApplication(app);
-        public void RaiseApplicationInitialized() => Application.RaiseInitialized();
+        internal void RaiseApplicationInitialized() => Application.RaiseInitialized();
     }
 
     public enum ProductType { Unknown, Revit, MEP, Structure, Architecture, LT }

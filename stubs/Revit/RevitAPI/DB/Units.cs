@@ -142,7 +142,8 @@ namespace Autodesk.Revit.DB
             if (text == null) return false;
             text = text.Trim();
             var unit = units.GetFormatOptions(unitType).DisplayUnits;
-            foreach (DisplayUnitType u in Enum.GetValues(typeof(DisplayUnitType)))
+            // Longest symbols first, so that "mm" is not read as "m".
+            foreach (DisplayUnitType u in Enum.GetValues(typeof(DisplayUnitType)).Cast<DisplayUnitType>().OrderByDescending(x => LabelUtils.GetLabelFor(FormatOptions.SymbolOf(x)).Length))
             {
                 string label = LabelUtils.GetLabelFor(FormatOptions.SymbolOf(u));
                 if (label.Length > 0 && text.EndsWith(label) && SameKind(u, unit))
