@@ -49,6 +49,7 @@ namespace Autodesk.Revit.ApplicationServices
         public Document NewProjectDocument(UnitSystem unitSystem)
         {
             var doc = new Document(this) { units = new Units(unitSystem) };
+            doc.EnsureProjectInfo();
             documents.Add(doc);
             ActiveDocument = doc;
             DocumentCreated?.Invoke(this, new DocumentCreatedEventArgs(doc));

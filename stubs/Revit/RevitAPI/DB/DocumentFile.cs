@@ -67,6 +67,7 @@ namespace Autodesk.Revit.DB
             // Bound parameters first, then every element's parameter values and entities.
             foreach (var p in pending.Where(x => x.e is ParameterElement)) doc.ParameterBindings.Apply(p.e);
             foreach (var p in pending) { doc.ParameterBindings.Apply(p.e); ReadValues(p.e, p.f); p.e.Compute(); }
+            doc.EnsureProjectInfo();
         }
 
         static void ReadSchema(string[] f)

@@ -50,7 +50,8 @@ namespace Autodesk.Revit.DB
             base.Compute();
             if (get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH) is Parameter p && Location is LocationCurve lc) { p.value = lc.Curve.Length; p.HasValue = true; }
             if (get_Parameter(BuiltInParameter.RBS_START_LEVEL_PARAM) is Parameter l) { l.value = LevelId; l.HasValue = true; }
-            if (get_Parameter(SystemParameter) is Parameter s) { systemId = s.AsElementId(); }
+            // The curve belongs to the system of its system type (the stand-in keeps one system a type).
+            if (get_Parameter(SystemParameter) is Parameter s && Document != null) systemId = Document.elements.Values.OfType<MEPSystem>().FirstOrDefault(x => x.typeId == s.AsElementId())?.Id ?? ElementId.InvalidElementId;
             if (get_Parameter(BuiltInParameter.RBS_SYSTEM_NAME_PARAM) is Parameter n) { n.value = MEPSystem?.Name; n.HasValue = n.value != null; }
             if (get_Parameter(BuiltInParameter.RBS_CURVE_SURFACE_AREA) is Parameter a && Location is LocationCurve c)
             {

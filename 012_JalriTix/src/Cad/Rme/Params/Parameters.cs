@@ -197,7 +197,7 @@ namespace JalriTix.Cad.Rme.Params
                                 // after a space. This lets SetValueString read the number in the
                                 // display unit instead of the internal unit.
                                 var symbolType = symbolTypes.FirstOrDefault(x => x != UnitSymbolType.UST_NONE);
-                                p.SetValueString($"{value} {symbolType}");
+                                p.SetValueString($"{value} {LabelUtils.GetLabelFor(symbolType)}");
                             }
                         }
                         break;
