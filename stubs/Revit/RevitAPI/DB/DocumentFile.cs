@@ -292,7 +292,10 @@ namespace Autodesk.Revit.DB
             switch (f.ContainerType)
             {
                 case ContainerType.Array: return string.Join(",", ((System.Collections.IEnumerable)v).Cast<object>().Select(Scalar));
-                case ContainerType.Map: return string.Join(",", ((System.Collections.IDictionary)v).Cast<System.Collections.DictionaryEntry>().Select(d => Scalar(d.Key) + ":" + Scalar(d.Value)));
+                case ContainerType.Map:
+                    var pairs = new List<string>();
+                    foreach (System.Collections.DictionaryEntry d in (System.Collections.IDictionary)v) pairs.Add(Scalar(d.Key) + ":" + Scalar(d.Value));
+                    return string.Join(",", pairs);
                 default: return Scalar(v);
             }
         }

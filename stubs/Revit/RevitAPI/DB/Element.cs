@@ -119,7 +119,7 @@ namespace Autodesk.Revit.DB
                 AddBuiltIn(BuiltInParameter.ALL_MODEL_MANUFACTURER, null);
                 AddBuiltIn(BuiltInParameter.SYMBOL_NAME_PARAM, null, true);
             }
-            else if (Category != null && Category.CategoryType == CategoryType.Model)
+            else if (Category != null && Category.CategoryType == CategoryType.Model && !(this is Family))
             {
                 AddBuiltIn(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS, null);
                 AddBuiltIn(BuiltInParameter.ALL_MODEL_MARK, null);
