@@ -62,7 +62,6 @@ namespace Autodesk.Revit.UI
         }
         public ControlledApplication ControlledApplication { get; }
         public AddInId ActiveAddInId => Session.AddInId;
-        public LanguageType MainWindowHandle_Language => Session.Application.Language;
         public bool IsLateAddinLoading => false;
 
         public void CreateRibbonTab(string tabName)

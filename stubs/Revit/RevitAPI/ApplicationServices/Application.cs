@@ -106,7 +106,7 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<DocumentSavingEventArgs> DocumentSaving { add => Application.DocumentSaving += value; remove => Application.DocumentSaving -= value; }
         public event EventHandler<ApplicationInitializedEventArgs> ApplicationInitialized { add => Application.ApplicationInitialized += value; remove => Application.ApplicationInitialized -= value; }
         public event EventHandler<FailuresProcessingEventArgs> FailuresProcessing { add => Application.FailuresProcessing += value; remove => Application.FailuresProcessing -= value; }
-        public static ControlledApplication Of(Application app) => new ControlledApplication(app);
+        internal static ControlledApplication Of(Application app) => new ControlledApplication(app);
         internal void RaiseApplicationInitialized() => Application.RaiseInitialized();
     }
 

@@ -82,7 +82,6 @@ namespace Autodesk.Revit.DB
         }
         public Element BaseEquipment => null;
         public bool IsEmpty => Elements.IsEmpty;
-        public ConnectorSet ConnectorManager_Connectors => new ConnectorSet();
     }
 
     public abstract class MEPSystemType : ElementType
