@@ -7,7 +7,7 @@ using System.Linq;
 
 namespace JalriTix.Cad.Rme.Params
 {
-    public class Parameters
+    public static class Parameters
     {
         /// <summary>
         /// These characters mark a value as text rather than a number. The check is "contains any",
@@ -197,7 +197,7 @@ namespace JalriTix.Cad.Rme.Params
                                 // after a space. This lets SetValueString read the number in the
                                 // display unit instead of the internal unit.
                                 var symbolType = symbolTypes.FirstOrDefault(x => x != UnitSymbolType.UST_NONE);
-                                p.SetValueString($"{value} {symbolType}");
+                                p.SetValueString($"{value} {LabelUtils.GetLabelFor(symbolType)}");
                             }
                         }
                         break;
@@ -419,7 +419,7 @@ namespace JalriTix.Cad.Rme.Params
             return val;
         }
 
-        public static Parameter GetParameter(Element el, String parameterName)
+        public static Parameter GetParameter(this Element el, String parameterName)
         {
             // Several parameters can share a name, and only the first is returned. The result is
             // null when none match.
