@@ -89,14 +89,17 @@ namespace Belmevex.Suite.RVT
                 ModuleManager.PrivaroPanel = application.CreateRibbonPanel(tabName, TranslationProvider.GetTranslation("Duct prefabrication"));
                 ModuleManager.AiaPanel = application.CreateRibbonPanel(tabName, TranslationProvider.GetTranslation("EIR Editor"));
                 ModuleManager.MepUtilsPanel = application.CreateRibbonPanel(tabName, TranslationProvider.GetTranslation("MEP Utils"));
+                ModuleManager.PfvPanel = application.CreateRibbonPanel(tabName, TranslationProvider.GetTranslation("PfV Manager"));
                 ModuleManager.HelpPanel = application.CreateRibbonPanel(tabName, TranslationProvider.GetTranslation("Help"));
 
 
                 // These constructors are run only to add buttons to the panels stored in
                 // ModuleManager above; the instances themselves are discarded.
-                _ = new Modules.Prefab.Ribbon();
-                _ = new Modules.AIA.Ribbon();
-                _ = new Modules.MepUtils.Ribbon();
+                // Left out until their modules' commands build: Prefab (issues 13, 14), AIA, MEP utils and PfV (issue 15).
+                //_ = new Modules.Prefab.Ribbon();
+                //_ = new Modules.AIA.Ribbon();
+                //_ = new Modules.MepUtils.Ribbon();
+                //_ = new Modules.PfvManager.Ribbon();
                 _ = new Modules.Help();
 
                 // Runs after all buttons exist, and hides any panel whose module is missing from

@@ -47,7 +47,7 @@ namespace Autodesk.Windows
 
     public class RibbonPanelCollection : Collection<RibbonPanel> { }
 
-    public class RibbonTab
+    public partial class RibbonTab
     {
         public string Id { get; set; }
         public string Title { get; set; }
@@ -62,7 +62,7 @@ namespace Autodesk.Windows
         public RibbonTabCollection Tabs { get; } = new RibbonTabCollection();
     }
 
-    public static class ComponentManager
+    public static partial class ComponentManager
     {
         public static RibbonControl Ribbon { get; } = new RibbonControl();
     }

@@ -25,6 +25,7 @@ namespace Belmevex.Suite.RVT.Modules
         internal static RibbonPanel PrivaroPanel { get; set; }
         internal static RibbonPanel AiaPanel { get; set; }
         internal static RibbonPanel MepUtilsPanel { get; set; }
+        internal static RibbonPanel PfvPanel { get; set; }
         internal static RibbonPanel HelpPanel { get; set; }
         internal static string AssemblyFullName { get; set; }
         internal static bool LicenseFetched { get; private set; }
@@ -187,11 +188,11 @@ namespace Belmevex.Suite.RVT.Modules
             // module; with an empty list every panel keeps its current state.
             if (Settings.Default.VisibleModules.Count > 0)
             {
-                RibbonUtils.SetVisibility(PipeFabricationPanel, Module.pipefabrication);
+                RibbonUtils.SetVisibility(PipeFabricationPanel, Module.prefabsuite);
                 // The Calc and Privaro panels follow the pipefabrication module's visibility
                 // rather than a module of their own.
-                RibbonUtils.SetVisibility(CalcPanel, Module.pipefabrication);
-                RibbonUtils.SetVisibility(PrivaroPanel, Module.pipefabrication);
+                RibbonUtils.SetVisibility(CalcPanel, Module.prefabsuite);
+                RibbonUtils.SetVisibility(PrivaroPanel, Module.prefabsuite);
                 RibbonUtils.SetVisibility(AiaPanel, Module.aiaeditor);
                 RibbonUtils.SetVisibility(MepUtilsPanel, Module.meputils);
             }
@@ -207,7 +208,7 @@ namespace Belmevex.Suite.RVT.Modules
             [Display(Name = "AIA Editor")]
             aiaeditor=Module.aiaeditor,
             [Display(Name = "Prefab Suite")]
-            prefabsuite=Module.pipefabrication,
+            prefabsuite=Module.prefabsuite,
             [Display(Name = "MEP Utils")]
             meputils=Module.meputils
         }

@@ -7,7 +7,7 @@ using Autodesk.Revit.DB;
 using JalriTix.Calc.UI.Models;
 using JalriTix.Cad.Rme.MEP.Vob.Prefabrication;
 using JalriTix.Cad.Rme.Params;
-using JalriTix.Cad.Rme.MEP.SelectionMEP;
+using static JalriTix.Cad.Rme.MEP.SelectionMEP;
 
 namespace Belmevex.Suite.RVT.Utils
 {
@@ -139,7 +139,7 @@ namespace Belmevex.Suite.RVT.Utils
                     jobs.Add(new PrefabJobModel
                     {
                         PrefabJobName = prefabJobParameter.AsString(),
-                        PrefabJobConfigType = pipeFilter.AllowElement(item) ? PrefabJobType.Pipe : PrefabJobType.Duct
+                        PrefabJobConfigType = pipeFilter.AllowElement(item) ? PrefabJobType.Pipes : PrefabJobType.Ducts
                     });
                 }
             }

@@ -1,8 +1,8 @@
+using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Windows;
-using JalriTix.Rvt.AIA.Editor.EventHandlers;
 using Belmevex.Suite.RVT.Modules.AIA.Parameters;
 using Belmevex.Suite.RVT.Utils;
 using LicenseManagement.ApiClient.Module;

@@ -18,7 +18,7 @@ namespace Belmevex.Suite.RVT.Modules.MepUtils
     /// </summary>
     class Commands
     {
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.Mepcutouts)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.meputils)]
         [Transaction(TransactionMode.Manual)]
         public class PositionNumberingCmd : CommandBase
         {
@@ -88,7 +88,7 @@ namespace Belmevex.Suite.RVT.Modules.MepUtils
             }
         }
 
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.Mepcutouts)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.meputils)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         internal class DuctSplitCommand : CommandBase
@@ -114,7 +114,7 @@ namespace Belmevex.Suite.RVT.Modules.MepUtils
             }
         }
 
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.Mepcutouts)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.meputils)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class DuctTransitionCommand : CommandBase

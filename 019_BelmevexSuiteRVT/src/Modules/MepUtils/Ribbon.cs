@@ -14,7 +14,7 @@ using JalriTix.Localizator;
 
 namespace Belmevex.Suite.RVT.Modules.MepUtils
 {
-    [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.Mepcutouts)]
+    [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.meputils)]
     public class Ribbon : PluginBase
     {
         /// <summary>

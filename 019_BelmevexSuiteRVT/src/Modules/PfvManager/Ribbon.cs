@@ -19,7 +19,12 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
         /// <summary>
         /// Cons
         /// </summary>
-        internal Ribbon() { }
+        internal Ribbon()
+        {
+            CreateWallButtons(ModuleManager.PfvPanel);
+            CreateFloorButtons(ModuleManager.PfvPanel);
+            CreateSettingsButtons(ModuleManager.PfvPanel);
+        }
 
         /// <summary>
         /// Method creates wall buttons

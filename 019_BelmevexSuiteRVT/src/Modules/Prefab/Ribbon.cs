@@ -1,10 +1,8 @@
 using Autodesk.Revit.UI;
-using Belmevex.Suite.RVT.Modules.Prefab.Calc.Commands;
-using Belmevex.Suite.RVT.Modules.Prefab.privaRo.Commands;
-using Belmevex.Suite.RVT.Modules.Prefab.Prefabrication.Commands;
-using Belmevex.Suite.RVT.Modules.Prefab.Prefabrication.Utils.Base;
-using Belmevex.Suite.RVT.Modules.Prefab.Visualizer.Commands;
-using Belmevex.Suite.RVT.Modules.Prefab.VOB.Commands;
+using static Belmevex.Suite.RVT.Modules.Prefab.Calc.Commands;
+using static Belmevex.Suite.RVT.Modules.Prefab.privaRo.Commands;
+using static Belmevex.Suite.RVT.Modules.Prefab.Prefabrication.Commands;
+using static Belmevex.Suite.RVT.Modules.Prefab.VOB.Commands;
 using Belmevex.Suite.RVT.Services;
 using Belmevex.Suite.RVT.Utils;
 using LicenseManagement.ApiClient.Module;
@@ -13,6 +11,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using Module = LicenseManagement.ApiClient.Module.Module;
 
 namespace Belmevex.Suite.RVT.Modules.Prefab
 {

@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using JalriTix.Rvt.AIA.Editor.EventHandlers;
 using JalriTix.Rvt.AIA.Editor.Interfaces;
 using Belmevex.Suite.RVT.Utils;
 using System;

@@ -93,7 +93,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager.Control
         /// </summary>
         public static AllConfigsCollection ReadxStorageAndFillDataHolders(Document doc)
         {
-            var myProjectSettingStorage = new MyProjectSettingStorage(SettingsType.PfvConfigCollection);
+            var myProjectSettingStorage = new MyProjectSettingStorage(SettingsType.PfVManager);
             var xStorageString = myProjectSettingStorage.ReadSettings(doc);
             AllConfigsCollection xstorage;
             if (xStorageString != null)

@@ -316,11 +316,11 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager.UI
 			IsMepLinked = xConfigurations.generalSettings.IsMepLinked;
 			// Any value other than Revit or Linked checks "Both". Checking a radio fires its
 			// Checked handler, which sets slaveElementType to the same value.
-			if (slaveElementType == SlaveElementType.Revit)
+			if (slaveElementType == SlaveElementType.Element)
 			{
 				RadioRVT.IsChecked = true;
 			}
-			else if (slaveElementType == SlaveElementType.Linked)
+			else if (slaveElementType == SlaveElementType.LinkedElement)
 			{
 				RadioLinkedIFC.IsChecked = true;
 			}
@@ -394,12 +394,12 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager.UI
 
 		private void RadioLinkedIFC_Checked(object sender, RoutedEventArgs e)
 		{
-			slaveElementType = SlaveElementType.Linked;
+			slaveElementType = SlaveElementType.LinkedElement;
 		}
 
 		private void RadioRVT_Checked(object sender, RoutedEventArgs e)
 		{
-			slaveElementType = SlaveElementType.Revit;
+			slaveElementType = SlaveElementType.Element;
 		}
 
 		private void RadioBoth_Checked(object sender, RoutedEventArgs e)

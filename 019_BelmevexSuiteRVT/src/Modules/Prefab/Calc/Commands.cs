@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using LicenseManagement.ApiClient.Module;
 using JalriTix.Calc.UI.DataStructure;
 using Belmevex.Suite.RVT.Modules.Prefab.Calc.Updater;
-using Belmevex.Suite.RVT.Lisence;
 namespace Belmevex.Suite.RVT.Modules.Prefab.Calc
 {
     /// <summary>

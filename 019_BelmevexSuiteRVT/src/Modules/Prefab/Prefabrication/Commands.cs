@@ -1,12 +1,10 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using JalriTix.Cad.Rme.Electrical.PostPlacement;
 using LicenseManagement.ApiClient.Module;
 using JalriTix.Cad.Rme.Hangers;
 using Serilog.Events;
 using System;
 using System.Collections.Generic;
-using JalriTix.Cad.Rme.Pipes;
 using JalriTix.Cad.Rme.Utils;
 using Belmevex.Suite.RVT.Utils;
 using Autodesk.Revit.DB.Plumbing;
@@ -15,7 +13,6 @@ using belmevex.Cutter.UI;
 using System.Windows.Forms;
 using belmevex.Cutter.Lib;
 using System.Windows;
-using LicenseManagement.LicenseManagement;
 using belmevex.Cutter.Model;
 using ModulesCommands = Belmevex.Suite.RVT.Modules.Prefab.Prefabrication.Commands;
 using System.Linq;
@@ -23,11 +20,8 @@ using JalriTix.Cad.Rme.MEP.Vob.Prefabrication;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Structure;
-using JalriTix.Rvt.AIA.Editor.Lib.Helper;
 using Belmevex.Suite.RVT.Modules.Prefab.DataHold;
 using Belmevex.Suite.RVT.Modules.Prefab.UI.View;
-using JalriTix.Cad.Rme.Infrastructure;
-using JalriTix.Cad.Rme.Utils.ImportIfc;
 using Belmevex.Suite.RVT.Services;
 using JalriTix.Cad.Rme.JT;
 using Belmevex.Suite.RVT.Modules.PfvManager.Control;
@@ -44,7 +38,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
                 try
                 {
                     // Cancelling the job picker ends the command before any pipes are read.
-                    if (PrefabricationHandler.SelectPrefabJobForExport() == Result.Cancelled)
+                    if (PrefabricationHandler.SelectPrefabJobForExport(false, true) == Result.Cancelled)
                         return Result.Cancelled;
 
                     // The pipe list appears to depend on the job just chosen, which is why job
@@ -105,7 +99,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
                     // the loop stops on the first result that is not Succeeded.
                     do
                     {
-                        DataHolder.GetPrefabJobsForCurrentProject(commandData.Application.ActiveUIDocument.Document);
+                        Prefab.DataHold.DataHolder.GetPrefabJobsForCurrentProject(commandData.Application.ActiveUIDocument.Document);
                         res = PrefabricationHandler.CreateOrSelectPrefabJobs(true, true, commandData.Application.ActiveUIDocument);
                     }
                     while (res == Result.Succeeded);
@@ -127,7 +121,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
             {
                 try
                 {
-                    if (PrefabricationHandler.SelectPrefabJobForExport() == Result.Cancelled)
+                    if (PrefabricationHandler.SelectPrefabJobForExport(false, true) == Result.Cancelled)
                         return Result.Cancelled;
 
                     IList<Element> pipes = Utils.Utils.getPipes(commandData.Application.ActiveUIDocument.Document);

@@ -18,7 +18,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
         /// </summary>
         public static HangersFamilyConfigsVM GetConfigsFromXStorage(Document doc)
         {
-            var mlStr = (new MyProjectSettingStorage(SettingsType.HangerConfigs)).ReadSettings(doc);
+            var mlStr = (new MyProjectSettingStorage(SettingsType.Hangers)).ReadSettings(doc);
             var result = mlStr != null ? SerializationUtils.ReadStringToObj<HangersFamilyConfigsVM>(mlStr) : null;
             if (result != null)
             {

@@ -9,6 +9,7 @@ using LicenseManagement.ApiClient.Module;
 using Serilog.Events;
 
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows;
 using Wf = System.Windows.Forms;
 
@@ -63,7 +64,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.VOB
 
                     // Collects all pipes and ducts in the document, not the user's selection, so
                     // every element is recalculated.
-                    List<Element> selectedPipes = Utils.Utils.getPipes(doc, true);
+                    List<Element> selectedPipes = Utils.Utils.getPipes(doc, true).ToList();
                     selectedPipes.AddRange(Utils.Utils.getDucts(doc));
                     foreach (Element pipe in selectedPipes)
                     {
@@ -108,7 +109,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.VOB
 
 					// Duct fittings and ducts are recalculated together, matching the categories
 					// the duct updater watches.
-					List<Element> selectedDucts = Utils.Utils.getDuctFittings(doc);
+					List<Element> selectedDucts = Utils.Utils.getDuctFittings(doc).ToList();
 					selectedDucts.AddRange(Utils.Utils.getDucts(doc));
 					foreach (Element duct in selectedDucts)
 					{

@@ -6,10 +6,11 @@ using Belmevex.Suite.RVT.Services;
 
 using System;
 using System.Collections.Generic;
-using UI = Autodesk.Revit.UI;
 
 namespace Belmevex.Suite.RVT.Modules.Prefab.VOB
 {
+    using UI = Autodesk.Revit.UI;
+
     /// <summary>
     /// Owns the two dynamic model updaters; they are static so the manual commands can reach the
     /// same instances that Revit calls.

@@ -8,10 +8,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using JalriTix.Cad;
-using JalriTix.Cad.CommandModeComponent;
 using JalriTix.Cad.Rme.MEP.privaRo;
 using JalriTix.Cad.Mep.Manufacturer.Export;
-using JalriTix.Cad.Rme.RmeMeasures;
 using JalriTix.Cad.Rme.Params;
 using JalriTix.Utils;
 using JalriTix.Localizator;
@@ -25,7 +23,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.privaRo
     {
         [Autodesk.Revit.Attributes.Transaction(TransactionMode.Manual)]
         [System.Reflection.Obfuscation(Exclude = true)]
-        [Module(LicenseManagement.ApiClient.Module.Module.DEFAULT)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         public class privaRoCommandIMP : CommandBase
         {
             [System.Reflection.Obfuscation(Exclude = true)]
@@ -51,7 +49,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.privaRo
         }
 
         [Autodesk.Revit.Attributes.Transaction(TransactionMode.Manual)]
-        [Module(LicenseManagement.ApiClient.Module.Module.DEFAULT)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         public class privaRoCommandIMPXmlExportRME : CommandBase
         {
             protected override Autodesk.Revit.UI.Result ExecuteImplementation(ExternalCommandData commandData, ref string message, ElementSet elements)
@@ -70,7 +68,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.privaRo
         }
 
         [Autodesk.Revit.Attributes.Transaction(TransactionMode.Manual)]
-        [Module(LicenseManagement.ApiClient.Module.Module.DEFAULT)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         [System.Reflection.Obfuscation(Exclude = true)]
         public class privaRoCommandIMPXmlExportFAB : CommandBase
         {
@@ -109,7 +107,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.privaRo
         }
 
         [Autodesk.Revit.Attributes.Transaction(TransactionMode.Manual)]
-        [Module(LicenseManagement.ApiClient.Module.Module.DEFAULT)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         public class privaRoCommandIMPXmlImport : CommandBase
         {
             protected override Autodesk.Revit.UI.Result ExecuteImplementation(ExternalCommandData commandData, ref string message, ElementSet elements)
@@ -142,7 +140,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.privaRo
         }
 
         [Autodesk.Revit.Attributes.Transaction(TransactionMode.Manual)]
-        [Module(LicenseManagement.ApiClient.Module.Module.DEFAULT)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         public class privaRoCommandMappingHelper : CommandBase
         {
             protected override Autodesk.Revit.UI.Result ExecuteImplementation(ExternalCommandData commandData, ref string message, ElementSet elements)
@@ -176,7 +174,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.privaRo
         /// the model.
         /// </summary>
         [Autodesk.Revit.Attributes.Transaction(TransactionMode.ReadOnly)]
-        [Module(LicenseManagement.ApiClient.Module.Module.DEFAULT)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         public class privaRoCommandMapper : CommandBase
         {
             protected override Result ExecuteImplementation(ExternalCommandData commandData, ref string message, ElementSet elements)
@@ -220,7 +218,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.privaRo
         }
 
         [Autodesk.Revit.Attributes.Transaction(TransactionMode.Manual)]
-        [Module(LicenseManagement.ApiClient.Module.Module.DEFAULT)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         public class privaRoCommandCreateParameters : CommandBase
         {
             protected override Autodesk.Revit.UI.Result ExecuteImplementation(ExternalCommandData commandData, ref string message, ElementSet elements)
@@ -265,7 +263,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.privaRo
         }
 
         [Transaction(TransactionMode.Manual)]
-        [Module(LicenseManagement.ApiClient.Module.Module.DEFAULT)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         public class PrefabJobsConfigurationCmd : CommandBase
         {
             protected override Result ExecuteImplementation(ExternalCommandData commandData, ref string message,
