@@ -109,6 +109,9 @@ namespace Belmevex.Suite.RVT.Events
         public static void ControlledApplication_ApplicationInitialized(object sender, Autodesk.Revit.DB.Events.ApplicationInitializedEventArgs e)
         {
             Utils.RibbonUtils.CreateDummyButton();
+            // Fetches the licences once Revit is up; the Help panel fills its licence labels and shows beta buttons when
+            // they arrive.
+            ExternalLicenceEvent?.Raise();
         }
 
         static void SetSharedParameters(Document doc)

@@ -136,7 +136,7 @@ namespace Autodesk.Revit.UI
             {
                 var previous = Document.ActiveView;
                 Document.ActiveView = value;
-                Session.ViewActivated?.Invoke(this, new ViewActivatedEventArgs(Document, value, previous));
+                Session.ViewActivated?.Invoke(Application, new ViewActivatedEventArgs(Document, value, previous));
             }
         }
         public View ActiveGraphicalView => ActiveView;

@@ -15,18 +15,19 @@ namespace Belmevex.Suite.RVT.Modules.AIA
     /// </summary>
     public static partial class EditorPanelController
     {
-        public static CustomPanel DockablePanel { get; private set; }
+        public static IDockablePaneProvider DockablePanel { get; private set; }
         public static ExternalEvent ExternalEventForElementSelection { get; set; }
         public static ExternalEvent ExternalEventForApply { get; set; }
         public static ICollection<ElementId> elementIdCollection { get; set; } = new List<ElementId>();
 
         public static void RegisterEditorPanel(UIControlledApplication application, string assemblyPath)
         {
-            DockablePanel = new CustomPanel { Presenter = CommandHandler.PresenterInstance };
+            var panel = new CustomPanel { Presenter = CommandHandler.PresenterInstance };
             var view = new BimQControl { Presenter = CommandHandler.PresenterInstance };
             CommandHandler.PresenterInstance.SetView(view);
             Grid.SetRow(view, 3);
-            DockablePanel.EditControlContainer.Children.Add(view);
+            panel.EditControlContainer.Children.Add(view);
+            DockablePanel = panel;
             DockablePaneUtils.RegisterDockableWindow(application, assemblyPath);
         }
 

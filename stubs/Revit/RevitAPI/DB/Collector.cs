@@ -209,12 +209,14 @@ namespace Autodesk.Revit.DB
         public ElementParameterFilter(FilterRule rule, bool inverted) : base(inverted) { rules = new List<FilterRule> { rule }; }
         public ElementParameterFilter(IList<FilterRule> rules) : this(rules, false) { }
         public ElementParameterFilter(IList<FilterRule> rules, bool inverted) : base(inverted) { this.rules = rules.ToList(); }
-        internal override bool Test(Element e) => rules.All(r => r.ElementPasses(e));
+        // An element without the rules' parameter passes neither the filter nor its inversion.
+        internal override bool Test(Element e) => rules.All(r => r.ElementPasses(e)) || Inverted && rules.Any(r => r.ValueProvider != null && r.ValueProvider.Find(e) == null);
     }
 
     public abstract class FilterRule
     {
         public abstract bool ElementPasses(Element element);
+        internal virtual ParameterValueProvider ValueProvider => null;
     }
 
     public class ParameterValueProvider
@@ -255,6 +257,7 @@ namespace Autodesk.Revit.DB
     public class FilterStringRule : FilterRule
     {
         readonly ParameterValueProvider provider; readonly FilterStringRuleEvaluator evaluator; readonly string value; readonly bool caseSensitive;
+        internal override ParameterValueProvider ValueProvider => provider;
         public FilterStringRule(ParameterValueProvider valueProvider, FilterStringRuleEvaluator evaluator, string ruleString, bool caseSensitive)
         {
             provider = valueProvider; this.evaluator = evaluator; value = ruleString; this.caseSensitive = caseSensitive;
@@ -271,6 +274,7 @@ namespace Autodesk.Revit.DB
     public class FilterIntegerRule : FilterRule
     {
         readonly ParameterValueProvider provider; readonly FilterNumericRuleEvaluator evaluator; readonly int value;
+        internal override ParameterValueProvider ValueProvider => provider;
         public FilterIntegerRule(ParameterValueProvider valueProvider, FilterNumericRuleEvaluator evaluator, int ruleValue) { provider = valueProvider; this.evaluator = evaluator; value = ruleValue; }
         public override bool ElementPasses(Element e) => provider.Find(e) is Parameter p && p.StorageType == StorageType.Integer && evaluator.Evaluate(p.AsInteger().CompareTo(value));
     }
@@ -278,6 +282,7 @@ namespace Autodesk.Revit.DB
     public class FilterDoubleRule : FilterRule
     {
         readonly ParameterValueProvider provider; readonly FilterNumericRuleEvaluator evaluator; readonly double value, epsilon;
+        internal override ParameterValueProvider ValueProvider => provider;
         public FilterDoubleRule(ParameterValueProvider valueProvider, FilterNumericRuleEvaluator evaluator, double ruleValue, double epsilon) { provider = valueProvider; this.evaluator = evaluator; value = ruleValue; this.epsilon = epsilon; }
         public override bool ElementPasses(Element e) => provider.Find(e) is Parameter p && p.StorageType == StorageType.Double && evaluator.Evaluate(Math.Abs(p.AsDouble() - value) <= epsilon ? 0 : p.AsDouble().CompareTo(value));
     }
@@ -285,6 +290,7 @@ namespace Autodesk.Revit.DB
     public class FilterElementIdRule : FilterRule
     {
         readonly ParameterValueProvider provider; readonly FilterNumericRuleEvaluator evaluator; readonly ElementId value;
+        internal override ParameterValueProvider ValueProvider => provider;
         public FilterElementIdRule(ParameterValueProvider valueProvider, FilterNumericRuleEvaluator evaluator, ElementId ruleValue) { provider = valueProvider; this.evaluator = evaluator; value = ruleValue; }
         public override bool ElementPasses(Element e) => provider.Find(e) is Parameter p && p.StorageType == StorageType.ElementId && evaluator.Evaluate(p.AsElementId().CompareTo(value));
     }

@@ -15,7 +15,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal readonly List<Field> fields = new List<Field>();
         internal Schema(Guid guid, string name) { GUID = guid; SchemaName = name; }
         public Guid GUID { get; }
-        public string SchemaName { get; }
+        public string SchemaName { get; internal set; }
         public string VendorId { get; internal set; } = "";
         public string Documentation { get; internal set; } = "";
         public AccessLevel ReadAccessLevel { get; internal set; }
@@ -53,7 +53,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         readonly Schema schema;
         bool finished;
         public SchemaBuilder(Guid guid) { schema = new Schema(guid, ""); }
-        public SchemaBuilder SetSchemaName(string name) { typeof(Schema).GetProperty("SchemaName").SetValue(schema, name); return this; }
+        public SchemaBuilder SetSchemaName(string name) { schema.SchemaName = name; return this; }
         public SchemaBuilder SetVendorId(string vendorId) { schema.VendorId = vendorId; return this; }
         public SchemaBuilder SetDocumentation(string documentation) { schema.Documentation = documentation; return this; }
         public SchemaBuilder SetReadAccessLevel(AccessLevel level) { schema.ReadAccessLevel = level; return this; }
