@@ -292,7 +292,7 @@ namespace Autodesk.Revit.DB
             switch (f.ContainerType)
             {
                 case ContainerType.Array: return string.Join(",", ((System.Collections.IEnumerable)v).Cast<object>().Select(Scalar));
-                case ContainerType.Map: return string.Join(",", ((System.Collections.IDictionary)v).Cast<System.Collections.DictionaryEntry>().Select(d => Scalar(d.Key) + ":" + Scalar(d.Value)));
+                case ContainerType.Map: var m = (System.Collections.IDictionary)v; return string.Join(",", m.Keys.Cast<object>().Select(k => Scalar(k) + ":" + Scalar(m[k])));
                 default: return Scalar(v);
             }
         }
