@@ -33,8 +33,12 @@ namespace Belmevex.Suite.Tests
             var app = new Application { Language = LanguageType.German };
             var ui = Host<UIControlledApplication>(app, new AddInId(Guid.NewGuid()));
             new AddinInterface().OnStartup(ui);
+            startUpLanguage = TranslationProvider.LanguageCode;
+            TranslationProvider.SetLanguage(TranslationProvider.English);
             return (app, ui);
         });
+
+        static string startUpLanguage;
 
         /// <summary>A pipe 6096 mm long whose prefab length the Calc configuration doubles (automatically or not).</summary>
         static Document Open(bool autoCalculation)
@@ -67,7 +71,7 @@ namespace Belmevex.Suite.Tests
         {
             var ui = Started.Value.ui;
 
-            Assert.Equal("DEU", TranslationProvider.LanguageCode);
+            Assert.Equal("DEU", startUpLanguage);
             var updaters = UpdaterRegistry.GetRegisteredUpdaterInfos().Select(u => u.UpdaterName).ToList();
             Assert.Contains("UpdaterVOBAreaDuct", updaters);
             Assert.Contains("VOBLengthPipeUpdater", updaters);
