@@ -98,6 +98,7 @@ namespace Belmevex.Suite.Tests
             Assert.Equal(20, pipe.LookupParameter("ALG_VOBLength").AsDouble(), 6);
             Assert.Equal(40, pipe.LookupParameter("ALG_PrefabLength").AsDouble(), 6);
             doc.Close(false);
+            File.Delete(doc.PathName);
         }
 
         [Fact]
@@ -110,6 +111,7 @@ namespace Belmevex.Suite.Tests
 
             Assert.Equal(0, doc.GetElement(new ElementId(110)).LookupParameter("ALG_PrefabLength").AsDouble());
             doc.Close(false);
+            File.Delete(doc.PathName);
         }
     }
 }
