@@ -116,7 +116,7 @@ namespace Autodesk.Revit.DB
         internal PartType partType = PartType.Undefined;
     }
 
-    public class Connector : IConnector
+    public partial class Connector : IConnector
     {
         readonly List<(XYZ point, XYZ dir)> all;
         internal Connector(Element owner, int id, XYZ origin, XYZ direction)
