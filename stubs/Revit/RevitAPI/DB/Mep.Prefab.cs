@@ -1,9 +1,14 @@
-// Stand-in for Revit's MEP connectors, the members the prefab export reads: the connector's description (the
-// stand-in's families give their connectors none).
+// Stand-in for Revit's MEP connectors, the members the prefab export and the VOB area read: the connector's
+// description (the stand-in's families give their connectors none) and its size, which a fitting's connector
+// takes from the pipe or duct joined to it.
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public partial class Connector
     {
         public string Description => string.Empty;
+
+        MEPCurve Sized => Owner as MEPCurve ?? AllRefs.Select(c => c.Owner).OfType<MEPCurve>().FirstOrDefault();
     }
 }

@@ -142,10 +142,10 @@ namespace Autodesk.Revit.DB
         }
         public ConnectorType ConnectorType => ConnectorType.End;
         public Domain Domain => (Owner as MEPCurve)?.Domain ?? Domain.DomainHvac;
-        public ConnectorProfileType Shape => Owner is MEPCurve c && c.Rectangular ? ConnectorProfileType.Rectangular : ConnectorProfileType.Round;
-        public double Radius => (Owner as MEPCurve)?.Diameter / 2 ?? 0;
-        public double Width => (Owner as MEPCurve)?.Width ?? 0;
-        public double Height => (Owner as MEPCurve)?.Height ?? 0;
+        public ConnectorProfileType Shape => Sized is MEPCurve c && c.Rectangular ? ConnectorProfileType.Rectangular : ConnectorProfileType.Round;
+        public double Radius => Sized?.Diameter / 2 ?? 0;
+        public double Width => Sized?.Width ?? 0;
+        public double Height => Sized?.Height ?? 0;
         public MEPSystem MEPSystem => (Owner as MEPCurve)?.MEPSystem;
         public bool IsConnected => AllRefs.Size > 0;
         /// <summary>The connectors of other elements at the same point.</summary>

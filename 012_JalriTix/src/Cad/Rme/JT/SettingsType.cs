@@ -8,6 +8,9 @@ namespace JalriTix.Cad.Rme.JT
     public enum SettingsType
     {
         PfVManager,
-        Hangers
+        Hangers,
+        // the names the readers use for the same settings
+        PfvConfigCollection = PfVManager,
+        HangerConfigs = Hangers
     }
 }
