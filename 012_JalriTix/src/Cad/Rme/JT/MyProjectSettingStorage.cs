@@ -1,76 +1,83 @@
 using System;
-using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 
 namespace JalriTix.Cad.Rme.JT
 {
     /// <summary>
-    /// One kind of project settings kept as a JSON string in the document's extensible storage: a DataStorage
-    /// element marked with the kind's data-storage id, holding the string in the kind's settings schema.
+    /// One kind of project settings as a single string on its own DataStorage element, found again
+    /// by the element's unique id entity.
     /// </summary>
     public class MyProjectSettingStorage
     {
-        private readonly string _schemaName;
-        private readonly Guid _schemaGuid;
-        private readonly Guid _dataStorageSchemaGuid;
-        private readonly Guid _dataStorageId;
+        private readonly string schemaName;
+        private readonly Guid schemaGuid;
+        private readonly Guid dataStorageSchemaGuid;
+        private readonly Guid dataStorageId;
 
         public MyProjectSettingStorage(SettingsType settingsType)
         {
             if (settingsType == SettingsType.Hangers)
             {
-                _schemaName = HangersXStorageIds.ProjectSettingsSchemaName;
-                _schemaGuid = HangersXStorageIds.ProjectSettingsSchemaGuid;
-                _dataStorageSchemaGuid = HangersXStorageIds.DataStorageSchemaGuid;
-                _dataStorageId = HangersXStorageIds.ProjectSettingDataStorageId;
+                schemaName = HangersXStorageIds.ProjectSettingsSchemaName;
+                schemaGuid = HangersXStorageIds.ProjectSettingsSchemaGuid;
+                dataStorageSchemaGuid = HangersXStorageIds.DataStorageSchemaGuid;
+                dataStorageId = HangersXStorageIds.ProjectSettingDataStorageId;
             }
             else
             {
-                _schemaName = PfVManagerXStorageIds.ProjectSettingsSchemaName;
-                _schemaGuid = PfVManagerXStorageIds.ProjectSettingsSchemaGuid;
-                _dataStorageSchemaGuid = PfVManagerXStorageIds.DataStorageSchemaGuid;
-                _dataStorageId = PfVManagerXStorageIds.ProjectSettingDataStorageId;
+                schemaName = PfVManagerXStorageIds.ProjectSettingsSchemaName;
+                schemaGuid = PfVManagerXStorageIds.ProjectSettingsSchemaGuid;
+                dataStorageSchemaGuid = PfVManagerXStorageIds.DataStorageSchemaGuid;
+                dataStorageId = PfVManagerXStorageIds.ProjectSettingDataStorageId;
             }
         }
 
         /// <summary>
-        /// The stored string, or null when the document holds none.
+        /// Null when the document holds no settings of this kind.
         /// </summary>
         public string ReadSettings(Document doc)
         {
-            var entity = GetDataStorage(doc)?.GetEntity(MyProjectSettingsSchema.GetSchema(_schemaGuid, _schemaName));
-            return entity != null && entity.IsValid() ? entity.Get<string>(_schemaName) : null;
+            Entity entity = GetDataStorage(doc)?.GetEntity(MyProjectSettingsSchema.GetSchema(schemaGuid, schemaName));
+            return entity != null && entity.IsValid() ? entity.Get<string>(schemaName) : null;
         }
 
         /// <summary>
-        /// Stores the string in its own transaction, on the kind's DataStorage (created the first time).
+        /// Writes the settings in a transaction of its own.
         /// </summary>
         public void WriteSettings(Document doc, string settings)
         {
-            using (var transaction = new Transaction(doc, "Write project settings"))
+            using (Transaction tr = new Transaction(doc, "Write settings"))
             {
-                transaction.Start();
-                var dataStorage = GetDataStorage(doc);
+                tr.Start();
+                DataStorage dataStorage = GetDataStorage(doc);
                 if (dataStorage == null)
                 {
                     dataStorage = DataStorage.Create(doc);
-                    var idEntity = new Entity(DataStorageUniqueIdSchema.GetSchema(_dataStorageSchemaGuid));
-                    idEntity.Set("Id", _dataStorageId);
+                    Entity idEntity = new Entity(DataStorageUniqueIdSchema.GetSchema(dataStorageSchemaGuid));
+                    idEntity.Set("Id", dataStorageId);
                     dataStorage.SetEntity(idEntity);
                 }
-                var settingsEntity = new Entity(MyProjectSettingsSchema.GetSchema(_schemaGuid, _schemaName));
-                settingsEntity.Set(_schemaName, settings);
-                dataStorage.SetEntity(settingsEntity);
-                transaction.Commit();
+
+                Entity entity = new Entity(MyProjectSettingsSchema.GetSchema(schemaGuid, schemaName));
+                entity.Set(schemaName, settings);
+                dataStorage.SetEntity(entity);
+                tr.Commit();
             }
         }
 
         private DataStorage GetDataStorage(Document doc)
         {
-            var idSchema = DataStorageUniqueIdSchema.GetSchema(_dataStorageSchemaGuid);
-            return new FilteredElementCollector(doc).OfClass(typeof(DataStorage)).Cast<DataStorage>()
-                .FirstOrDefault(d => d.GetEntity(idSchema) is Entity e && e.IsValid() && e.Get<Guid>("Id") == _dataStorageId);
+            foreach (DataStorage dataStorage in new FilteredElementCollector(doc).OfClass(typeof(DataStorage)))
+            {
+                Entity idEntity = dataStorage.GetEntity(DataStorageUniqueIdSchema.GetSchema(dataStorageSchemaGuid));
+                if (idEntity != null && idEntity.IsValid() && idEntity.Get<Guid>("Id").Equals(dataStorageId))
+                {
+                    return dataStorage;
+                }
+            }
+
+            return null;
         }
     }
 }

@@ -8,9 +8,6 @@ namespace JalriTix.Cad.Rme.JT
     public enum SettingsType
     {
         PfVManager,
-        Hangers,
-        // the names the readers use for the same settings
-        PfvConfigCollection = PfVManager,
-        HangerConfigs = Hangers
+        Hangers
     }
 }

@@ -2,65 +2,65 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Mechanical;
 using JalriTix.Cad.Rme.Params;
 
 namespace JalriTix.Cad.Rme.MEP.Vob
 {
     /// <summary>
-    /// Keeps the VOB area (RLT_VOB_Fl) of ducts and duct fittings: a duct's perimeter times its length, a
-    /// fitting's largest perimeter times its centre-line length (from its reference point to each connector).
+    /// Dynamic model updater writing the VOB area (RLT_VOB_Fl) of added and changed ducts and duct
+    /// fittings: the duct's outer surface, perimeter times axis length; a fitting's largest
+    /// connector perimeter times the sum of its connectors' distances from its insertion point.
     /// </summary>
     public class UpdaterVOBAreaDuct : IUpdater
     {
+        private const string _name = "UpdaterVOBAreaDuct";
+        private static readonly Guid updaterGuid = new Guid("8D3B1F2A-6E47-4B0C-A9F5-1C2E3D4B5A69");
         private readonly UpdaterId _updaterId;
-        private readonly bool _doUpdate;
+        private readonly bool _isActive;
 
-        public UpdaterVOBAreaDuct(AddInId addInId, bool doUpdate)
+        public UpdaterVOBAreaDuct(AddInId id, bool isActive)
         {
-            _updaterId = new UpdaterId(addInId, new Guid("0F4C9B52-7D3E-4A61-8E2B-5A9C1D7E3B44"));
-            _doUpdate = doUpdate;
+            _updaterId = new UpdaterId(id, updaterGuid);
+            _isActive = isActive;
         }
 
-        /// <summary>
-        /// Runs on added and changed ducts and fittings while the VOB area is switched on (VOB settings).
-        /// </summary>
         public void Execute(UpdaterData data)
         {
-            if (!_doUpdate || !JALRITIXSettings.VOBArea)
+            if (_isActive)
             {
-                return;
+                ExecuteAreaCalc(data.GetDocument(), data.GetAddedElementIds().Concat(data.GetModifiedElementIds()).ToList());
             }
-            ExecuteAreaCalc(data.GetDocument(), data.GetAddedElementIds().Concat(data.GetModifiedElementIds()).ToList());
         }
 
         /// <summary>
-        /// Writes the VOB area of each duct and fitting of the list that has the parameter; needs an open transaction.
+        /// Writes the area into each element that has the parameter; the caller has a transaction
+        /// open.
         /// </summary>
-        public void ExecuteAreaCalc(Document doc, List<ElementId> elementIds)
+        public void ExecuteAreaCalc(Document doc, List<ElementId> ids)
         {
-            foreach (var id in elementIds)
+            foreach (ElementId id in ids)
             {
-                var element = doc.GetElement(id);
-                var vobArea = element?.LookupParameter(SharedParams.m_VOBArea);
+                Element element = doc.GetElement(id);
+                Parameter vobArea = element?.LookupParameter(SharedParams.m_VOBArea);
                 if (vobArea == null || vobArea.IsReadOnly)
                 {
                     continue;
                 }
-                if (element is Duct duct && duct.Location is LocationCurve location)
+
+                if (element is MEPCurve duct && element.Location is LocationCurve location)
                 {
-                    var connector = duct.ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault();
-                    if (connector != null)
+                    Connector end = duct.ConnectorManager.Connectors.Cast<Connector>().FirstOrDefault();
+                    if (end != null)
                     {
-                        vobArea.Set(Perimeter(connector) * location.Curve.Length);
+                        vobArea.Set(Perimeter(end) * location.Curve.Length);
                     }
                 }
                 else if (element is FamilyInstance fitting && fitting.MEPModel != null && fitting.Location is LocationPoint point)
                 {
-                    var connectors = fitting.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList();
+                    List<Connector> connectors = fitting.MEPModel.ConnectorManager.Connectors.Cast<Connector>().ToList();
                     if (connectors.Count > 0)
                     {
-                        vobArea.Set(connectors.Max(Perimeter) * connectors.Sum(c => point.Point.DistanceTo(c.Origin)));
+                        vobArea.Set(connectors.Max(Perimeter) * connectors.Sum(c => c.Origin.DistanceTo(point.Point)));
                     }
                 }
             }
@@ -68,25 +68,15 @@ namespace JalriTix.Cad.Rme.MEP.Vob
 
         private static double Perimeter(Connector connector)
         {
-            switch (connector.Shape)
-            {
-                case ConnectorProfileType.Round:
-                    return 2 * Math.PI * connector.Radius;
-                case ConnectorProfileType.Oval:
-                    // Ramanujan's approximation of the ellipse
-                    double a = connector.Width / 2, b = connector.Height / 2;
-                    return Math.PI * (3 * (a + b) - Math.Sqrt((3 * a + b) * (a + 3 * b)));
-                default:
-                    return 2 * (connector.Width + connector.Height);
-            }
+            return connector.Shape == ConnectorProfileType.Round ? 2 * Math.PI * connector.Radius : 2 * (connector.Width + connector.Height);
         }
+
+        public string GetAdditionalInformation() => _name;
+
+        public ChangePriority GetChangePriority() => ChangePriority.MEPFixtures;
 
         public UpdaterId GetUpdaterId() => _updaterId;
 
-        public ChangePriority GetChangePriority() => ChangePriority.MEPAccessoriesFittingsSegmentsWires;
-
-        public string GetUpdaterName() => "VOB area";
-
-        public string GetAdditionalInformation() => "Calculates the VOB area of ducts and duct fittings";
+        public string GetUpdaterName() => _name;
     }
 }

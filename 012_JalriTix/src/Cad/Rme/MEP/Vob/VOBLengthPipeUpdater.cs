@@ -7,65 +7,53 @@ using JalriTix.Cad.Rme.Params;
 namespace JalriTix.Cad.Rme.MEP.Vob
 {
     /// <summary>
-    /// Keeps the VOB length (ALG_VOBLength) of pipes and ducts: the segment's length measured on through the
-    /// fittings at its ends to their reference points (location points).
+    /// Dynamic model updater writing the VOB length (ALG_VOBLength) of added and changed pipes and
+    /// ducts: the length of the element's axis.
     /// </summary>
     public class VOBLengthPipeUpdater : IUpdater
     {
+        private const string _name = "VOBLengthPipeUpdater";
+        private static readonly Guid updaterGuid = new Guid("5C0E6E1B-2F4A-4C5E-9E1D-3B8A7C2D4F61");
         private readonly UpdaterId _updaterId;
-        private readonly bool _doUpdate;
+        private readonly bool _isActive;
 
-        public VOBLengthPipeUpdater(AddInId addInId, bool doUpdate)
+        public VOBLengthPipeUpdater(AddInId id, bool isActive)
         {
-            _updaterId = new UpdaterId(addInId, new Guid("6A1E1F3C-2B0D-4E58-9D7A-3C1B5E0F7A21"));
-            _doUpdate = doUpdate;
+            _updaterId = new UpdaterId(id, updaterGuid);
+            _isActive = isActive;
         }
 
-        /// <summary>
-        /// Runs on added and changed pipes and ducts while the VOB length is switched on (VOB settings).
-        /// </summary>
         public void Execute(UpdaterData data)
         {
-            if (!_doUpdate || !JALRITIXSettings.VOBLength)
+            if (_isActive)
             {
-                return;
+                ExecuteLengthCalc(data.GetDocument(), data.GetAddedElementIds().Concat(data.GetModifiedElementIds()).ToList());
             }
-            ExecuteLengthCalc(data.GetDocument(), data.GetAddedElementIds().Concat(data.GetModifiedElementIds()).ToList());
         }
 
         /// <summary>
-        /// Writes the VOB length of each pipe and duct of the list that has the parameter; needs an open transaction.
+        /// Writes the length into each element that has a location curve and the parameter; the
+        /// caller has a transaction open.
         /// </summary>
-        public void ExecuteLengthCalc(Document doc, List<ElementId> elementIds)
+        public void ExecuteLengthCalc(Document doc, List<ElementId> ids)
         {
-            foreach (var id in elementIds)
+            foreach (ElementId id in ids)
             {
-                var curve = doc.GetElement(id) as MEPCurve;
-                var vobLength = curve?.LookupParameter(SharedParams.m_VOBLength);
-                if (vobLength == null || vobLength.IsReadOnly || !(curve.Location is LocationCurve location))
+                Element element = doc.GetElement(id);
+                Parameter vobLength = element?.LookupParameter(SharedParams.m_VOBLength);
+                if (vobLength != null && !vobLength.IsReadOnly && element.Location is LocationCurve location)
                 {
-                    continue;
+                    vobLength.Set(location.Curve.Length);
                 }
-                double length = location.Curve.Length;
-                foreach (Connector connector in curve.ConnectorManager.Connectors)
-                {
-                    // the fitting joined at this end, measured from the end to its reference point
-                    var fitting = connector.AllRefs.Cast<Connector>().Select(c => c.Owner).OfType<FamilyInstance>().FirstOrDefault();
-                    if (fitting?.Location is LocationPoint point)
-                    {
-                        length += point.Point.DistanceTo(connector.Origin);
-                    }
-                }
-                vobLength.Set(length);
             }
         }
+
+        public string GetAdditionalInformation() => _name;
+
+        public ChangePriority GetChangePriority() => ChangePriority.MEPFixtures;
 
         public UpdaterId GetUpdaterId() => _updaterId;
 
-        public ChangePriority GetChangePriority() => ChangePriority.MEPAccessoriesFittingsSegmentsWires;
-
-        public string GetUpdaterName() => "VOB length";
-
-        public string GetAdditionalInformation() => "Calculates the VOB length of pipes and ducts";
+        public string GetUpdaterName() => _name;
     }
 }
