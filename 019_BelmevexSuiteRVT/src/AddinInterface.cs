@@ -95,8 +95,8 @@ namespace Belmevex.Suite.RVT
 
                 // These constructors are run only to add buttons to the panels stored in
                 // ModuleManager above; the instances themselves are discarded.
-                // Left out until their modules' commands build: Prefab (issues 13, 14), AIA, MEP utils and PfV (issue 15).
-                //_ = new Modules.Prefab.Ribbon();
+                _ = new Modules.Prefab.Ribbon();
+                // Left out until their modules' commands build: AIA, MEP utils and PfV (issue 15).
                 //_ = new Modules.AIA.Ribbon();
                 //_ = new Modules.MepUtils.Ribbon();
                 //_ = new Modules.PfvManager.Ribbon();

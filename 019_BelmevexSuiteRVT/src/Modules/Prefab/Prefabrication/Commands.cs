@@ -43,7 +43,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
 
                     // The pipe list appears to depend on the job just chosen, which is why job
                     // selection has to come first.
-                    IList<Element> pipes = Utils.Utils.getPipes(commandData.Application.ActiveUIDocument.Document);
+                    IList<Element> pipes = Utils.Utils.getPipes(commandData.Application.ActiveUIDocument.Document, false);
                     // An empty result is only reported; the export still runs with zero pipes.
                     if (pipes.Count == 0)
                     {
@@ -124,7 +124,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
                     if (PrefabricationHandler.SelectPrefabJobForExport(false, true) == Result.Cancelled)
                         return Result.Cancelled;
 
-                    IList<Element> pipes = Utils.Utils.getPipes(commandData.Application.ActiveUIDocument.Document);
+                    IList<Element> pipes = Utils.Utils.getPipes(commandData.Application.ActiveUIDocument.Document, false);
                     // As with export, no pipes gives only a notice, and the cutter runs with an
                     // empty rod list.
                     if (pipes.Count == 0)

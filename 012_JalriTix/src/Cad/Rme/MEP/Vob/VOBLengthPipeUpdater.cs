@@ -8,7 +8,7 @@ namespace JalriTix.Cad.Rme.MEP.Vob
 {
     /// <summary>
     /// Dynamic model updater writing the VOB length (ALG_VOBLength) of added and changed pipes and
-    /// ducts: the length of the element's axis.
+    /// ducts: the length of the element's axis, up to the insertion points of the fittings at its ends.
     /// </summary>
     public class VOBLengthPipeUpdater : IUpdater
     {
@@ -43,7 +43,16 @@ namespace JalriTix.Cad.Rme.MEP.Vob
                 Parameter vobLength = element?.LookupParameter(SharedParams.m_VOBLength);
                 if (vobLength != null && !vobLength.IsReadOnly && element.Location is LocationCurve location)
                 {
-                    vobLength.Set(location.Curve.Length);
+                    double length = location.Curve.Length;
+                    // on through the fitting at each end to its insertion point, as the VOB tree does
+                    foreach (Connector end in ((MEPCurve)element).ConnectorManager.Connectors)
+                    {
+                        if (end.AllRefs.Cast<Connector>().Select(c => c.Owner).OfType<FamilyInstance>().FirstOrDefault()?.Location is LocationPoint fitting)
+                        {
+                            length += fitting.Point.DistanceTo(end.Origin);
+                        }
+                    }
+                    vobLength.Set(length);
                 }
             }
         }
