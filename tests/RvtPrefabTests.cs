@@ -188,5 +188,43 @@ namespace Belmevex.Suite.Tests
             Assert.Equal(10.2, Value(doc, 110, SharedParams.m_VOBLength), 9);
             Assert.Equal(0, Value(doc, 113, SharedParams.m_VOBLength), 9);
         }
+
+        [Fact]
+        public void HangersStartOnTheDummyBoxWithTheStoredConfiguration()
+        {
+            var doc = new Application().OpenDocumentFile(Model());
+            string[] lines =
+            {
+                "140\tFamily\tName=Profile bar\tCategory=OST_GenericModel", "141\tFamilySymbol\tName=41x41\tCategory=OST_GenericModel\tFamily=140",
+                "142\tFamily\tName=Hanger\tCategory=OST_PipeAccessory", "143\tFamilySymbol\tName=Round\tCategory=OST_PipeAccessory\tFamily=142",
+                // the dummy box round both pipes
+                "150\tFamilyInstance\tName=Dummy box\tCategory=OST_GenericModel\tLevel=100\tPoint=5,0.5,9.5\tBox=4,-1,9.5;6,2,11",
+            };
+            File.AppendAllLines(doc.PathName, lines);
+            doc = new Application().OpenDocumentFile(doc.PathName);
+            // the hanger family configuration as the configurator stores it in the project, and reads it again
+            string config = "{\"SelectedProfileBarFamilyId\":140,\"SelectedProfileBarFamilySymbolId\":141,\"SelectedRoundHangerFamilyId\":142,\"SelectedRoundHangerFamilySymbolId\":143}";
+            new MyProjectSettingStorage(SettingsType.Hangers).WriteSettings(doc, config);
+            doc.SaveAs(Path.Combine(dir, "configured.rvt"));
+            doc = new Application().OpenDocumentFile(Path.Combine(dir, "configured.rvt"));
+            Assert.Equal(config, new MyProjectSettingStorage(SettingsType.Hangers).ReadSettings(doc));
+            Assert.Null(new MyProjectSettingStorage(SettingsType.PfVManager).ReadSettings(doc));
+            var settings = JObject.Parse(config);
+            GlobalSettingsHangers.Instance.SelectedProfileBarFamilyId = (int)settings["SelectedProfileBarFamilyId"];
+            GlobalSettingsHangers.Instance.SelectedProfileBarFamilySymbolId = (int)settings["SelectedProfileBarFamilySymbolId"];
+            GlobalSettingsHangers.Instance.SelectedRoundHangerFamilyId = (int)settings["SelectedRoundHangerFamilyId"];
+            GlobalSettingsHangers.Instance.SelectedRoundHangerFamilySymbolId = (int)settings["SelectedRoundHangerFamilySymbolId"];
+            Assert.True(GlobalSettingsHangers.Instance.Proceed());
+
+            // after the pick of the box: both pipes clash with it, so a profile bar is placed first, then a hanger on each pipe
+            var uidoc = new UIDocument(doc) { ActiveView = (View)doc.GetElement(new ElementId(130)) };
+            var handler = new HangersHandler(uidoc) { SelectedDummyBoxes = { doc.GetElement(new ElementId(150)) } };
+            Assert.Equal(new[] { 110, 113 }, handler.ClashDetector.DetectClashes(handler.SelectedDummyBoxes[0]).Select(e => e.Id.IntegerValue).OrderBy(i => i));
+            var failure = Record.Exception(() => handler.StartPlacements());
+            var bar = new FilteredElementCollector(doc).OfClass(typeof(FamilyInstance)).Cast<FamilyInstance>().Single(f => f.GetTypeId().IntegerValue == 141);
+            Assert.Equal("5 0.5 11", string.Join(" ", new[] { bar.Location is LocationPoint l ? l.Point : null }.Select(p => $"{p.X:0.#} {p.Y:0.#} {p.Z:0.#}")));
+            // the hanger placement names a WPF message box, which fails whole under Mono
+            Assert.IsType<FileNotFoundException>(failure);
+        }
     }
 }
