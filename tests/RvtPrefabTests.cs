@@ -7,6 +7,7 @@ using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.UI;
+using Belmevex.Suite.RVT.Modules.Prefab.DataHold;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using JalriTix.Cad.Rme.Hangers;
@@ -106,7 +107,7 @@ namespace Belmevex.Suite.Tests
         }
 
         [Fact]
-        public void PrefabJobIsSetOnTheSelection()
+        public void PrefabJobIsSetOnTheSelectionAndReadBackForTheProject()
         {
             // after the jobs window (OK selects the job) and the pick of the pipes
             var doc = Open();
@@ -115,7 +116,10 @@ namespace Belmevex.Suite.Tests
 
             Assert.Equal("Riser 1", doc.GetElement(new ElementId(110)).get_Parameter(SharedParams.m_prefabJobGuid).AsString());
             Assert.Null(doc.GetElement(new ElementId(113)).get_Parameter(SharedParams.m_prefabJobGuid).AsString());
-            Assert.Equal(doc.GetElement(new ElementId(110)).get_Parameter(SharedParams.m_prefabJobGuid).Id, PrefabricationJobs.Instance.PrefabJobParameterId);
+            // the add-in collects the project's jobs from its elements: the pipe's job is a pipe job
+            DataHolder.GetPrefabJobsForCurrentProject(doc);
+            var job = PrefabricationJobs.Instance.PrefabJobs.Single();
+            Assert.Equal(("Riser 1", PrefabJobType.Pipes), (job.PrefabJobName, job.PrefabJobConfigType));
         }
 
         [Fact]
