@@ -164,7 +164,7 @@ namespace Belmevex.Suite.Tests
             string bin = AppDomain.CurrentDomain.BaseDirectory, manifest = Path.Combine(dir, "suite.addin"), saved = Path.Combine(dir, "saved.rvt");
             string App(string dll, string cls, string id) =>
                 $"<AddIn Type=\"Application\"><Assembly>{Path.Combine(bin, dll)}</Assembly><FullClassName>{cls}</FullClassName><AddInId>{id}</AddInId></AddIn>";
-            File.WriteAllText(manifest, "<RevitAddIns>" + App("Belmevex.Suite.RVT.dll", "Belmevex.Suite.RVT.AddinInterface", "0b5a3a8e-7d4c-4b61-9a0f-2f3e5d6c7b81")
+            File.WriteAllText(manifest, "<RevitAddIns>" + App("Belmevex.Suite.RVT.dll", "Belmevex.Suite.RVT.AddinInterface", "6F1D2C3B-8A47-4E59-B0C1-2D3E4F5A6B7C")
                 + App("RevitTestPlugin.dll", "RevitTestPlugin.Plugin", "6f1e2a3b-4c5d-4e6f-8a9b-0c1d2e3f4a5b") + "</RevitAddIns>");
             string commands = "Belmevex.Suite.RVT.Modules.Prefab.Prefabrication.Commands+HangersCmd Belmevex.Suite.RVT.Modules.Prefab.Prefabrication.Commands+PrefabricationExporterCmd RevitTestPlugin.MarkCommand";
             bool mono = Type.GetType("Mono.Runtime") != null;
