@@ -8,7 +8,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public abstract class MEPCurve : HostObject
+    public abstract partial class MEPCurve : HostObject
     {
         internal MEPCurve() { }
         public ConnectorManager ConnectorManager => new ConnectorManager(this, Ends());

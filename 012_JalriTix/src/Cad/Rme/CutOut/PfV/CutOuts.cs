@@ -6,12 +6,13 @@ namespace JalriTix.Cad.Rme.CutOut.PfV
     public partial class CutOuts
     {
         /// <summary>
-        /// A master opening, or a slit through a wall or slab.
+        /// A master opening around several elements, a slit through a wall or slab, or a slave opening for one element.
         /// </summary>
         public enum PfVType
         {
             Master,
-            Slit
+            Slit,
+            Slave
         }
     }
 }
