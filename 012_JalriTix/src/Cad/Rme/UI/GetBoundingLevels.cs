@@ -6,40 +6,31 @@ using Autodesk.Revit.UI;
 namespace JalriTix.Cad.Rme.UI
 {
     /// <summary>
-    /// Asks for the bottom and top level (or a single level) of the document, ordered by elevation.
+    /// Asks for a bottom and a top level of the document, or for one level only.
     /// </summary>
     public class GetBoundingLevels : Form
     {
-        private readonly ComboBox bottom = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Top };
-        private readonly ComboBox top = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Top };
-        private readonly Level[] levels;
+        private readonly ComboBox _comboBottom = new ComboBox { Left = 12, Top = 12, Width = 260, DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "Name" };
+        private readonly ComboBox _comboTop = new ComboBox { Left = 12, Top = 42, Width = 260, DropDownStyle = ComboBoxStyle.DropDownList, DisplayMember = "Name" };
 
-        public GetBoundingLevels(UIDocument uidoc) : this(uidoc, false)
+        public GetBoundingLevels(UIDocument uidoc, bool singleLevel = false)
         {
-        }
-
-        public GetBoundingLevels(UIDocument uidoc, bool singleLevel)
-        {
-            levels = new FilteredElementCollector(uidoc.Document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.ProjectElevation).ToArray();
-            Text = singleLevel ? "Level" : "Bottom and top level";
-            Width = 300;
-            Height = singleLevel ? 120 : 150;
-            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
-            Controls.Add(ok);
+            Text = "Levels";
+            ClientSize = new System.Drawing.Size(284, 105);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            Level[] levels = new FilteredElementCollector(uidoc.Document).OfClass(typeof(Level)).Cast<Level>().OrderBy(l => l.Elevation).ToArray();
+            _comboBottom.Items.AddRange(levels);
+            _comboTop.Items.AddRange(levels);
+            _comboTop.Visible = !singleLevel;
+            var ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Left = 116, Top = 72 };
+            var cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Left = 197, Top = 72 };
+            Controls.AddRange(new Control[] { _comboBottom, _comboTop, ok, cancel });
             AcceptButton = ok;
-            if (!singleLevel)
-            {
-                top.Items.AddRange(levels.Select(l => (object)l.Name).ToArray());
-                top.SelectedIndex = levels.Length - 1;
-                Controls.Add(top);
-            }
-            bottom.Items.AddRange(levels.Select(l => (object)l.Name).ToArray());
-            bottom.SelectedIndex = levels.Length > 0 ? 0 : -1;
-            Controls.Add(bottom);
+            CancelButton = cancel;
         }
 
-        public Level LevelBottom { get { return bottom.SelectedIndex < 0 ? null : levels[bottom.SelectedIndex]; } }
+        public Level LevelBottom => _comboBottom.SelectedItem as Level;
 
-        public Level LevelTop { get { return top.SelectedIndex < 0 ? null : levels[top.SelectedIndex]; } }
+        public Level LevelTop => _comboTop.SelectedItem as Level;
     }
 }
