@@ -95,11 +95,11 @@ namespace Belmevex.Suite.RVT
 
                 // These constructors are run only to add buttons to the panels stored in
                 // ModuleManager above; the instances themselves are discarded.
-                // Left out until their modules' commands build: Prefab (issues 13, 14), AIA, MEP utils and PfV (issue 15).
+                // Left out until their modules' commands build: Prefab (issues 13, 14).
                 //_ = new Modules.Prefab.Ribbon();
-                //_ = new Modules.AIA.Ribbon();
-                //_ = new Modules.MepUtils.Ribbon();
-                //_ = new Modules.PfvManager.Ribbon();
+                _ = new Modules.AIA.Ribbon();
+                _ = new Modules.MepUtils.Ribbon();
+                _ = new Modules.PfvManager.Ribbon();
                 _ = new Modules.Help();
 
                 // Runs after all buttons exist, and hides any panel whose module is missing from

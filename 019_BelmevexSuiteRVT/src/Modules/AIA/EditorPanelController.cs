@@ -46,6 +46,11 @@ namespace Belmevex.Suite.RVT.Modules.AIA
                     Readonly = p.IsReadOnly
                 }).ToList()
             }).ToList();
+            // The classification (as the classifier wrote it) of the first element or of its type picks the properties.
+            string property = CommandHandler.PresenterInstance.ClassificationProperty;
+            Element first = elementIdCollection.Select(doc.GetElement).FirstOrDefault(e => e != null);
+            Parameter classification = first?.LookupParameter(property) ?? (first == null ? null : doc.GetElement(first.GetTypeId())?.LookupParameter(property));
+            CommandHandler.PresenterInstance.SetMappingCode(classification?.AsString());
             CommandHandler.PresenterInstance.SetProperties(containers);
         }
 

@@ -87,7 +87,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
             private static void SetPfvSettings_private(ExternalCommandData commandData)
             {
                 Document doc = commandData.Application.ActiveUIDocument.Document;
-                FamiliesModel fm = HelperMethods.FillFamiliesModel(doc);
+                FamiliesViewModel fm = HelperMethods.FillFamiliesModel(doc);
                 // The family list is put in DataHolder before the window is created, so the window
                 // can use it.
                 DataHolder.FamiliesHolder = fm;
