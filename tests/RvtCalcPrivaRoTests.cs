@@ -1,0 +1,79 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using JalriTix.Cad.Mep.Manufacturer.Export;
+using JalriTix.Cad.Rme.MEP.privaRo;
+using JalriTix.Cad.Rme.Params;
+using JalriTix.LogManager;
+using JalriTix.Mathematics.Units;
+using Xunit;
+
+namespace Belmevex.Suite.Tests
+{
+    /// <summary>The add-in's Calc and duct prefabrication (privaRo) panels, behind the licence gate.</summary>
+    public class RvtCalcPrivaRoTests : IDisposable
+    {
+        readonly string dir = Path.Combine(Path.GetTempPath(), "RvtCalcPrivaRo" + Guid.NewGuid().ToString("N"));
+        static readonly string Folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ExportManager).Assembly.CodeBase).LocalPath), "privaRo");
+
+        public RvtCalcPrivaRoTests() { Directory.CreateDirectory(dir); }
+        public void Dispose()
+        {
+            Directory.Delete(dir, true);
+            foreach (string name in new[] { "Export.imp", "Export.xml" })
+                File.Delete(Path.Combine(Folder, name));
+        }
+
+        static string Ft(double mm) => (mm / 304.8).ToString("R", CultureInfo.InvariantCulture);
+
+        /// <summary>Two 400 x 300 ducts, 1500 and 3000 mm long, with the order state parameter.</summary>
+        Document Open(Application app)
+        {
+            string file = Path.Combine(dir, "plant.rvt");
+            File.WriteAllLines(file, new[]
+            {
+                "100\tLevel\tName=EG\tCategory=OST_Levels\tElevation=0",
+                "101\tDuctType\tName=Rectangular Duct",
+                $"110\tDuct\tName=Rectangular Duct\tCategory=OST_DuctCurves\tType=101\tLevel=100\tCurve=0,0,10;{Ft(1500)},0,10\t@RBS_CURVE_WIDTH_PARAM={Ft(400)}\t@RBS_CURVE_HEIGHT_PARAM={Ft(300)}\t@ALG_OrderState:Text=",
+                $"111\tDuct\tName=Rectangular Duct\tCategory=OST_DuctCurves\tType=101\tLevel=100\tCurve=0,5,10;{Ft(3000)},5,10\t@RBS_CURVE_WIDTH_PARAM={Ft(400)}\t@RBS_CURVE_HEIGHT_PARAM={Ft(300)}\t@ALG_OrderState:Text=",
+            });
+            return app.OpenDocumentFile(file);
+        }
+
+        static ExternalCommandData Command(Document doc) =>
+            (ExternalCommandData)Activator.CreateInstance(typeof(ExternalCommandData), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new UIApplication(doc.Application) }, null);
+
+        [Fact]
+        public void DuctsExportToImpAndXmlAndTheXmlImportWritesTheOrderStateBack()
+        {
+            // The export's job dialog is WPF: the test collects the ducts as the worker does, then the worker's import runs.
+            var doc = Open(new Application());
+            var export = new ExportManager();
+            export.MappingBuiltIn = new ManufacturerMappingManager(new UnitMillimeter(), MappingType.BuiltIn, null, "en_US");
+            export.MappingUser = new ManufacturerMappingManager(new UnitMillimeter(), MappingType.User, null, "en_US");
+            foreach (var id in new[] { 110, 111 })
+            {
+                var member = new MEPMemberCollectionObject();
+                ParamprivaRoSupport.GetPrivaRoInformation(doc.GetElement(new ElementId(id)), ref member, SourceManufacturerEnum.RME);
+                export.MepMemberCollection.Add(member);
+            }
+            export.MepMemberCollection.SortByPosition();
+            export.MepMemberCollection.AddPositionNumber();
+            var log = new LogDLG();
+            export.WriteExport(FileFormat.IMPXML, SourceManufacturerEnum.RME, ref log);
+
+            string imp = File.ReadAllText(Path.Combine(Folder, "Export.imp"));
+            Assert.Contains($"KR;Rectangular duct;{doc.GetElement(new ElementId(110)).UniqueId};A=400;B=300;L=1500", imp);
+            Assert.Contains($"KR;Rectangular duct;{doc.GetElement(new ElementId(111)).UniqueId};A=400;B=300;L=3000", imp);
+
+            var command = Command(doc);
+            Assert.Equal(Result.Succeeded, new privaRoExportworker().ExecuteImport(command, "", FileFormat.IMPXML, new Belmevex.Tracker.LogManager()));
+            Assert.Equal("CADexported", doc.GetElement(new ElementId(111)).LookupParameter("ALG_OrderState").AsString());
+        }
+    }
+}
