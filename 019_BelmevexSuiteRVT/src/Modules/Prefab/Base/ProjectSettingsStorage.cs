@@ -6,66 +6,68 @@ using Belmevex.Suite.RVT.Modules.Prefab.Calc.Storage;
 namespace Belmevex.Suite.RVT.Modules.Prefab.Base
 {
     /// <summary>
-    /// Keeps the calc settings as the map field of CalculationConfigSchema on a DataStorage element
-    /// of the project.
+    /// The project's calculation configurations: a string map in the CalculationConfigurations
+    /// schema on a DataStorage element of the document.
     /// </summary>
     public static class ProjectSettingsStorage
     {
-        private const string fieldName = "CalculationConfigurations";
-
         /// <summary>
-        /// Returns null when no element of the project holds the settings.
+        /// Null when no DataStorage of the document holds the schema.
         /// </summary>
         public static ConfigStorage ReadSettings(Document doc)
         {
-            DataStorage dataStorage = GetSettingsDataStorage(doc);
-            if (dataStorage == null)
+            Entity entity = GetEntity(doc, out _);
+            if (entity == null)
             {
                 return null;
             }
 
-            Entity entity = dataStorage.GetEntity(CalculationConfigSchema.GetSchema());
-            return new ConfigStorage
-            {
-                StorageDictionary = entity.Get<IDictionary<string, string>>(fieldName)
-            };
+            return new ConfigStorage { StorageDictionary = entity.Get<IDictionary<string, string>>(FieldName) };
         }
 
         /// <summary>
-        /// Adds the entries to the stored map, replacing those under the same keys. The caller must
-        /// have a transaction open.
+        /// Adds or replaces the given keys in the stored map; the caller has a transaction open.
         /// </summary>
         public static void AddSettingsToStorage(Document doc, IDictionary<string, string> settings)
         {
             Schema schema = CalculationConfigSchema.GetSchema();
-            DataStorage dataStorage = GetSettingsDataStorage(doc) ?? DataStorage.Create(doc);
-
-            Entity entity = dataStorage.GetEntity(schema);
-            IDictionary<string, string> stored = entity.IsValid()
-                ? entity.Get<IDictionary<string, string>>(fieldName)
-                : new Dictionary<string, string>();
-            if (!entity.IsValid())
+            Entity entity = GetEntity(doc, out DataStorage dataStorage);
+            IDictionary<string, string> stored = new Dictionary<string, string>();
+            if (entity == null)
             {
+                dataStorage = DataStorage.Create(doc);
                 entity = new Entity(schema);
             }
+            else
+            {
+                stored = new Dictionary<string, string>(entity.Get<IDictionary<string, string>>(FieldName));
+            }
 
-            foreach (KeyValuePair<string, string> setting in settings)
+            foreach (var setting in settings)
             {
                 stored[setting.Key] = setting.Value;
             }
 
-            entity.Set(fieldName, stored);
+            entity.Set<IDictionary<string, string>>(FieldName, stored);
             dataStorage.SetEntity(entity);
         }
 
-        private static DataStorage GetSettingsDataStorage(Document doc)
+        private const string FieldName = "CalculationConfigurations";
+
+        private static Entity GetEntity(Document doc, out DataStorage storage)
         {
-            ExtensibleStorageFilter filter = new ExtensibleStorageFilter(CalculationConfigSchema.schemaGuid);
-            foreach (DataStorage dataStorage in new FilteredElementCollector(doc).OfClass(typeof(DataStorage)).WherePasses(filter))
+            Schema schema = CalculationConfigSchema.GetSchema();
+            foreach (DataStorage dataStorage in new FilteredElementCollector(doc).OfClass(typeof(DataStorage)))
             {
-                return dataStorage;
+                Entity entity = dataStorage.GetEntity(schema);
+                if (entity != null && entity.IsValid())
+                {
+                    storage = dataStorage;
+                    return entity;
+                }
             }
 
+            storage = null;
             return null;
         }
     }
