@@ -6,6 +6,8 @@ using System.Reflection;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using Belmevex.Suite.RVT.Modules.Prefab.Calc;
+using JalriTix.Calc.UI.DataStructure;
 using JalriTix.Cad.Mep.Manufacturer.Export;
 using JalriTix.Cad.Rme.MEP.privaRo;
 using JalriTix.Cad.Rme.Params;
@@ -39,14 +41,49 @@ namespace Belmevex.Suite.Tests
             {
                 "100\tLevel\tName=EG\tCategory=OST_Levels\tElevation=0",
                 "101\tDuctType\tName=Rectangular Duct",
-                $"110\tDuct\tName=Rectangular Duct\tCategory=OST_DuctCurves\tType=101\tLevel=100\tCurve=0,0,10;{Ft(1500)},0,10\t@RBS_CURVE_WIDTH_PARAM={Ft(400)}\t@RBS_CURVE_HEIGHT_PARAM={Ft(300)}\t@ALG_OrderState:Text=",
-                $"111\tDuct\tName=Rectangular Duct\tCategory=OST_DuctCurves\tType=101\tLevel=100\tCurve=0,5,10;{Ft(3000)},5,10\t@RBS_CURVE_WIDTH_PARAM={Ft(400)}\t@RBS_CURVE_HEIGHT_PARAM={Ft(300)}\t@ALG_OrderState:Text=",
+                $"110\tDuct\tName=Rectangular Duct\tCategory=OST_DuctCurves\tType=101\tLevel=100\tCurve=0,0,10;{Ft(1500)},0,10\t@RBS_CURVE_WIDTH_PARAM={Ft(400)}\t@RBS_CURVE_HEIGHT_PARAM={Ft(300)}\t@ALG_OrderState:Text=\t@Section:Number=0",
+                $"111\tDuct\tName=Rectangular Duct\tCategory=OST_DuctCurves\tType=101\tLevel=100\tCurve=0,5,10;{Ft(3000)},5,10\t@RBS_CURVE_WIDTH_PARAM={Ft(400)}\t@RBS_CURVE_HEIGHT_PARAM={Ft(300)}\t@ALG_OrderState:Text=\t@Section:Number=0",
             });
             return app.OpenDocumentFile(file);
         }
 
         static ExternalCommandData Command(Document doc) =>
             (ExternalCommandData)Activator.CreateInstance(typeof(ExternalCommandData), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new UIApplication(doc.Application) }, null);
+
+        [Fact]
+        public void AFormulaConfigurationStoredInTheDocumentComputesParameterValues()
+        {
+            var app = new Application();
+            var doc = Open(app);
+            string Mark(int id) => doc.GetElement(new ElementId(id)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString();
+            var config = new CalculationConfig { Category = "OST_DuctCurves" };
+            config.Formulas.Add(new Formula { TargetParameter = "Section", Calculation = "[Width]*[Height]/1000+[Length]/1000" });
+            var configs = new ParameterCalculationConfigs();
+            configs.CalculationConfigs.Add(config);
+            using (var t = new Transaction(doc, "store"))
+            {
+                t.Start();
+                CommandHandler.WriteSettingsExtensibleStorage(doc, configs);
+                t.Commit();
+            }
+            doc.Save();
+            doc.Close(false);
+
+            // As on document open: the stored configuration is read, then the update command applies it.
+            doc = app.OpenDocumentFile(Path.Combine(dir, "plant.rvt"));
+            StaticDataStructureVM.ParameterCalculationConfigs = CommandHandler.ReadJSONFromExtensibleStorage(doc, CommandHandler.configKey);
+            CommandHandler.ApplyCalculations(Command(doc), new Belmevex.Tracker.LogManager());
+            Assert.Equal(121.5, doc.GetElement(new ElementId(110)).LookupParameter("Section").AsDouble(), 6);
+            Assert.Equal(123, doc.GetElement(new ElementId(111)).LookupParameter("Section").AsDouble(), 6);
+
+            StaticDataStructureVM.ParameterCalculationConfigs.CalculationConfigs[0].Formulas[0] = new Formula { TargetParameter = "Mark", Calculation = "[Weight]*2" };
+            var output = new StringWriter();
+            Console.SetOut(output);
+            CommandHandler.ApplyCalculations(Command(doc), new Belmevex.Tracker.LogManager());
+            Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+            Assert.Contains("The parameter Weight is not exist", output.ToString());
+            Assert.Null(Mark(110));
+        }
 
         [Fact]
         public void DuctsExportToImpAndXmlAndTheXmlImportWritesTheOrderStateBack()
