@@ -6,7 +6,10 @@ using System.Reflection;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
+using System.Diagnostics;
 using Belmevex.Suite.RVT.Modules.Prefab.Calc;
+using Belmevex.Suite.RVT.Services;
+using PrivaRo = Belmevex.Suite.RVT.Modules.Prefab.privaRo.Commands;
 using JalriTix.Calc.UI.DataStructure;
 using JalriTix.Cad.Mep.Manufacturer.Export;
 using JalriTix.Cad.Rme.MEP.privaRo;
@@ -111,6 +114,56 @@ namespace Belmevex.Suite.Tests
             var command = Command(doc);
             Assert.Equal(Result.Succeeded, new privaRoExportworker().ExecuteImport(command, "", FileFormat.IMPXML, new Belmevex.Tracker.LogManager()));
             Assert.Equal("CADexported", doc.GetElement(new ElementId(111)).LookupParameter("ALG_OrderState").AsString());
+        }
+
+        /// <summary>Runs a command's work behind its licence gate.</summary>
+        static Result Run(IExternalCommand command, ExternalCommandData data) =>
+            (Result)command.GetType().GetMethod("ExecuteImplementation", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(command, new object[] { data, "", new ElementSet() });
+
+        static void Kernel()
+        {
+            if (!IoC.Kernel.GetModules().Any()) IoC.Initialize();
+        }
+
+        [Fact]
+        public void AttachParametersBindsThePrivaRoAndVobParameters()
+        {
+            Kernel();
+            // SharedParams reads the shipped file from Content beside the library's folder, as loaded (the runner's shadow copy).
+            var rme = typeof(SharedParams).Assembly;
+            string name = "Revit_Gemeinsame_Parameter_BuYL.txt", content = Path.Combine(Path.GetDirectoryName(rme.Location), "..", "Content");
+            Directory.CreateDirectory(content);
+            File.Copy(Path.Combine(Path.GetDirectoryName(new Uri(rme.CodeBase).LocalPath), "..", "Content", name), Path.Combine(content, name), true);
+            var app = new Application { SharedParametersFilename = Path.Combine(dir, "user.txt") };
+            File.WriteAllText(app.SharedParametersFilename, "");
+            string file = Path.Combine(dir, "bare.rvt");
+            File.WriteAllLines(file, new[] { "101\tDuctType\tName=Rectangular Duct", "110\tDuct\tCategory=OST_DuctCurves\tType=101\tCurve=0,0,10;5,0,10" });
+            var doc = app.OpenDocumentFile(file);
+            Assert.Equal(Result.Succeeded, Run(new PrivaRo.privaRoCommandCreateParameters(), Command(doc)));
+            Assert.NotNull(doc.GetElement(new ElementId(110)).LookupParameter("ALG_OrderState"));
+            Assert.NotNull(doc.GetElement(new ElementId(110)).LookupParameter(SharedParams.m_VOBArea));
+        }
+
+        /// <summary>The running part-mapping programs (under Mono a program's process is Mono's, its command line names the program).</summary>
+        static Process[] Mappers() => Process.GetProcesses().Where(p =>
+        {
+            try { return p.ProcessName.StartsWith("JalriTix.Cad.privaRo.Mapper") || File.ReadAllText($"/proc/{p.Id}/cmdline").Contains("JalriTix.Cad.privaRo.Mapper.exe"); }
+            catch (Exception) { return false; }
+        }).ToArray();
+
+        [Fact]
+        public void TheMapperStartsBesideTheAddin()
+        {
+            Kernel();
+            // The runner loads each assembly from its own shadow copy: the program and its libraries go beside the add-in there.
+            var addin = typeof(PrivaRo).Assembly;
+            foreach (string file in new[] { "JalriTix.Cad.privaRo.Mapper.exe", "JalriTix.dll", "JalriTix.Localizator.Translation.dll" })
+                File.Copy(Path.Combine(Path.GetDirectoryName(new Uri(addin.CodeBase).LocalPath), file), Path.Combine(Path.GetDirectoryName(addin.Location), file), true);
+            var before = Mappers();
+            Assert.Equal(Result.Succeeded, Run(new PrivaRo.privaRoCommandMapper(), Command(Open(new Application()))));
+            var started = Mappers().Where(p => !before.Any(q => q.Id == p.Id)).ToList();
+            Assert.Single(started);
+            started[0].Kill();
         }
     }
 }
