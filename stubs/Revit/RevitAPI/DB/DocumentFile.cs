@@ -292,10 +292,7 @@ namespace Autodesk.Revit.DB
             switch (f.ContainerType)
             {
                 case ContainerType.Array: return string.Join(",", ((System.Collections.IEnumerable)v).Cast<object>().Select(Scalar));
-                case ContainerType.Map:
-                    var pairs = new List<string>();
-                    foreach (System.Collections.DictionaryEntry d in (System.Collections.IDictionary)v) pairs.Add(Scalar(d.Key) + ":" + Scalar(d.Value));
-                    return string.Join(",", pairs);
+                case ContainerType.Map: var m = (System.Collections.IDictionary)v; return string.Join(",", m.Keys.Cast<object>().Select(k => Scalar(k) + ":" + Scalar(m[k])));
                 default: return Scalar(v);
             }
         }
