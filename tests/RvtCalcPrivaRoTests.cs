@@ -8,7 +8,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using System.Diagnostics;
 using Belmevex.Suite.RVT.Modules.Prefab.Calc;
-using Belmevex.Suite.RVT.Services;
 using PrivaRo = Belmevex.Suite.RVT.Modules.Prefab.privaRo.Commands;
 using JalriTix.Calc.UI.DataStructure;
 using JalriTix.Cad.Mep.Manufacturer.Export;
@@ -21,6 +20,7 @@ using Xunit;
 namespace Belmevex.Suite.Tests
 {
     /// <summary>The add-in's Calc and duct prefabrication (privaRo) panels, behind the licence gate.</summary>
+    [Collection("LicenseServer")]
     public class RvtCalcPrivaRoTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "RvtCalcPrivaRo" + Guid.NewGuid().ToString("N"));
@@ -52,6 +52,30 @@ namespace Belmevex.Suite.Tests
 
         static ExternalCommandData Command(Document doc) =>
             (ExternalCommandData)Activator.CreateInstance(typeof(ExternalCommandData), BindingFlags.NonPublic | BindingFlags.Instance, null, new object[] { new UIApplication(doc.Application) }, null);
+
+        [Fact]
+        public void HostRunsTheCalcAndPrivaRoCommandsOnlyToTheLicenceGate()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory, manifest = Path.Combine(dir, "suite.addin"), saved = Path.Combine(dir, "saved.rvt");
+            File.WriteAllText(manifest, $"<RevitAddIns><AddIn Type=\"Application\"><Assembly>{Path.Combine(bin, "Belmevex.Suite.RVT.dll")}</Assembly><FullClassName>Belmevex.Suite.RVT.AddinInterface</FullClassName></AddIn></RevitAddIns>");
+            string file = Path.Combine(dir, "bare.rvt");
+            File.WriteAllLines(file, new[] { "101\tDuctType\tName=Rectangular Duct", "110\tDuct\tCategory=OST_DuctCurves\tType=101\tCurve=0,0,10;5,0,10" });
+            string commands = string.Join(" ", new[] { "Calc.Commands+UpdateCmd", "privaRo.Commands+privaRoCommandCreateParameters", "privaRo.Commands+privaRoCommandIMPXmlImport", "privaRo.Commands+privaRoCommandMapper" }.Select(c => "Belmevex.Suite.RVT.Modules.Prefab." + c));
+            var before = Mappers();
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            var psi = new ProcessStartInfo(mono ? "mono" : Path.Combine(bin, "RevitHost.exe"), (mono ? $"\"{Path.Combine(bin, "RevitHost.exe")}\" " : "") + $"\"{manifest}\" --open \"{file}\" {commands} --save \"{saved}\"")
+            { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = dir };
+            string output;
+            using (var p = Process.Start(psi))
+            {
+                output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+            }
+
+            Assert.Contains("Command: Belmevex.Suite.RVT.Modules.Prefab.privaRo.Commands+privaRoCommandMapper", output);
+            Assert.Null(new Application().OpenDocumentFile(saved).GetElement(new ElementId(110)).LookupParameter("ALG_OrderState"));
+            Assert.Empty(Mappers().Where(p => !before.Any(q => q.Id == p.Id)));
+        }
 
         [Fact]
         public void AFormulaConfigurationStoredInTheDocumentComputesParameterValues()
@@ -120,15 +144,17 @@ namespace Belmevex.Suite.Tests
         static Result Run(IExternalCommand command, ExternalCommandData data) =>
             (Result)command.GetType().GetMethod("ExecuteImplementation", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(command, new object[] { data, "", new ElementSet() });
 
-        static void Kernel()
+        /// <summary>The add-in started once in this process (its services: the commands log through them).</summary>
+        static void Started()
         {
-            if (!IoC.Kernel.GetModules().Any()) IoC.Initialize();
+            var started = typeof(RvtPluginTests).GetField("Started", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            started.GetType().GetProperty("Value").GetValue(started);
         }
 
         [Fact]
         public void AttachParametersBindsThePrivaRoAndVobParameters()
         {
-            Kernel();
+            Started();
             // SharedParams reads the shipped file from Content beside the library's folder, as loaded (the runner's shadow copy).
             var rme = typeof(SharedParams).Assembly;
             string name = "Revit_Gemeinsame_Parameter_BuYL.txt", content = Path.Combine(Path.GetDirectoryName(rme.Location), "..", "Content");
@@ -154,7 +180,7 @@ namespace Belmevex.Suite.Tests
         [Fact]
         public void TheMapperStartsBesideTheAddin()
         {
-            Kernel();
+            Started();
             // The runner loads each assembly from its own shadow copy: the program and its libraries go beside the add-in there.
             var addin = typeof(PrivaRo).Assembly;
             foreach (string file in new[] { "JalriTix.Cad.privaRo.Mapper.exe", "JalriTix.dll", "JalriTix.Localizator.Translation.dll" })
