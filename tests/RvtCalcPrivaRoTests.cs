@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -6,9 +7,7 @@ using System.Reflection;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using System.Diagnostics;
 using Belmevex.Suite.RVT.Modules.Prefab.Calc;
-using PrivaRo = Belmevex.Suite.RVT.Modules.Prefab.privaRo.Commands;
 using JalriTix.Calc.UI.DataStructure;
 using JalriTix.Cad.Mep.Manufacturer.Export;
 using JalriTix.Cad.Rme.MEP.privaRo;
@@ -16,6 +15,7 @@ using JalriTix.Cad.Rme.Params;
 using JalriTix.LogManager;
 using JalriTix.Mathematics.Units;
 using Xunit;
+using PrivaRo = Belmevex.Suite.RVT.Modules.Prefab.privaRo.Commands;
 
 namespace Belmevex.Suite.Tests
 {
