@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Autodesk.Aec.PropertyData.DatabaseServices;
@@ -151,16 +150,10 @@ namespace Belmevex.Suite.Tests
             var (doc, _, sensor) = CafmDrawing();
             string file = Temp(".dwg"), csv = Temp(".csv"), bin = AppDomain.CurrentDomain.BaseDirectory;
             doc.Database.SaveAs(file, DwgVersion.Current);
-            var psi = new ProcessStartInfo("mono", $"\"{Path.Combine(bin, "AcadHost.exe")}\" \"{Path.Combine(bin, "Belmevex.Suite.ACD.dll")}\" --open \"{file}\" --input \"{csv}\" BelmevexSuiteCAFMBlockExtract")
-            { UseShellExecute = false, RedirectStandardOutput = true };
-            using (var p = Process.Start(psi))
-            {
-                string output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                Assert.True(p.ExitCode == 0, output);
-                Assert.Contains("Initializing Belmevex Suite for AutoCAD MEP", output);
-                Assert.Contains("Idle handler failed: System.IO.FileNotFoundException", output);
-            }
+            var (output, exitCode) = HostProgram.Run("AcadHost.exe", $"\"{Path.Combine(bin, "Belmevex.Suite.ACD.dll")}\" --open \"{file}\" --input \"{csv}\" BelmevexSuiteCAFMBlockExtract", Path.GetDirectoryName(file));
+            Assert.True(exitCode == 0, output);
+            Assert.Contains("Initializing Belmevex Suite for AutoCAD MEP", output);
+            Assert.Contains("Idle handler failed: System.IO.FileNotFoundException", output);
             Assert.Equal(sensor.Handle + ",Sensor,\"CO2, wall\"", File.ReadAllLines(csv)[1]);
             File.Delete(file);
             File.Delete(csv);

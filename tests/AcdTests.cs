@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -289,21 +288,9 @@ namespace Belmevex.Suite.Tests
         {
             string file = Save("hosted.dwg", (db, tr, ms) => { AddLayer(db, tr, "Walls"); AddLayer(db, tr, "Base$0$Walls"); });
             string bin = AppDomain.CurrentDomain.BaseDirectory;
-            bool mono = Type.GetType("Mono.Runtime") != null;
             string args = $"\"{Path.Combine(bin, "AcadTestPlugin.dll")}\" --open \"{file}\" --input A_ ACDLAYERPREFIX ACDPREFIXSENT --save";
-            var psi = new ProcessStartInfo(mono ? "mono" : Path.Combine(bin, "AcadHost.exe"), (mono ? $"\"{Path.Combine(bin, "AcadHost.exe")}\" " : "") + args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                WorkingDirectory = dir
-            };
-            string output;
-            using (var p = Process.Start(psi))
-            {
-                output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                Assert.True(p.ExitCode == 0, output);
-            }
+            var (output, exitCode) = HostProgram.Run("AcadHost.exe", args, dir);
+            Assert.True(exitCode == 0, output);
 
             Assert.Contains("AcadTestPlugin initialized", output);
             Assert.Contains("Enter Prefix for all Layers: Sent_", output);

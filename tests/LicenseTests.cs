@@ -69,12 +69,12 @@ namespace Belmevex.Suite.Tests
             var manager = new LicenseManager();
             bool fetched = false;
             manager.LicensesFetched += (s, e) => fetched = true;
-            manager.GetLicences(Module.pipefabrication.ToString()).Wait();
+            manager.GetLicences(Module.prefabsuite.ToString()).Wait();
 
             Assert.True(fetched);
             Assert.False(manager.IsOffline());
             Assert.Empty(manager.GetLicenseInfo());
-            Assert.False(manager.Licenced(Module.pipefabrication, "Unix"));
+            Assert.False(manager.Licenced(Module.prefabsuite, "Unix"));
         }
 
         [Fact]

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.ObjectModel;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -151,21 +150,9 @@ namespace Belmevex.Suite.Tests
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory;
             string saved = Path.Combine(dir, "marked.rvt");
-            bool mono = Type.GetType("Mono.Runtime") != null;
             string args = $"\"{Path.Combine(bin, "RevitTestPlugin.addin")}\" --open \"{Path.Combine(bin, "TestModel.rvt")}\" --pick \"110,111,120\" RevitTestPlugin.MarkCommand --save \"{saved}\"";
-            var psi = new ProcessStartInfo(mono ? "mono" : Path.Combine(bin, "RevitHost.exe"), (mono ? $"\"{Path.Combine(bin, "RevitHost.exe")}\" " : "") + args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                WorkingDirectory = dir
-            };
-            string output;
-            using (var p = Process.Start(psi))
-            {
-                output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-                Assert.True(p.ExitCode == 0, output);
-            }
+            var (output, exitCode) = HostProgram.Run("RevitHost.exe", args, dir);
+            Assert.True(exitCode == 0, output);
 
             Assert.Contains("Button: Mark pipework -> RevitTestPlugin.MarkCommand", output);
             Assert.Contains("120 cannot be picked", output);

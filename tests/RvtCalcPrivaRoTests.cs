@@ -62,15 +62,7 @@ namespace Belmevex.Suite.Tests
             File.WriteAllLines(file, new[] { "101\tDuctType\tName=Rectangular Duct", "110\tDuct\tCategory=OST_DuctCurves\tType=101\tCurve=0,0,10;5,0,10" });
             string commands = string.Join(" ", new[] { "Calc.Commands+UpdateCmd", "privaRo.Commands+privaRoCommandCreateParameters", "privaRo.Commands+privaRoCommandIMPXmlImport", "privaRo.Commands+privaRoCommandMapper" }.Select(c => "Belmevex.Suite.RVT.Modules.Prefab." + c));
             var before = Mappers();
-            bool mono = Type.GetType("Mono.Runtime") != null;
-            var psi = new ProcessStartInfo(mono ? "mono" : Path.Combine(bin, "RevitHost.exe"), (mono ? $"\"{Path.Combine(bin, "RevitHost.exe")}\" " : "") + $"\"{manifest}\" --open \"{file}\" {commands} --save \"{saved}\"")
-            { UseShellExecute = false, RedirectStandardOutput = true, WorkingDirectory = dir };
-            string output;
-            using (var p = Process.Start(psi))
-            {
-                output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-            }
+            string output = HostProgram.Run("RevitHost.exe", $"\"{manifest}\" --open \"{file}\" {commands} --save \"{saved}\"", dir).Output;
 
             Assert.Contains("Command: Belmevex.Suite.RVT.Modules.Prefab.privaRo.Commands+privaRoCommandMapper", output);
             Assert.Null(new Application().OpenDocumentFile(saved).GetElement(new ElementId(110)).LookupParameter("ALG_OrderState"));

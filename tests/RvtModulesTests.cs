@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -80,21 +79,9 @@ namespace Belmevex.Suite.Tests
         {
             string bin = AppDomain.CurrentDomain.BaseDirectory, saved = Path.Combine(dir, "saved.rvt");
             Open(new Application(), "110\tWall\tCategory=OST_Walls\tLevel=100\tCurve=0,5,0;20,5,0", Duct(120, "5,0,4;5,10,4"));
-            bool mono = Type.GetType("Mono.Runtime") != null;
             string args = $"\"{Path.Combine(bin, "Belmevex.Suite.RVT.addin")}\" --open \"{Path.Combine(dir, "model.rvt")}\" --pick 120 --save \"{saved}\" " +
                 "Belmevex.Suite.RVT.Modules.PfvManager.Commands+PlacePfVSlaveWallCmd Belmevex.Suite.RVT.Modules.AIA.Commands+AIAShowClassifierWindow";
-            var psi = new ProcessStartInfo(mono ? "mono" : Path.Combine(bin, "RevitHost.exe"), (mono ? $"\"{Path.Combine(bin, "RevitHost.exe")}\" " : "") + args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                WorkingDirectory = dir
-            };
-            string output;
-            using (var p = Process.Start(psi))
-            {
-                output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-            }
+            string output = HostProgram.Run("RevitHost.exe", args, dir).Output;
 
             Assert.Contains("Panel: PfV Manager", output);
             Assert.Contains("Command: Belmevex.Suite.RVT.Modules.AIA.Commands+AIAShowClassifierWindow", output);

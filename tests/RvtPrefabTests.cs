@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -167,20 +166,8 @@ namespace Belmevex.Suite.Tests
             File.WriteAllText(manifest, "<RevitAddIns>" + App("Belmevex.Suite.RVT.dll", "Belmevex.Suite.RVT.AddinInterface", "6F1D2C3B-8A47-4E59-B0C1-2D3E4F5A6B7C")
                 + App("RevitTestPlugin.dll", "RevitTestPlugin.Plugin", "6f1e2a3b-4c5d-4e6f-8a9b-0c1d2e3f4a5b") + "</RevitAddIns>");
             string commands = "Belmevex.Suite.RVT.Modules.Prefab.Prefabrication.Commands+HangersCmd Belmevex.Suite.RVT.Modules.Prefab.Prefabrication.Commands+PrefabricationExporterCmd RevitTestPlugin.MarkCommand";
-            bool mono = Type.GetType("Mono.Runtime") != null;
             string args = $"\"{manifest}\" --open \"{Model()}\" --pick 110 {commands} --save \"{saved}\"";
-            var psi = new ProcessStartInfo(mono ? "mono" : Path.Combine(bin, "RevitHost.exe"), (mono ? $"\"{Path.Combine(bin, "RevitHost.exe")}\" " : "") + args)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                WorkingDirectory = dir
-            };
-            string output;
-            using (var p = Process.Start(psi))
-            {
-                output = p.StandardOutput.ReadToEnd();
-                p.WaitForExit();
-            }
+            string output = HostProgram.Run("RevitHost.exe", args, dir).Output;
 
             // behind the gate the hanger command would first ask for the dummy boxes, the export report its failure
             Assert.Contains("Command: Belmevex.Suite.RVT.Modules.Prefab.Prefabrication.Commands+HangersCmd", output);

@@ -52,8 +52,6 @@ namespace LicenseManagement.ApiClient.Module
         AIA,
         [Display(Name = "AIA Editor", GroupName = "Revit")]
         AIAEditor,
-        [Display(Name = "Default", GroupName = "Revit")]
-        DEFAULT,
         [Display(Name = "Pfv Manager", GroupName = "Revit")]
         PfvManager,
         [Display(Name = "Prefab", GroupName = "Revit")]
@@ -62,10 +60,6 @@ namespace LicenseManagement.ApiClient.Module
         Belmevex_Prefab,
         [Display(Name = "MEP Station V2", GroupName = "Revit")]
         MEPStationV2,
-        [Display(Name = "MEP Cutouts", GroupName = "Revit")]
-        Mepcutouts,
-        [Display(Name = "Pipe Fabrication", GroupName = "Revit")]
-        pipefabrication,
         [Display(Name = "Calc", GroupName = "Revit")]
         calc,
         /// <summary>

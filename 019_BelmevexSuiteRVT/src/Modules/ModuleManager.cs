@@ -189,7 +189,7 @@ namespace Belmevex.Suite.RVT.Modules
             if (Settings.Default.VisibleModules.Count > 0)
             {
                 RibbonUtils.SetVisibility(PipeFabricationPanel, Module.prefabsuite);
-                // The Calc and Privaro panels follow the pipefabrication module's visibility
+                // The Calc and Privaro panels follow the prefabsuite module's visibility
                 // rather than a module of their own.
                 RibbonUtils.SetVisibility(CalcPanel, Module.prefabsuite);
                 RibbonUtils.SetVisibility(PrivaroPanel, Module.prefabsuite);
