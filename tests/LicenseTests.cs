@@ -58,7 +58,7 @@ namespace Belmevex.Suite.Tests
             this.fixture = fixture;
         }
 
-        [Module(Module.PfvManager)]
+        [Module(Module.pfvmanager)]
         private class PfvCommand
         {
         }
@@ -100,7 +100,7 @@ namespace Belmevex.Suite.Tests
         public void GetModuleReadsTheModuleAttribute()
         {
             var manager = new LicenseManager();
-            Assert.Equal(Module.PfvManager, manager.GetModule(typeof(PfvCommand)));
+            Assert.Equal(Module.pfvmanager, manager.GetModule(typeof(PfvCommand)));
             Assert.Equal(Module.Invalid, manager.GetModule(typeof(LicenseTests)));
         }
 

@@ -47,19 +47,7 @@ namespace LicenseManagement.ApiClient.Module
         [Display(Name = "ACA Utils", GroupName= "AutoCAD")]
         acautils,
 
-        // The names the Revit add-in tags its commands with; appended, so the numbers above stay.
-        [Display(Name = "AIA", GroupName = "Revit")]
-        AIA,
-        [Display(Name = "AIA Editor", GroupName = "Revit")]
-        AIAEditor,
-        [Display(Name = "Pfv Manager", GroupName = "Revit")]
-        PfvManager,
-        [Display(Name = "Prefab", GroupName = "Revit")]
-        Prefab,
-        [Display(Name = "Belmevex Prefab", GroupName = "Revit")]
-        Belmevex_Prefab,
-        [Display(Name = "MEP Station V2", GroupName = "Revit")]
-        MEPStationV2,
+        // The module CommandBase of the Revit add-in compares with; appended, so the numbers above stay.
         [Display(Name = "Calc", GroupName = "Revit")]
         calc,
         /// <summary>

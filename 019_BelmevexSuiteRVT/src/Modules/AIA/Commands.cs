@@ -294,7 +294,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA
         }
 
 
-        [Module(LicenseManagement.ApiClient.Module.Module.AIA)]
+        [Module(LicenseManagement.ApiClient.Module.Module.aiaeditor)]
         [Transaction(TransactionMode.Manual)]
         public class AIAShowSettings : CommandBase
         {
@@ -320,7 +320,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA
             }
         }
 
-        [Module(LicenseManagement.ApiClient.Module.Module.AIA)]
+        [Module(LicenseManagement.ApiClient.Module.Module.aiaeditor)]
         [Transaction(TransactionMode.Manual)]
         public class AIAShowPropertyWindow : CommandBase
         {
@@ -341,7 +341,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA
             }
         }
 
-        [Module(LicenseManagement.ApiClient.Module.Module.AIA)]
+        [Module(LicenseManagement.ApiClient.Module.Module.aiaeditor)]
         [Transaction(TransactionMode.Manual)]
         public class AIAShowDockableWindow : CommandBase
         {
@@ -377,7 +377,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA
             }
         }
 
-        [Module(LicenseManagement.ApiClient.Module.Module.AIA)]
+        [Module(LicenseManagement.ApiClient.Module.Module.aiaeditor)]
         [Transaction(TransactionMode.Manual)]
         public class AIAShowClassifierWindow : CommandBase
         {
@@ -402,7 +402,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA
         }
 
 
-        [Module(LicenseManagement.ApiClient.Module.Module.AIA)]
+        [Module(LicenseManagement.ApiClient.Module.Module.aiaeditor)]
         [Transaction(TransactionMode.ReadOnly)]
         public class AIASelectionChanged : CommandBase
         {

@@ -8,7 +8,7 @@ using static Belmevex.Suite.RVT.Modules.AIA.Commands;
 
 namespace Belmevex.Suite.RVT.Modules.AIA
 {
-    [Module(LicenseManagement.ApiClient.Module.Module.AIA)]
+    [Module(LicenseManagement.ApiClient.Module.Module.aiaeditor)]
     internal class Ribbon : PluginBase
     {
         public Ribbon()

@@ -28,7 +28,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
     internal class Commands
     {
 
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.PfvManager)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.pfvmanager)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class SetPfvCalc : CommandBase
@@ -59,7 +59,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
 
         }
 
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.PfvManager)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.pfvmanager)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class SetPfvSettings : CommandBase
@@ -133,7 +133,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
             }
         }
 
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.PfvManager)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.pfvmanager)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class PlacePfVSlaveWallCmd : CommandBase
@@ -163,7 +163,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
 
         }
 
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.PfvManager)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.pfvmanager)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class PlacePfVSlitFloorCmd : CommandBase
@@ -193,7 +193,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
 
         }
 
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.PfvManager)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.pfvmanager)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class PlacePfVSlitWallCmd : CommandBase
@@ -223,7 +223,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
 
         }
 
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.PfvManager)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.pfvmanager)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class PlacePfVSlaveFloorCmd : CommandBase
@@ -247,7 +247,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
 
         }
 
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.PfvManager)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.pfvmanager)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class PlacePfVMasterWallCmd : CommandBase
@@ -277,7 +277,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
                 return res;
             }
         }
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.PfvManager)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.pfvmanager)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class PlacePfVMasterFloorCmd : CommandBase
@@ -307,7 +307,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
                 return res;
             }
         }
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.PfvManager)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.pfvmanager)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class PlaceAECCutoutCmd : CommandBase
@@ -338,7 +338,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
             }
         }
 
-        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.PfvManager)]
+        [ModuleAttribute(LicenseManagement.ApiClient.Module.Module.pfvmanager)]
         [Transaction(TransactionMode.Manual)]
         [Regeneration(RegenerationOption.Manual)]
         public class PlacePfVSlaveWallAutomaticCmd : CommandBase

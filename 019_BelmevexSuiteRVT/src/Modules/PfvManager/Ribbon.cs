@@ -13,7 +13,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
     /// The module attribute ties this ribbon to a licensed module, so its buttons belong to that
     /// module's entitlement rather than the whole suite.
     /// </summary>
-    [Module(LicenseManagement.ApiClient.Module.Module.PfvManager)]
+    [Module(LicenseManagement.ApiClient.Module.Module.pfvmanager)]
     internal class Ribbon : PluginBase
     {
         /// <summary>

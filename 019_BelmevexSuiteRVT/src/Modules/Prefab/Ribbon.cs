@@ -20,7 +20,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab
     /// at all. A failure in one Create method does not stop the others, except in
     /// CreateprivaRoRibbon, which has no catch of its own.
     /// </summary>
-    [Module(Module.MEPStationV2)]
+    [Module(Module.prefabsuite)]
     class Ribbon : PluginBase
     {
         internal Ribbon()

@@ -77,7 +77,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA.Utils
         }
     }
 
-    [Module(LicenseManagement.ApiClient.Module.Module.AIAEditor)]
+    [Module(LicenseManagement.ApiClient.Module.Module.aiaeditor)]
     internal class SelectionChangedHandler
     {
         internal static UIDocument CurrentDoc { get; set; }

@@ -16,7 +16,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Calc
         /// <summary>
         /// Sets up calc configuration. Requires calc configuration extension license.
         /// </summary>
-        [Module(Module.Belmevex_Prefab)]
+        [Module(Module.prefabsuite)]
         [Transaction(TransactionMode.Manual)]
         public class FormulaConfigurationCmd : CommandBase
         {
@@ -41,7 +41,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Calc
         /// <summary>
         /// Applies the calc in the calc configuration.
         /// </summary>
-        [Module(Module.Belmevex_Prefab)]
+        [Module(Module.prefabsuite)]
         [Transaction(TransactionMode.Manual)]
         public class UpdateCmd : CommandBase
         {

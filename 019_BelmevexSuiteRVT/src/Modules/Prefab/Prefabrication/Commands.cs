@@ -29,7 +29,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
 {
     public class Commands
     {
-        [Module(LicenseManagement.ApiClient.Module.Module.Prefab)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         [Transaction(TransactionMode.Manual)]
         public class PrefabricationExporterCmd : CommandBase
         {
@@ -64,7 +64,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
             }
         }
 
-        [Module(LicenseManagement.ApiClient.Module.Module.Prefab)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         [Transaction(TransactionMode.Manual)]
         public class ImportIfcPipesCmd : CommandBase
         {
@@ -86,7 +86,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
             }
         }
 
-        [Module(LicenseManagement.ApiClient.Module.Module.Prefab)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         [Transaction(TransactionMode.Manual)]
         public class PrefabJobsConfigurationCmd : CommandBase
         {
@@ -113,7 +113,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
             }
         }
 
-        [Module(LicenseManagement.ApiClient.Module.Module.Prefab)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         [Transaction(TransactionMode.Manual)]
         public class PrefabCutterCmd : CommandBase
         {
@@ -142,7 +142,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
             }
         }
 
-        [Module(LicenseManagement.ApiClient.Module.Module.Prefab)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         [Transaction(TransactionMode.Manual)]
         public class HangersCmd : CommandBase
         {
@@ -182,7 +182,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Prefabrication
             }
         }
 
-        [Module(LicenseManagement.ApiClient.Module.Module.Prefab)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         [Transaction(TransactionMode.Manual)]
         public class HangersFamilyConfiguratorCmd : CommandBase
         {

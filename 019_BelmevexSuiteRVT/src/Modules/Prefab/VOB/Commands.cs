@@ -21,7 +21,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.VOB
     /// </summary>
     class Commands
     {
-        [Module(LicenseManagement.ApiClient.Module.Module.Prefab)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         [Transaction(TransactionMode.Manual)]
 		public class VOBSettingsCommand : CommandBase
 		{
@@ -37,7 +37,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.VOB
             }
         }
 
-        [Module(LicenseManagement.ApiClient.Module.Module.Prefab)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         [Transaction(TransactionMode.Manual)]
         public class VOBLengthManual : CommandBase
         {
@@ -91,7 +91,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.VOB
                 return res;
             }
         }
-        [Module(LicenseManagement.ApiClient.Module.Module.Prefab)]
+        [Module(LicenseManagement.ApiClient.Module.Module.prefabsuite)]
         [Transaction(TransactionMode.Manual)]
         public class VOBAreaManual : CommandBase
 		{
