@@ -11,26 +11,13 @@ namespace JalriTix.Cad.Rme.MEP.Vob
     /// fittings: the duct's outer surface, perimeter times axis length; a fitting's largest
     /// connector perimeter times the sum of its connectors' distances from its insertion point.
     /// </summary>
-    public class UpdaterVOBAreaDuct : IUpdater
+    public class UpdaterVOBAreaDuct : VobUpdater
     {
-        private const string _name = "UpdaterVOBAreaDuct";
-        private static readonly Guid updaterGuid = new Guid("8D3B1F2A-6E47-4B0C-A9F5-1C2E3D4B5A69");
-        private readonly UpdaterId _updaterId;
-        private readonly bool _isActive;
-
-        public UpdaterVOBAreaDuct(AddInId id, bool isActive)
+        public UpdaterVOBAreaDuct(AddInId id, bool isActive) : base(id, new Guid("8D3B1F2A-6E47-4B0C-A9F5-1C2E3D4B5A69"), "UpdaterVOBAreaDuct", isActive)
         {
-            _updaterId = new UpdaterId(id, updaterGuid);
-            _isActive = isActive;
         }
 
-        public void Execute(UpdaterData data)
-        {
-            if (_isActive)
-            {
-                ExecuteAreaCalc(data.GetDocument(), data.GetAddedElementIds().Concat(data.GetModifiedElementIds()).ToList());
-            }
-        }
+        protected override void Calculate(Document doc, List<ElementId> ids) => ExecuteAreaCalc(doc, ids);
 
         /// <summary>
         /// Writes the area into each element that has the parameter; the caller has a transaction
@@ -70,13 +57,5 @@ namespace JalriTix.Cad.Rme.MEP.Vob
         {
             return connector.Shape == ConnectorProfileType.Round ? 2 * Math.PI * connector.Radius : 2 * (connector.Width + connector.Height);
         }
-
-        public string GetAdditionalInformation() => _name;
-
-        public ChangePriority GetChangePriority() => ChangePriority.MEPFixtures;
-
-        public UpdaterId GetUpdaterId() => _updaterId;
-
-        public string GetUpdaterName() => _name;
     }
 }

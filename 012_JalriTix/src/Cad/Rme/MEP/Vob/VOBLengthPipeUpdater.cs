@@ -10,26 +10,13 @@ namespace JalriTix.Cad.Rme.MEP.Vob
     /// Dynamic model updater writing the VOB length (ALG_VOBLength) of added and changed pipes and
     /// ducts: the length of the element's axis, up to the insertion points of the fittings at its ends.
     /// </summary>
-    public class VOBLengthPipeUpdater : IUpdater
+    public class VOBLengthPipeUpdater : VobUpdater
     {
-        private const string _name = "VOBLengthPipeUpdater";
-        private static readonly Guid updaterGuid = new Guid("5C0E6E1B-2F4A-4C5E-9E1D-3B8A7C2D4F61");
-        private readonly UpdaterId _updaterId;
-        private readonly bool _isActive;
-
-        public VOBLengthPipeUpdater(AddInId id, bool isActive)
+        public VOBLengthPipeUpdater(AddInId id, bool isActive) : base(id, new Guid("5C0E6E1B-2F4A-4C5E-9E1D-3B8A7C2D4F61"), "VOBLengthPipeUpdater", isActive)
         {
-            _updaterId = new UpdaterId(id, updaterGuid);
-            _isActive = isActive;
         }
 
-        public void Execute(UpdaterData data)
-        {
-            if (_isActive)
-            {
-                ExecuteLengthCalc(data.GetDocument(), data.GetAddedElementIds().Concat(data.GetModifiedElementIds()).ToList());
-            }
-        }
+        protected override void Calculate(Document doc, List<ElementId> ids) => ExecuteLengthCalc(doc, ids);
 
         /// <summary>
         /// Writes the length into each element that has a location curve and the parameter; the
@@ -56,13 +43,5 @@ namespace JalriTix.Cad.Rme.MEP.Vob
                 }
             }
         }
-
-        public string GetAdditionalInformation() => _name;
-
-        public ChangePriority GetChangePriority() => ChangePriority.MEPFixtures;
-
-        public UpdaterId GetUpdaterId() => _updaterId;
-
-        public string GetUpdaterName() => _name;
     }
 }
