@@ -32,8 +32,9 @@ namespace Belmevex.Suite.Tests
         static string Ft(double mm) => (mm * Mm).ToString("R", CultureInfo.InvariantCulture);
 
         /// <summary>
-        /// A 10 ft pipe (110) ending in an elbow (112) whose insertion point lies 0.2 ft beyond the pipe's end, a second
-        /// pipe (113) beside it, a 400 x 300 duct (120) ending in a duct fitting (122), a plan view.
+        /// A 10 ft pipe (110) of a heating system (111) ending in an elbow (112) whose insertion point lies 0.2 ft beyond
+        /// the pipe's end and whose connector at the pipe names its Z length parameter (45 mm), a second pipe (113) beside
+        /// it, a 400 x 300 duct (120) ending in a duct fitting (122), a plan view.
         /// </summary>
         string Model()
         {
@@ -49,7 +50,8 @@ namespace Belmevex.Suite.Tests
                 "106\tFamily\tName=Bend\tCategory=OST_DuctFitting",
                 "107\tFamilySymbol\tName=90\tCategory=OST_DuctFitting\tFamily=106",
                 $"110\tPipe\tCategory=OST_PipeCurves\tType=101\tLevel=100\tCurve=0,0,10;10,0,10\t@RBS_PIPE_DIAMETER_PARAM={Ft(50)}\t@RBS_PIPING_SYSTEM_TYPE_PARAM=102",
-                "112\tFamilyInstance\tCategory=OST_PipeFitting\tType=105\tLevel=100\tPoint=10.2,0,10\tConnectors=10,0,10/-1,0,0;10.2,0,10.2/0,0,1\tPartType=Elbow",
+                "111\tPipingSystem\tName=Heating 1\tType=102",
+                $"112\tFamilyInstance\tCategory=OST_PipeFitting\tType=105\tLevel=100\tPoint=10.2,0,10\tConnectors=10,0,10/-1,0,0/Z_Pipe;10.2,0,10.2/0,0,1\tPartType=Elbow\t@Z_Pipe:Length={Ft(45)}",
                 $"113\tPipe\tCategory=OST_PipeCurves\tType=101\tLevel=100\tCurve=0,1,10;10,1,10\t@RBS_PIPE_DIAMETER_PARAM={Ft(50)}\t@RBS_PIPING_SYSTEM_TYPE_PARAM=102",
                 $"120\tDuct\tCategory=OST_DuctCurves\tType=103\tLevel=100\tCurve=0,5,12;10,5,12\t@RBS_CURVE_WIDTH_PARAM={Ft(400)}\t@RBS_CURVE_HEIGHT_PARAM={Ft(300)}",
                 "122\tFamilyInstance\tCategory=OST_DuctFitting\tType=107\tLevel=100\tPoint=10.5,5,12\tConnectors=10,5,12/-1,0,0;10.5,5,12.5/0,0,1\tPartType=Elbow",
@@ -143,9 +145,10 @@ namespace Belmevex.Suite.Tests
             PrefabModelHandler.WritePrefabModelToJson(components, Path.ChangeExtension(excel.FilePathGenerated, ".json"));
 
             var component = Assert.Single(components);
-            Assert.Equal((3109, 50, "Heating", "Elbow && Standard"), (component.VOBLength, component.NominalDiameter, component.System, component.PipeFitting1));
+            // the elbow's Z length, read from the parameter that its connector at the pipe names, is taken off the VOB length
+            Assert.Equal((3109, 50, "Heating", "Elbow && Standard[Z_Pipe]", 45.0, 0.0), (component.VOBLength, component.NominalDiameter, component.System, component.PipeFitting1, component.Z1, component.Z2));
             // the calculated prefab length is written back into the pipe
-            Assert.Equal(3109, Value(doc, 110, SharedParams.m_prefabLength) / Mm, 6);
+            Assert.Equal(3109 - 45, Value(doc, 110, SharedParams.m_prefabLength) / Mm, 6);
             using (var document = SpreadsheetDocument.Open(excel.FilePathGenerated, false))
             {
                 var rows = document.WorkbookPart.WorksheetParts.Single().Worksheet.Descendants<Row>().ToList();

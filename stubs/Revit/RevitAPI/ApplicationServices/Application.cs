@@ -220,7 +220,7 @@ namespace Autodesk.Revit.Creation
             doc.CheckModifiable();
             var fi = new FamilyInstance { Location = new LocationPoint(at), partType = type };
             doc.AddElement(fi);
-            fi.connectorPoints.Add((at, XYZ.BasisX)); fi.connectorPoints.Add((at, -XYZ.BasisX));
+            fi.connectorPoints.Add((at, XYZ.BasisX, "")); fi.connectorPoints.Add((at, -XYZ.BasisX, ""));
             return fi;
         }
         public Group NewGroup(ICollection<ElementId> elementIds)

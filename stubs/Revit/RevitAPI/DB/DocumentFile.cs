@@ -1,7 +1,7 @@
 // The Revit stand-in's own plain text form of a document, one element a line:
 //   <id>\t<class>\t<field>=<value>\t...\t@<parameter>=<value>\t...\t%<schema guid>=<field>=<value>|...
 // Fields: Name, Category (OST_...), Type, Level, Host, Family (of a symbol), Point/Rotation or Curve (x,y,z;x,y,z),
-// Box (min;max), Connectors (x,y,z/dx,dy,dz;...), Elevation, Path (of a link), Thickness, Width, PartType, Dims,
+// Box (min;max), Connectors (x,y,z/dx,dy,dz/description;...), Elevation, Path (of a link), Thickness, Width, PartType, Dims,
 // and for a bound parameter: Guid, ParamType, Group, Binding (Instance or Type), Categories. A parameter is named by
 // its built-in name (@ALL_MODEL_MARK), by the name it is bound under, or given with its type (@Maker:Text=...).
 // Doubles are in internal units (feet). Other lines: "units\tImperial", "schema\t<guid>\tName=..\tFields=name:container:type[:keytype]|...".
@@ -118,7 +118,7 @@ namespace Autodesk.Revit.DB
             if (kv.TryGetValue("Point", out v)) e.Location = new LocationPoint(XYZ.Parse(v)) { Rotation = kv.TryGetValue("Rotation", out var r) ? D(r) : 0 };
             if (kv.TryGetValue("Curve", out v)) { var p = v.Split(';'); e.Location = new LocationCurve(Line.CreateBound(XYZ.Parse(p[0]), XYZ.Parse(p[1]))); }
             if (kv.TryGetValue("Box", out v)) { var p = v.Split(';'); e.boxMin = XYZ.Parse(p[0]); e.boxMax = XYZ.Parse(p[1]); }
-            var connectors = kv.TryGetValue("Connectors", out v) ? v.Split(';').Select(c => { var p = c.Split('/'); return (XYZ.Parse(p[0]), p.Length > 1 ? XYZ.Parse(p[1]) : XYZ.BasisZ); }).ToList() : null;
+            var connectors = kv.TryGetValue("Connectors", out v) ? v.Split(';').Select(c => { var p = c.Split(new[] { '/' }, 3); return (XYZ.Parse(p[0]), p.Length > 1 ? XYZ.Parse(p[1]) : XYZ.BasisZ, p.Length > 2 ? Unesc(p[2]) : ""); }).ToList() : null;
             switch (e)
             {
                 case FamilySymbol s: if (kv.TryGetValue("Family", out v)) s.familyId = Id(v); break;
@@ -219,7 +219,7 @@ namespace Autodesk.Revit.DB
             if (e.Location is LocationPoint lp) { Add("Point", lp.Point.Text); if (lp.Rotation != 0) Add("Rotation", S(lp.Rotation)); }
             if (e.Location is LocationCurve lc) Add("Curve", lc.Curve.GetEndPoint(0).Text + ";" + lc.Curve.GetEndPoint(1).Text);
             if (e.boxMin != null) Add("Box", e.boxMin.Text + ";" + e.boxMax.Text);
-            string Conn(List<(XYZ, XYZ)> c) => string.Join(";", c.Select(x => x.Item1.Text + "/" + x.Item2.Text));
+            string Conn(List<(XYZ, XYZ, string)> c) => string.Join(";", c.Select(x => x.Item1.Text + "/" + x.Item2.Text + (x.Item3 == "" ? "" : "/" + Esc(x.Item3))));
             switch (e)
             {
                 case FamilySymbol s: if (s.familyId != ElementId.InvalidElementId) Add("Family", s.familyId.ToString()); break;

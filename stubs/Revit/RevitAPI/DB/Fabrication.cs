@@ -9,7 +9,7 @@ namespace Autodesk.Revit.DB
     public class FabricationPart : Element
     {
         internal FabricationPart() { }
-        internal readonly List<(XYZ, XYZ)> connectorPoints = new List<(XYZ, XYZ)>();
+        internal readonly List<(XYZ, XYZ, string)> connectorPoints = new List<(XYZ, XYZ, string)>();
         internal readonly Dictionary<string, double> dimensions = new Dictionary<string, double>();
         public ConnectorManager ConnectorManager => new ConnectorManager(this, connectorPoints);
         public int ItemCustomId { get; internal set; }

@@ -27,13 +27,13 @@ namespace Autodesk.Revit.DB
         void SetSize(BuiltInParameter p, double v) { Document.CheckModifiable(); var par = get_Parameter(p) ?? AddBuiltIn(p, 0.0); par.value = v; par.HasValue = true; Document.Changed(this, par); }
         internal override double Radius => Rectangular ? Math.Max(Width, Height) / 2 : Diameter / 2;
 
-        IEnumerable<(XYZ, XYZ)> Ends()
+        IEnumerable<(XYZ, XYZ, string)> Ends()
         {
             var c = (Location as LocationCurve)?.Curve;
             if (c == null) yield break;
             XYZ a = c.GetEndPoint(0), b = c.GetEndPoint(1), d = (b - a).Normalize();
-            yield return (a, -d);
-            yield return (b, d);
+            yield return (a, -d, "");
+            yield return (b, d, "");
         }
 
         internal override void Initialize()
@@ -95,7 +95,7 @@ namespace Autodesk.Revit.DB
     {
         internal readonly FamilyInstance owner;
         internal MEPModel(FamilyInstance owner) { this.owner = owner; }
-        public ConnectorManager ConnectorManager => new ConnectorManager(owner, owner.connectorPoints.Select(c => (c.Item1, c.Item2)));
+        public ConnectorManager ConnectorManager => new ConnectorManager(owner, owner.connectorPoints);
         public ConnectorSet ConnectorSet => ConnectorManager.Connectors;
         public ISet<ElementId> GetElectricalSystems() => new HashSet<ElementId>();
         public ElectricalSystemSet ElectricalSystems => null;
@@ -112,16 +112,16 @@ namespace Autodesk.Revit.DB
 
     public partial class FamilyInstance
     {
-        internal readonly List<(XYZ, XYZ)> connectorPoints = new List<(XYZ, XYZ)>();
+        internal readonly List<(XYZ, XYZ, string)> connectorPoints = new List<(XYZ, XYZ, string)>();
         internal PartType partType = PartType.Undefined;
     }
 
     public partial class Connector : IConnector
     {
         readonly List<(XYZ point, XYZ dir)> all;
-        internal Connector(Element owner, int id, XYZ origin, XYZ direction)
+        internal Connector(Element owner, int id, XYZ origin, XYZ direction, string description)
         {
-            Owner = owner; Id = id; Origin = origin; direction = direction ?? XYZ.BasisZ;
+            Owner = owner; Id = id; Origin = origin; direction = direction ?? XYZ.BasisZ; Description = description ?? "";
         }
         readonly XYZ direction;
         public Element Owner { get; }
@@ -146,7 +146,7 @@ namespace Autodesk.Revit.DB
         public double Radius => Sized?.Diameter / 2 ?? 0;
         public double Width => Sized?.Width ?? 0;
         public double Height => Sized?.Height ?? 0;
-        public MEPSystem MEPSystem => (Owner as MEPCurve)?.MEPSystem;
+        public MEPSystem MEPSystem => Sized?.MEPSystem;
         public bool IsConnected => AllRefs.Size > 0;
         /// <summary>The connectors of other elements at the same point.</summary>
         public ConnectorSet AllRefs
@@ -175,11 +175,11 @@ namespace Autodesk.Revit.DB
 
     public class ConnectorManager
     {
-        internal ConnectorManager(Element owner, IEnumerable<(XYZ, XYZ)> points)
+        internal ConnectorManager(Element owner, IEnumerable<(XYZ, XYZ, string)> points)
         {
             Owner = owner;
             int i = 0;
-            foreach (var p in points) Connectors.Insert(new Connector(owner, i++, p.Item1, p.Item2));
+            foreach (var p in points) Connectors.Insert(new Connector(owner, i++, p.Item1, p.Item2, p.Item3));
         }
         public Element Owner { get; }
         public ConnectorSet Connectors { get; } = new ConnectorSet();
