@@ -118,10 +118,9 @@ namespace Autodesk.Revit.DB
 
     public partial class Connector : IConnector
     {
-        readonly List<(XYZ point, XYZ dir)> all;
         internal Connector(Element owner, int id, XYZ origin, XYZ direction, string description)
         {
-            Owner = owner; Id = id; Origin = origin; direction = direction ?? XYZ.BasisZ; Description = description ?? "";
+            Owner = owner; Id = id; Origin = origin; this.direction = direction ?? XYZ.BasisZ; Description = description ?? "";
         }
         readonly XYZ direction;
         public Element Owner { get; }
