@@ -146,9 +146,11 @@ namespace JalriTix.Cad.Aca.Fm {
 									itemname = StringUtils.ReplaceInvalidCharsInBlockName(itemname,_conf.AppSettings.Settings["StringReplacement"].Value);
 									Acd.DBObjectCollection explodeOut = new DBObjectCollection();
 									e.Explode(explodeOut);
+									int blockRefCount = 0;
 									foreach (Acd.DBObject ob in explodeOut) {
 
 										if (ob.ToString().Contains("BlockReference")) {
+											blockRefCount++;
 											myBlock = ob as Acd.BlockReference;
 											Acd.BlockTableRecord rec = _tacman.GetObject(myBlock.BlockTableRecord,Acd.OpenMode.ForRead)
 													as Acd.BlockTableRecord;
@@ -172,15 +174,20 @@ namespace JalriTix.Cad.Aca.Fm {
 											}
 										}
 									}
-									// The source AEC object is erased after exploding, whether or
-									// not a block reference was found among the exploded parts.
-									e.UpgradeOpen();
-									e.Erase();
+									// The source AEC object is erased after exploding only when
+									// exactly one block reference was found and kept; otherwise it
+									// stays and no block is appended.
+									if (myBlock != null && blockRefCount == 1) {
+										e.UpgradeOpen();
+										e.Erase();
+									} else {
+										myBlock = null;
+									}
 								}
 							}
 
-							// Only the last block reference found in the exploded set is kept and
-							// appended.
+							// In explode mode a block reference is appended only when it is the
+							// single one found in the exploded set.
 							if (myBlock != null) {
 								btr.AppendEntity(myBlock);
 								trans.AddNewlyCreatedDBObject(myBlock,true);
