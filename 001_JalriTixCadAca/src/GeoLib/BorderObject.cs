@@ -6,8 +6,8 @@ using Autodesk.AutoCAD.DatabaseServices;
 namespace JalriTix.Cad.Aca.GeoLib
 {
     /// <summary>
-    /// One 2D border segment, with its end points normalised to the lower-left and upper-right
-    /// corners of its bounding box.
+    /// One 2D border segment, with its end points ordered by X, then by Y, so the stored line
+    /// keeps the segment's own position.
     /// </summary>
     public class BorderObject
     {
@@ -84,12 +84,12 @@ namespace JalriTix.Cad.Aca.GeoLib
                     Autodesk.AutoCAD.Geometry.LineSegment2d seg = (Autodesk.AutoCAD.Geometry.LineSegment2d)objDB;
                     _pSetPoints = new Autodesk.AutoCAD.Geometry.Point2dCollection();
 
-                    // Using the bound block corners makes the stored line run from the minimum
-                    // corner to the maximum corner. For a segment from (4,1) to (2,3), that gives
-                    // (2,1) to (4,3): diagonals sloping the other way are flipped, and the
-                    // original direction is lost.
-                    Autodesk.AutoCAD.Geometry.Point2d p1 = seg.BoundBlock.GetMinimumPoint();
-                    Autodesk.AutoCAD.Geometry.Point2d p2 = seg.BoundBlock.GetMaximumPoint();
+                    // The end points are ordered by X, then by Y. For a segment from (4,1) to
+                    // (2,3), that gives (2,3) to (4,1): the line itself is kept, only its
+                    // direction may be reversed.
+                    bool bInOrder = seg.StartPoint.X < seg.EndPoint.X || (seg.StartPoint.X == seg.EndPoint.X && seg.StartPoint.Y <= seg.EndPoint.Y);
+                    Autodesk.AutoCAD.Geometry.Point2d p1 = bInOrder ? seg.StartPoint : seg.EndPoint;
+                    Autodesk.AutoCAD.Geometry.Point2d p2 = bInOrder ? seg.EndPoint : seg.StartPoint;
                     _pSetPoints = new Autodesk.AutoCAD.Geometry.Point2dCollection();
                     _borderLine = new LineSegment2d(p1, p2);
 
@@ -105,8 +105,9 @@ namespace JalriTix.Cad.Aca.GeoLib
                     LineSegment2d seg = new LineSegment2d(new Autodesk.AutoCAD.Geometry.Point2d(line.StartPoint.X, line.StartPoint.Y), new Autodesk.AutoCAD.Geometry.Point2d(line.EndPoint.X, line.EndPoint.Y));
 
                     _pSetPoints = new Autodesk.AutoCAD.Geometry.Point2dCollection();
-                    Autodesk.AutoCAD.Geometry.Point2d p1 = new Autodesk.AutoCAD.Geometry.Point2d(seg.OrthoBoundBlock.GetMinimumPoint().X, seg.OrthoBoundBlock.GetMinimumPoint().Y);
-                    Autodesk.AutoCAD.Geometry.Point2d p2 = new Autodesk.AutoCAD.Geometry.Point2d(seg.OrthoBoundBlock.GetMaximumPoint().X, seg.OrthoBoundBlock.GetMaximumPoint().Y);
+                    bool bInOrder = seg.StartPoint.X < seg.EndPoint.X || (seg.StartPoint.X == seg.EndPoint.X && seg.StartPoint.Y <= seg.EndPoint.Y);
+                    Autodesk.AutoCAD.Geometry.Point2d p1 = bInOrder ? seg.StartPoint : seg.EndPoint;
+                    Autodesk.AutoCAD.Geometry.Point2d p2 = bInOrder ? seg.EndPoint : seg.StartPoint;
                     _pSetPoints = new Autodesk.AutoCAD.Geometry.Point2dCollection();
                     _borderLine = new LineSegment2d(p1, p2);
 
