@@ -22,6 +22,9 @@ namespace Autodesk.AutoCAD.Geometry
         public double X => x;
         public double Y => y;
         public static Vector2d operator /(Vector2d v, double d) => new Vector2d(v.x / d, v.y / d);
+        public double Length => Math.Sqrt(x * x + y * y);
+        public Vector2d GetNormal() => Length == 0 ? this : this / Length;
+        public double DotProduct(Vector2d v) => x * v.x + y * v.y;
     }
 
     public struct Point3d

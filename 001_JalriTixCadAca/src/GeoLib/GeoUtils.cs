@@ -297,25 +297,24 @@ namespace JalriTix.Cad.Aca.GeoLib
         }
 
         /// <summary>
-        /// Moves the start to any point lower in X or Y, otherwise the end to any point higher in X
-        /// or Y. For example, master (0,0)-(1000,0) with sub (1500,0)-(2500,0) ends as
-        /// (0,0)-(2500,0).
+        /// Moves the start to any point lying before it along the master's direction, otherwise the
+        /// end to any point lying beyond it. For example, master (0,0)-(1000,0) with sub
+        /// (1500,0)-(2500,0) ends as (0,0)-(2500,0).
         /// </summary>
         private void GetMasterExtends(NeigbourObject neighbourObj, Point2dCollection pSetMaster)
         {
+            Vector2d dir = (neighbourObj.MyEndPoint - neighbourObj.MyStartPoint).GetNormal();
             foreach (Point2d p in pSetMaster)
             {
                 // Rounding to RoundFactor keeps points that differ by drawing noise from shifting
                 // the ends.
-                if (Math.Round(p.X, this._mySettings.SettingsGeneral.RoundFactor) < Math.Round(neighbourObj.MyStartPoint.X, this._mySettings.SettingsGeneral.RoundFactor) ||
-                    Math.Round(p.Y, this._mySettings.SettingsGeneral.RoundFactor) < Math.Round(neighbourObj.MyStartPoint.Y, this._mySettings.SettingsGeneral.RoundFactor))
+                if (Math.Round((p - neighbourObj.MyStartPoint).DotProduct(dir), this._mySettings.SettingsGeneral.RoundFactor) < 0)
                 {
                     neighbourObj.SetStartPoint(p);
                 }
                 else
                 {
-                    if (Math.Round(p.X, this._mySettings.SettingsGeneral.RoundFactor) > Math.Round(neighbourObj.MyEndPoint.X, this._mySettings.SettingsGeneral.RoundFactor) ||
-                        Math.Round(p.Y, this._mySettings.SettingsGeneral.RoundFactor) > Math.Round(neighbourObj.MyEndPoint.Y, this._mySettings.SettingsGeneral.RoundFactor))
+                    if (Math.Round((p - neighbourObj.MyEndPoint).DotProduct(dir), this._mySettings.SettingsGeneral.RoundFactor) > 0)
                     {
                         neighbourObj.SetEndPoint(p);
                     }
