@@ -166,7 +166,7 @@ namespace JalriTix.Cad.Aca.GeoLib
         private double _dMinWallWith = 100;
         private double _dWallHeight = 3500;
 
-        [XmlElement]
+        [XmlIgnore]
         [ReadOnly(false)]
         [DisplayName("Maximale Wandbreite")]
         [Description("Die Breite, bis zu welcher parallele Linien als Wand interpretiert werden.")]
@@ -184,6 +184,14 @@ namespace JalriTix.Cad.Aca.GeoLib
                 return this._dMaxWallWith;
             }
 
+            set { this._dMaxWallWith = value; }
+        }
+
+        [XmlElement("MaxWallWith")]
+        [Browsable(false)]
+        public double MaxWallWithValue
+        {
+            get { return this._dMaxWallWith; }
             set { this._dMaxWallWith = value; }
         }
 
@@ -207,7 +215,7 @@ namespace JalriTix.Cad.Aca.GeoLib
             set { this._bAddMaxWallWidthTolerance = value; }
         }
 
-        [XmlElement]
+        [XmlIgnore]
         [ReadOnly(false)]
         [DisplayName("Minimale Wandbreite")]
         [Description("Die Breite, bis zu welcher parallele Linien als Wand ignoriert werden werden. Es empfiehlt sich, den Wert kleiner als die schmalste Wand zu setzen.")]
@@ -226,6 +234,14 @@ namespace JalriTix.Cad.Aca.GeoLib
                 return this._dMinWallWith;
             }
 
+            set { this._dMinWallWith = value; }
+        }
+
+        [XmlElement("MinWallWith")]
+        [Browsable(false)]
+        public double MinWallWithValue
+        {
+            get { return this._dMinWallWith; }
             set { this._dMinWallWith = value; }
         }
 
