@@ -245,11 +245,11 @@ namespace JalriTix.Cad.Aca.Property.Exchange
                                 if (valueUnit.UnitType.IsImperial == true)
                                 { // hier wird es interressant: ein Wert kann mit ' und " sein 
                                     // Matches feet and inch text. Group 2 holds the feet, group 4
-                                    // a single inch digit, and group 5 a one-digit fraction. For
+                                    // the inch digits, and group 5 a one-digit fraction. For
                                     // 5' - 3 1/2" the result is 5*12 + 3 + 0.5 = 63.5 inches.
-                                    Regex usPropPattern = new Regex(@"(([0-9]+)')*\s*-*\s*(([0-9])*\s*([0-9]/[0-9])*"")*");
+                                    Regex usPropPattern = new Regex(@"(([0-9]+)')*\s*-*\s*(([0-9]*)\s*([0-9]/[0-9])*"")*");
                                     Match m = usPropPattern.Match(dtValue);
-                                    if (m.Success == true)
+                                    if (m.Groups[1].Success || m.Groups[3].Success)
                                     {
                                         Trace.WriteLine(dtValue);
                                         Trace.WriteLine($"Feet      :\t{m.Groups[2].Value} at 2");
@@ -272,6 +272,11 @@ namespace JalriTix.Cad.Aca.Property.Exchange
                                         value = ft * 12 + dInch + dFract;
                                         SetProp(dbObj, propertySet, def, (double)valueUnit.Value, value);
                                     }
+                                    else
+                                    {
+                                        logDLG.AddLogEntry(string.Format("'{0}' can't be interpreted as double!", dtValue),
+                                           LogLevel.Warning, dbObj.Handle.ToString());
+                                    }
                                 }
                                 else if (valueUnit.UnitType.IsMetric == true)
                                 {
@@ -279,7 +284,7 @@ namespace JalriTix.Cad.Aca.Property.Exchange
                                     // culture, so "2,5 m" gives 2.5 whatever the machine's decimal
                                     // separator is. If no number is found, Parse throws, and the
                                     // catch below logs it.
-                                    Regex isNumberic = new Regex(@"(?:[0-9]+)?(?:\.[0-9]+)?(?:E-?[0-9]+)?(?=\b)", RegexOptions.Compiled);
+                                    Regex isNumberic = new Regex(@"(?:[0-9]+)?(?:\.[0-9]+)?(?:E-?[0-9]+)?(?=\b|[^0-9.])", RegexOptions.Compiled);
                                     Match mNumber = isNumberic.Match(dtValue.ToString().Replace(',', '.'));
 
                                     value = double.Parse(mNumber.ToString(), System.Globalization.CultureInfo.InvariantCulture);
@@ -318,7 +323,7 @@ namespace JalriTix.Cad.Aca.Property.Exchange
 
                             int value;
                             if (int.TryParse(dtValue, out value))
-                                SetProp(dbObj, propertySet, def, (int)valueUnit.Value, value);
+                                SetProp(dbObj, propertySet, def, Convert.ToInt32(valueUnit.Value), value);
                             else
                             {
                                 logDLG.AddLogEntry(string.Format("'{0}' can't be interpreted as int!", dtValue),
