@@ -95,8 +95,9 @@ namespace JalriTix.Cad.Aca.PropertyManager
                         // Condition values must be strings; any other type throws.
                         string strValue = (string)prop.Value;
 
-                         // result ends as the outcome of the last condition only, so an earlier
-                         // mismatch is overwritten by a later match.
+                         // Stops at the first mismatching condition, so result stays false.
+                         if (!result)
+                             break;
                          result = false;
 
                         PropertyValueUnitPair vup = ps.GetValueAndUnitAt(prop.Key);
@@ -123,14 +124,13 @@ namespace JalriTix.Cad.Aca.PropertyManager
                             continue;
                         }
 
-                        // Int32 and int are the same type; a short value throws on the unboxing
-                        // cast to int.
+                        // Int32 and int are the same type; a short value is converted to int.
                         if ((t == typeof(Int32)) || (t == typeof(int)) || (t == typeof(short)))
                         {
                             int value;
                             if (int.TryParse(strValue, out value))
                             {
-                                result = value == (int)vup.Value;
+                                result = value == Convert.ToInt32(vup.Value);
                             }
                             continue;
                         }
