@@ -54,8 +54,8 @@ namespace JalriTix.Cad.Aca.PropertyManager
 
             // The source drawing is read into a separate database with the file opened for shared
             // read, and is never shown in the editor.
-            Database fromDb = new Database();
-            
+            using (Database fromDb = new Database())
+            {
             fromDb.ReadDwgFile(sSourcefile, FileShare.Read, true, "");
 
 
@@ -97,6 +97,7 @@ namespace JalriTix.Cad.Aca.PropertyManager
                     // cannot tell a failed import from a successful one.
                     t.Abort();
                 }
+            }
             }
         }
     }
