@@ -337,12 +337,13 @@ namespace JalriTix.Cad.Aca.Tags
                 // 20 pixels per module; the image size grows with the URL length, but on metric
                 // drawings it is still drawn at the fixed size.
                 Bitmap qrCodeImage = qrCode.GetGraphic(20);
-                // Any failure is swallowed, so attaching the image afterwards may find no file.
+                // Any failure is reported and passed on, so no image is attached afterwards.
                 qrCodeImage.Save(fileNameCode, System.Drawing.Imaging.ImageFormat.Png);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCould not write code image: " + ex.Message);
+                throw;
             }
         }
         private string GetQRTagCode(string code)
