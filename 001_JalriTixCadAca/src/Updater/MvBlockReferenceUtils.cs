@@ -186,7 +186,7 @@ namespace JalriTix.Cad.Aca.Updater
                             (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForWrite, false);
                         foreach (ObjectId id in btr)
                         {
-                            Entity ent = (Entity)tr.GetObject(id, OpenMode.ForWrite);
+                            Entity ent = (Entity)tr.GetObject(id, OpenMode.ForRead);
                             if (ent is MultiViewBlockReference)
                             {
                                 MultiViewBlockReference mvbr = ent as MultiViewBlockReference;
@@ -219,7 +219,7 @@ namespace JalriTix.Cad.Aca.Updater
                     (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForRead);
                 foreach (ObjectId id in btr)
                 {
-                    Entity ent = (Entity)tr.GetObject(id, OpenMode.ForWrite);
+                    Entity ent = (Entity)tr.GetObject(id, OpenMode.ForRead);
                     if (ent is MultiViewBlockReference)
                     {
                         MultiViewBlockReference mvbr = (MultiViewBlockReference)ent;
