@@ -115,6 +115,14 @@ namespace JalriTix.Cad.Aca.Utils
             {
                 ed.WriteMessage(ex.Message);
             }
+            finally
+            {
+                if (dbSource != null)
+                {
+                    dbSource.Dispose();
+                    dbSource = null;
+                }
+            }
         }
 
         /// <summary>
