@@ -17,7 +17,11 @@ namespace JalriTix.Cad.Aca.Utils {
 		public static JalriTix.Mathematics.Units.Unit GetDrawingUnits() {
 			// Units other than millimeter, meter and centimeter fall back to millimeters.
 			JalriTix.Mathematics.Units.Unit tmp = Mathematics.Units.Unit.Millimeters;
-			Autodesk.Aec.BuiltInUnit  units = GetDrawingSetupVariables().LinearUnit;
+			Autodesk.Aec.BuiltInUnit  units;
+			using (Acd.Transaction outerTrans = Acd.HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction()) {
+				units = GetDrawingSetupVariables().LinearUnit;
+				outerTrans.Commit();
+			}
 
 			switch (units) {
 				case Autodesk.Aec.BuiltInUnit.Millimeter:
@@ -41,13 +45,14 @@ namespace JalriTix.Cad.Aca.Utils {
 		public static Aecaa.DrawingSetupVariables GetDrawingSetupVariables() {
 			Acd.Database wDb = Acd.HostApplicationServices.WorkingDatabase;
 			Acd.TransactionManager tm = wDb.TransactionManager;
-			Acd.Transaction trans = tm.StartTransaction();
+			using (Acd.Transaction trans = tm.StartTransaction()) {
 			// The false argument is passed to GetInstance so no setup variables object is created
 			// when none exists in the database.
 			Acd.ObjectId idDwgSetupVars = Aecaa.DrawingSetupVariables.GetInstance(wDb, false);
 			Aecaa.DrawingSetupVariables AECDwgSetupVar = (Aecaa.DrawingSetupVariables)tm.GetObject(idDwgSetupVars, Acd.OpenMode.ForRead);
 			trans.Commit();
 			return AECDwgSetupVar;
+			}
 		}
 	}
 }
