@@ -459,7 +459,7 @@ namespace JalriTix.Cad.Aca.Utils.Project.Manager
 
                                         foreach (DirectoryConf xrefConf in xrefConfColl)
                                         {
-                                            if (!((xrefConf != null && xrefConfFile.FullName != confFile.FullName && xrefConf.TradeDirectory != Trades.None) ||
+                                            if (!((xrefConf != null && xrefConfFile.FullName != confFile.FullName && xrefConf.TradeDirectory != Trades.None) &&
                                                   (xrefConf.TradeDirectory != Trades.Hvac || xrefConf.ConfIsActive)))
                                                 continue;
 
