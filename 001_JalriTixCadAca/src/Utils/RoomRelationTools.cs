@@ -177,7 +177,6 @@ namespace JalriTix.Cad.Aca.Utils
                             try
                             {
                                 inxyz = testCurve.GetPointAtParameter(d);
-                                d += dVal;
                             }
                             catch (System.Exception ex)
                             {
