@@ -175,8 +175,9 @@ namespace JalriTix.Cad.Aca.Utils {
 					}
 				}
 			}
-			catch (System.Exception) {
-				trans.Abort();
+			catch (System.Exception ex) {
+				// The using block has already disposed the transaction, which rolls back uncommitted changes.
+				ed.WriteMessage(string.Format("Error while processing: {0}\n", ex.Message));
 			}
 		}
 
