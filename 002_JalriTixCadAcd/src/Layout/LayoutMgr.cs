@@ -176,9 +176,10 @@ namespace JalriTix.Cad.Acd.Layout
                         // transaction, it stays in the block table after commit.
                         using (BlockTableRecord space = new BlockTableRecord())
                         {
-                            // Uses the source dictionary's count. Example: a source with Model,
-                            // Layout1 and Layout2 gives "*Paper_Space2".
+                            // Starts from the source dictionary's count, skipping names already in
+                            // use. Example: a source with Model, Layout1 and Layout2 starts at "*Paper_Space2".
                             int i = lays.Count - 1; // The Model layout
+                            while (bt.Has("*Paper_Space" + i.ToString())) i++;
                             space.Name = "*Paper_Space" + i.ToString();
                             bt.Add(space);
                             tr.AddNewlyCreatedDBObject(space, true);
