@@ -55,6 +55,7 @@ namespace Autodesk.AutoCAD.Geometry
         public double Length => Math.Sqrt(x * x + y * y + z * z);
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(y * v.z - z * v.y, z * v.x - x * v.z, x * v.y - y * v.x);
+        public bool IsZeroLength() => Length <= Tolerance.Global.EqualVector;
     }
 
     public struct Scale3d

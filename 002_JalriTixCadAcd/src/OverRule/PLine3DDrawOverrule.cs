@@ -40,7 +40,10 @@ namespace JalriTix.Cad.Acd.OverRule
                     wd.SubEntityTraits.LineWeight = LineWeight.LineWeight000;
 
                     // Create a circle
-                    Circle circ = new Circle(pl.StartPoint, pl.EndPoint - pl.StartPoint, Radius);
+                    Vector3d normal = pl.EndPoint - pl.StartPoint;
+                    if (normal.IsZeroLength())
+                        normal = pl.GetFirstDerivative(pl.StartParam);
+                    Circle circ = new Circle(pl.StartPoint, normal, Radius);
 
                     //Now we need a solid, that is swept of this origin-circle in the direction of the original
                     //line.
