@@ -25,7 +25,7 @@ namespace JalriTix.Cad.Acd.RegDL
         /// <returns>true if the loader file already existed</returns>
         public static bool RegisterForDemandLoading(Assembly assem,bool currentUser, bool startup, bool force, bool writeRegKeys)
         {
-            // Only the file name of this path is used, to name the loader file.
+            // The file name of this path names the loader file; the full path is the registry loader.
             string path = assem.Location;
             RegisterCollection myCommands = new RegisterCollection();
 
@@ -139,6 +139,12 @@ namespace JalriTix.Cad.Acd.RegDL
             // GetLoaderFile creates the storage folder when it is missing. SaveConfig swallows
             // errors, so a failed write is not reported here.
             Register.RegisterHandler.SaveConfig(myCommands, Register.RegisterHandler.GetLoaderFile(path));
+            if (writeRegKeys)
+            {
+                // LOADCTRLS: 2 loads at startup, 12 loads on command invocation or request.
+                int flags = startup ? 2 : 12;
+                CreateDemandLoadingEntries(assem.GetName().Name, path, globCmds, locCmds, groups, flags, currentUser, force);
+            }
             return exists;
         }
 
