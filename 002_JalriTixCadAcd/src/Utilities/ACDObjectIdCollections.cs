@@ -8,15 +8,14 @@ namespace JalriTix.Cad.Acd.Utilities
     public static class ACDObjectIdCollections
     {
         /// <summary>
-        /// The query is deferred and runs after the transaction has ended; enumerate promptly while
-        /// the database is still open.
+        /// The query runs inside the transaction and its results are returned as a list.
         /// </summary>
         public static IEnumerable<ObjectId> ObjectsOfTypeByLinq(Database db, RXClass cls)
         {
             using (OpenCloseTransaction tr = db.TransactionManager.StartOpenCloseTransaction())
             {
                 IEnumerable<ObjectId> ids = ((BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(db), OpenMode.ForRead)).Cast<ObjectId>()
-                    .Where(id => id.ObjectClass.IsDerivedFrom(cls));
+                    .Where(id => id.ObjectClass.IsDerivedFrom(cls)).ToList();
                 tr.Commit();
                 return ids;
             }
