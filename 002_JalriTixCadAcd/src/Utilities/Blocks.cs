@@ -71,8 +71,9 @@ namespace JalriTix.Cad.Acd.Utilities
                 {
                     // The ObjectId read from the table stays valid after the transaction ends, so
                     // aborting before returning is fine.
+                    ObjectId id = bt[sBlockname];
                     tr.Abort();
-                    return bt[sBlockname];
+                    return id;
                 }
 
                 tr.Abort();
@@ -282,6 +283,7 @@ namespace JalriTix.Cad.Acd.Utilities
             {
                 // If a definition with the new name already exists, it is reused as it is instead
                 // of being copied again.
+                sNewBlkName = StringUtils.ReplaceInvalidCharsInBlockName(sNewBlkName ,null );
                 if (HasBlockDefinition(sNewBlkName) == false) // Blockdefinition with new name is not existing => create it
                 {
                     // Get the enumerator to the anon. Block table record
@@ -295,10 +297,6 @@ namespace JalriTix.Cad.Acd.Utilities
                     {
                         btrRecNew = new BlockTableRecord();
                     }
-                    // The name is cleaned before it is set, so the new definition can end up under
-                    // a different name than sNewBlkName; the existence check above uses the
-                    // uncleaned name.
-                    sNewBlkName = StringUtils.ReplaceInvalidCharsInBlockName(sNewBlkName ,null );
                     btrRecNew.Name = sNewBlkName;
                     btrRecNew.Units = btrRecExisting.Units;
                     // The record must be added to the block table and registered with the
@@ -396,9 +394,10 @@ namespace JalriTix.Cad.Acd.Utilities
                     }
                     tr.Commit();
                 }
-                catch (Exception)
+                catch (Exception exe)
                 {
                     tr.Abort();
+                    MessageBox.Show(exe.Message);
                 }
             }
         }
