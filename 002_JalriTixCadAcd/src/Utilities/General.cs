@@ -59,6 +59,7 @@ namespace JalriTix.Cad.Acd.Utilities
                         // If several documents match, the last one stays active.
                         Application.DocumentManager.MdiActiveDocument = doc;
                         bFound = true;
+                        bRet = true;
                     }
                 }
 
@@ -75,8 +76,7 @@ namespace JalriTix.Cad.Acd.Utilities
 
                     docs.Open(sFile, false);
 
-                    // Only the opening path returns true; activating a document found in the loop
-                    // still returns false.
+                    // Opening the file returns true, as does activating a document found in the loop.
                     bRet = true;
                 }
 
