@@ -107,7 +107,10 @@ namespace JalriTix.Cad.Acd.Utilities
                 var ltr = trans.GetObject(ent.LayerId, OpenMode.ForWrite) as LayerTableRecord;
                 if (ltr != null)
                 {
-                    ltr.IsFrozen = true;
+                    if (ltr.ObjectId == acCurDb.Clayer)
+                        ed.WriteMessage(Environment.NewLine + "The current layer cannot be frozen.");
+                    else
+                        ltr.IsFrozen = true;
                 }
 
                 // Without Commit the using block disposes the transaction and the freeze is rolled
@@ -168,9 +171,15 @@ namespace JalriTix.Cad.Acd.Utilities
                                 if(strLayers.Length <= 1)
                                     break;
 
-                                // Copies the entity's own color index and linetype name onto the
-                                // target layer, overwriting any existing settings of that layer.
-                                lstrLayerId = getLayer(strLayers[1], ent.ColorIndex, ent.Linetype, null, true);
+                                // Copies the entity's color index and linetype name onto the
+                                // target layer, overwriting any existing settings of that layer;
+                                // ByLayer values are taken from the entity's own layer.
+                                var srcLayer = (LayerTableRecord)trans.GetObject(ent.LayerId, OpenMode.ForRead);
+                                int iColor = ent.ColorIndex == 256 ? srcLayer.Color.ColorIndex : ent.ColorIndex;
+                                string strLinetype = ent.Linetype;
+                                if (string.Equals(strLinetype, "ByLayer", StringComparison.OrdinalIgnoreCase))
+                                    strLinetype = ((LinetypeTableRecord)trans.GetObject(srcLayer.LinetypeObjectId, OpenMode.ForRead)).Name;
+                                lstrLayerId = getLayer(strLayers[1], iColor, strLinetype, null, true);
                                 break;
                             }
                         }

@@ -1,5 +1,6 @@
 // Stand-in for AutoCAD's symbol tables (blocks, layers, linetypes, registered applications, text and dimension
-// styles, views) and their records: records are looked up by name, case-insensitively.
+// styles, views) and their records: records are looked up by name, case-insensitively; a layer added
+// without a linetype gets Continuous, as in AutoCAD.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,12 +26,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public ObjectId this[string key] => (Lookup(key) ?? throw new Runtime.Exception(ErrorStatus.KeyNotFound, "no record named " + key)).ObjectId;
 
-        /// <summary>Adds a new record to the table and the database.</summary>
+        /// <summary>Adds a new record to the table and the database; a layer without a linetype gets Continuous.</summary>
         public ObjectId Add(SymbolTableRecord value)
         {
             if (db == null) throw new Runtime.Exception(ErrorStatus.NotApplicable, "table is not in a database");
             if (string.IsNullOrEmpty(value.Name) || Has(value.Name))
                 throw new Runtime.Exception(ErrorStatus.DuplicateRecordName, "record name missing or in use: " + value.Name);
+            if (value is LayerTableRecord layer && layer.linetypeId.IsNull)
+                layer.linetypeId = (db.Find(db.LinetypeTableId.Value) as SymbolTable)?.Lookup("Continuous")?.ObjectId ?? ObjectId.Null;
             var id = db.AddObject(value, ObjectId);
             records.Add(id);
             return id;
