@@ -389,8 +389,8 @@ namespace JalriTix.Cad.Acd.Utilities
                         var blkdef = (BlockTableRecord)tr.GetObject(blockref.BlockTableRecord, OpenMode.ForRead);
                         names.Add(blkdef.Name);
                         // Takes the first mapping whose new block name is contained in the
-                        // definition name; with an empty BlockNameNew every name matches.
-                        var item = (MappingItem) mapping.Values.FirstOrDefault(x=> blkdef.Name.Contains(x.BlockNameNew));
+                        // definition name; mappings with an empty BlockNameNew are not considered.
+                        var item = (MappingItem) mapping.Values.FirstOrDefault(x=> !string.IsNullOrEmpty(x.BlockNameNew) && blkdef.Name.Contains(x.BlockNameNew));
                         if (item != null && !string.IsNullOrEmpty(item.BlockNameNew) && !lst.Contains(item.BlockNameNew))
                         {
                            lst.Add(item.BlockNameNew);
