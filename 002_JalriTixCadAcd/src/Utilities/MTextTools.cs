@@ -49,7 +49,7 @@ namespace JalriTix.Cad.Acd.Utilities
                     MText mtext = null;
                     if (myText == null)
                     {
-                        mtext = acTrans.GetObject(Result.ObjectId, OpenMode.ForRead) as MText;
+                        mtext = acTrans.GetObject(Result.ObjectId, OpenMode.ForWrite) as MText;
                     }   
                     else
                     {
