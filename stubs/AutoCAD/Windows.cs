@@ -1,4 +1,4 @@
-// Stand-in for AutoCAD's Autodesk.AutoCAD.Windows: context-menu extensions and a host window's placement.
+// Stand-in for AutoCAD's Autodesk.AutoCAD.Windows: context-menu extensions and a host window's placement and size.
 using System;
 using System.Collections.Generic;
 
@@ -29,5 +29,8 @@ namespace Autodesk.AutoCAD.Windows
     {
         public System.Windows.Point DeviceIndependentLocation { get; set; }
         public System.Windows.Size DeviceIndependentSize { get; set; }
+        /// <summary>The stand-in screen is not scaled: physical pixels are the device-independent units, rounded.</summary>
+        public System.Drawing.Point GetLocation() => new System.Drawing.Point(Convert.ToInt32(DeviceIndependentLocation.X), Convert.ToInt32(DeviceIndependentLocation.Y));
+        public System.Drawing.Size GetSize() => new System.Drawing.Size(Convert.ToInt32(DeviceIndependentSize.Width), Convert.ToInt32(DeviceIndependentSize.Height));
     }
 }

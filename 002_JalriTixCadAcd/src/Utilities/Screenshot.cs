@@ -14,11 +14,9 @@ namespace JalriTix.Cad.Acd.Utilities
         /// </summary>
         public static void ScreenShotToFile(Window wd, string filename, int top, int bottom, int left, int right, ImageFormat format){
             try {
-                // Device-independent values are rounded to whole pixels; on scaled displays they
-                // may differ from the physical screen position.
-                Point p = new Point(Convert.ToInt32(wd.DeviceIndependentLocation.X), Convert.ToInt32(wd.DeviceIndependentLocation.Y));
-                Size sz = new Size(Convert.ToInt32(wd.DeviceIndependentSize.Width),
-                                   Convert.ToInt32(wd.DeviceIndependentSize.Height));
+                // Location and size are taken in physical screen pixels.
+                Point p = wd.GetLocation();
+                Size sz = wd.GetSize();
                 Bitmap bmp = new Bitmap(sz.Width, sz.Height, PixelFormat.Format32bppArgb);
                 using (bmp) {
                     using (Graphics g = Graphics.FromImage(bmp)) {
