@@ -6,7 +6,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.ApplicationServices.Core;
-using JalriTix.Utils;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 using TransactionManager = Autodesk.AutoCAD.DatabaseServices.TransactionManager;
 
@@ -142,10 +141,9 @@ namespace JalriTix.Cad.Acd.Utilities
                         bool found = false;
                         foreach (Type tt in _hAllowedClasses.Keys)
                         {                            
-                            // found becomes true whenever the entity's assembly contains any type
-                            // derived from an allowed type, not only when the entity itself
-                            // derives from it.
-                            foreach (Type t in acEnt.GetType().Assembly.FindDerivedTypesFromAssembly(tt,false))
+                            // found becomes true when the entity's own type derives from an
+                            // allowed type.
+                            if (tt.IsAssignableFrom(acEnt.GetType()))
 	                        {
                                 found = true;
                                 break;
