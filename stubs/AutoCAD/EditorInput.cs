@@ -337,6 +337,8 @@ namespace Autodesk.AutoCAD.EditorInput
         public ObjectId ActiveViewportId => ObjectId.Null;
         public ObjectId CurrentViewportObjectId => ObjectId.Null;
 
+        public ViewTableRecord GetCurrentView() => CurrentView ?? new ViewTableRecord();
+
         public void SetCurrentView(ViewTableRecord value)
         {
             CurrentView = value;

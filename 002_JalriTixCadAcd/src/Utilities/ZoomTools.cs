@@ -85,13 +85,18 @@ namespace JalriTix.Cad.Acd.Utilities
             }
         }
 
+        /// <summary>
+        /// The view that StoreCurrentView took last; null until it is called.
+        /// </summary>
+        public static ViewTableRecord StoredView { get; private set; }
+
         public static void StoreCurrentView()
         {
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
             TransactionManager tm = HostApplicationServices.WorkingDatabase.TransactionManager;
             using (Transaction trans = tm.StartTransaction())
             {
-                ViewTableRecord View = (ViewTableRecord)tm.GetObject(ed.ActiveViewportId, OpenMode.ForRead, false); ed.SetCurrentView(View);
+                StoredView = ed.GetCurrentView();
                 trans.Commit();
             }
         }
@@ -117,7 +122,7 @@ namespace JalriTix.Cad.Acd.Utilities
         {
             Editor ed = Application.DocumentManager.MdiActiveDocument.Editor;
 
-            Extents3d ext = new Extents3d();
+            Extents3d ext = new Extents3d(min, min);
             ext.AddPoint(min);
             ext.AddPoint(max);
 
