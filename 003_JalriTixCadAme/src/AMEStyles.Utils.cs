@@ -47,6 +47,7 @@ namespace JalriTix.Cad.Ame
 
             public static void ImportStyle(string sPath, string sStyleName, StyleType sType, DictionaryRecordMergeBehavior mergeType)
             {
+                Database sourceDb = null;
                 try
                 {
                     Database db = Autodesk.AutoCAD.DatabaseServices.HostApplicationServices.WorkingDatabase;
@@ -59,7 +60,7 @@ namespace JalriTix.Cad.Ame
                     sourcePath = sPath;
 
                     // Create a Database object based on a file
-                    Database sourceDb = new Database(false, true);
+                    sourceDb = new Database(false, true);
                     // Opens the source read-only for sharing so a drawing already open elsewhere
                     // can still be read; the empty string is the password.
                     sourceDb.ReadDwgFile(sourcePath, System.IO.FileShare.Read, true, "");
@@ -145,6 +146,11 @@ namespace JalriTix.Cad.Ame
                     // Errors are written to the command line and never rethrown, so callers cannot
                     // tell whether the import worked.
                     ed.WriteMessage(ex.Message);
+                }
+                finally
+                {
+                    if (sourceDb != null)
+                        sourceDb.Dispose();
                 }
             }
         }
