@@ -542,7 +542,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
               }
               catch (Exception ex)
               {
-
+                _log.AddLogEntry(String.Format("Replacement failed for BlockRef : {0} ({1})", blockReference.Name, ex.Message), LogManager.LogLevel.ERROR, blockReference.Handle.ToString());
               }
             }
             else
@@ -555,7 +555,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
         }
         trans.Commit();
       }
-      // The log dialog only appears when at least one block could not be mapped. The entries are
+      // The log dialog only appears when at least one block could not be mapped or replaced. The entries are
       // added before the commit, but the dialog is shown after it.
       if (_log.HasLogEntrys())
       {
