@@ -253,8 +253,8 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 }
 
                 newPanel.Location = bRef.Position;
-                // A positive add-on is added to the block rotation. A negative one gives -(r +
-                // |a|); for example r = 0.5 rad and a = -0.2 rad gives -0.7.
+                // The add-on is added to the block rotation, whether it is positive or negative;
+                // for example r = 0.5 rad and a = -0.2 rad gives 0.3.
                 if (obj.AddOnForRotation != 0)
                 {
                   double newRot = bRef.Rotation;
@@ -265,8 +265,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                   }
                   else
                   {
-                    newRot -= addRot;
-                    newRot *= -1;
+                    newRot += addRot;
                   }
                   newPanel.Rotation = newRot;
                 }
@@ -439,8 +438,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                   }
                   else
                   {
-                    newRot -= addRot;
-                    newRot *= -1;
+                    newRot += addRot;
                   }
                   newPanel.Rotation = newRot;
                 }
