@@ -297,6 +297,10 @@ namespace JalriTix.Cad.Ame.ContentEditor
                     foreach (Autodesk.Aec.Building.DatabaseServices.MultiViewPartConnector oConn in oDeviceStyle.MultiViewPartConnectors)
                     {
                         PromptPointResult ppResult = ContentUtils.getPointOnObject("\nSelect A Connector placement");
+                        if (ppResult.Status != PromptStatus.OK)
+                        {
+                            continue;
+                        }
                         Autodesk.Aec.Building.DatabaseServices.MultiViewPartViewDefinition oViewStyle = oDeviceStyle.MultiViewPartViewDefinitions[0];
                         double AnddScale = 1.0;
                         double dAnnoScale = 1.0;
@@ -316,10 +320,13 @@ namespace JalriTix.Cad.Ame.ContentEditor
                         BlockTableRecord mySpace = (BlockTableRecord)oTr.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForRead, false);
 
                         BlockTableRecord blSymbol = (BlockTableRecord)oTr.GetObject(myId, OpenMode.ForWrite, false);
-                        // The scales are set unconditionally here, so the origin shift is always
-                        // divided by TextHeight * DwgScale, whatever AnnotationScaleOn is.
-                        dAnnoScale = oDwgSetVars.DwgScale;
-                        AnddScale = oDwgSetVars.TextHeight;
+                        // The scales follow AnnotationScaleOn here as well, so the origin shift is
+                        // divided by TextHeight * DwgScale only when annotation scaling is on.
+                        if (oViewStyle.AnnotationScaleOn == true)
+                        {
+                            dAnnoScale = oDwgSetVars.DwgScale;
+                            AnddScale = oDwgSetVars.TextHeight;
+                        }
                         // Z of the origin is forced to 0. The shift accumulates with every
                         // connector in the loop.
                         Point3d oPt2 = new Point3d((blSymbol.Origin.X + (ppResult.Value.X - oDevice.Location.X) / (AnddScale * dAnnoScale)), (blSymbol.Origin.Y + (ppResult.Value.Y - oDevice.Location.Y) / (AnddScale * dAnnoScale)), 0.0);
@@ -406,7 +413,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 }
 
                 // Commit is reached only on success. The catch blocks swallow errors without
-                // committing, so the undisposed transaction's changes are not kept.
+                // committing, so the transaction is disposed in finally and its changes are not kept.
                 oTr.Commit();
             }
             catch (Autodesk.Aec.Building.DatabaseServices.BuildingException)
@@ -417,6 +424,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
             }
             finally
             {
+                oTr.Dispose();
                 oEd = null;
                 oDb = null;
             }
