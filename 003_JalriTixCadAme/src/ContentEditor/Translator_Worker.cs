@@ -758,7 +758,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
         {
             foreach (object goro in _myDeviceStyleHash.Keys)
             {
-                ArrayList mydata = (ArrayList)_myDeviceStyleHash[goro];
+                ArrayList mydata = ImportDataLines(_myDeviceStyleHash[goro]);
                 foreach (string s in mydata)
                 {
                     ImportChangeDeviceDef(s);
@@ -863,7 +863,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
         {
             foreach (object goro in _mySystemDefHash.Keys)
             {
-                ArrayList mydata = (ArrayList)_mySystemDefHash[goro];
+                ArrayList mydata = ImportDataLines(_mySystemDefHash[goro]);
                 foreach (string s in mydata)
                 {
                     // Apply Changes to Drawing
@@ -1531,7 +1531,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
         {
             foreach (object goro in _mySymbolStyleHash.Keys)
             {
-                ArrayList mydata = (ArrayList)_mySymbolStyleHash[goro];
+                ArrayList mydata = ImportDataLines(_mySymbolStyleHash[goro]);
                 foreach (string s in mydata)
                 {
                     ImportChangeSymbolDef(s);
@@ -1599,6 +1599,25 @@ namespace JalriTix.Cad.Ame.ContentEditor
 
             }
             return sData;
+        }
+
+        private static ArrayList ImportDataLines(object data)
+        {
+            ArrayList lines = data as ArrayList;
+            if (lines != null)
+            {
+                return lines;
+            }
+            lines = new ArrayList();
+            DataTable table = data as DataTable;
+            if (table != null)
+            {
+                foreach (DataRow row in table.Rows)
+                {
+                    lines.Add(String.Join(";", Array.ConvertAll<object, string>(row.ItemArray, v => v.ToString())));
+                }
+            }
+            return lines;
         }
     }
 }
