@@ -84,7 +84,18 @@ namespace JalriTix.Cad.Ame
 
 
 
-                    // The field is added without looking for an existing one of the same name.
+                    // An existing field of the same name is replaced by the given one.
+                    DataField fExisting = null;
+                    try
+                    {
+                        fExisting = memberEngDataRec.DataFields.FindByName(myDataFieldMember.Name, false);
+                    }
+                    catch (Exception)
+                    { }
+                    if (fExisting != null)
+                    {
+                        memberEngDataRec.DataFields.Remove(fExisting);
+                    }
                     memberEngDataRec.DataFields.Add(myDataFieldMember);                  
 
 
@@ -197,6 +208,10 @@ namespace JalriTix.Cad.Ame
 
 
 
+                            if (bApplyIfNotFound && fMem.ValueString != fStyle.ValueString)
+                            {
+                                memberEngDataRec.DataFields.Remove(fMem);
+                            }
                             if (fMem.ValueString != fStyle.ValueString)
 
                             {
