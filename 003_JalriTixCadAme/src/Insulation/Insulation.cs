@@ -41,7 +41,7 @@ namespace JalriTix.Cad.Ame.Insulation
         {
             try
             {
-                IsoContainer obj = IOHandler.IsoLoad(file);
+                IsoContainer obj = File.Exists(file) ? ObjectXMLSerializer.Load(file) : new IsoContainer();
                 IOHandler.IsoSave(file, obj);
             }
             catch (System.Exception ex)
