@@ -66,12 +66,11 @@ namespace JalriTix.Cad.Ame
 
                     shape = pd.ProfileShape;
 
-                    // The value is rewritten with a comma as decimal separator before conversion
-                    // under the current culture, so the result depends on that culture's
-                    // separator.
-                    height = Convert.ToDouble(pd.NominalHeight.ToString().Replace('.', ','));     // string to double
+                    // The value is converted directly, so the result does not depend on the
+                    // current culture's separator.
+                    height = Convert.ToDouble(pd.NominalHeight);     // to double
 
-                    width = Convert.ToDouble(pd.NominalWidth.ToString().Replace('.', ','));
+                    width = Convert.ToDouble(pd.NominalWidth);
 
                 }
 
