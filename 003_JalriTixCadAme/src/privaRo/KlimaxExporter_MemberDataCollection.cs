@@ -127,6 +127,7 @@ namespace JalriTix.Cad.Ame.privaRo
         /// </summary>
         public void StartExport(FileFormat format)
         {
+            Transaction trans = null;
             try 
             { 
                 this.m_selAcad = new Cad.Acd.Utilities.Selection();
@@ -136,7 +137,7 @@ namespace JalriTix.Cad.Ame.privaRo
                 // and are passed to both mapping managers.
                 Unit currentUnit = Unit.Millimeters;
                 SourceManufacturerEnum sourceManufacturer = SourceManufacturerEnum.AutodeskHVAC ;
-                Transaction trans = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction();
+                trans = HostApplicationServices.WorkingDatabase.TransactionManager.StartTransaction();
                 currentUnit = GeneralAcaTools.GetDrawingUnits();
                 try 
                 {
@@ -161,8 +162,9 @@ namespace JalriTix.Cad.Ame.privaRo
                     }
                     this.m_exportWorker.MappingBuiltIn.Language = m_supportedLanguage;
                     // If loading the user mapping threw, MappingUser can still be null here, and
-                    // this line then raises an exception that the outer catch shows to the user.
-                    this.m_exportWorker.MappingUser.Language = m_supportedLanguage;
+                    // its language is then left unset.
+                    if (this.m_exportWorker.MappingUser != null)
+                        this.m_exportWorker.MappingUser.Language = m_supportedLanguage;
                     // Select Members to process
                     SelectMembers();
                     if (this.m_selAcad.ObjectIDs.Count > 0)
@@ -190,6 +192,11 @@ namespace JalriTix.Cad.Ame.privaRo
             catch (Exception ex) 
             {
                 MessageBox.Show(ex.ToString());
+            }
+            finally
+            {
+                if (trans != null)
+                    trans.Dispose();
             }
         }
 
