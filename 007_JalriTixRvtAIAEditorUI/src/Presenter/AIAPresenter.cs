@@ -290,20 +290,21 @@ namespace JalriTix.Rvt.AIA.Editor.UI.Presenter
                         {
                             var spec = GetEnumSpec(classpro);
                             var val = GetValueFromRvt(classpro, obj);
-                            spec.ReadOnlyProperty = param.Readonly;
+                            spec.ReadOnlyProperty = spec.ReadOnlyProperty || param.Readonly;
                             prow.Add(spec, val);
                         }
                         else if (classpro.PropertyAssignment is IPropertySimpleAssignment)
                         {
                             var spec = GetSingleSpec(classpro);
                             var val = GetValueFromRvt(classpro, obj);
-                            spec.ReadOnlyProperty = param.Readonly;
+                            spec.ReadOnlyProperty = spec.ReadOnlyProperty || param.Readonly;
                             prow.Add(spec, val);
                         }
 
-                        // This adds the same row instance once per successfully added property, so
-                        // rows can hold repeated references to one row.
-                        rows.Add(prow);
+                        // The row instance is added once, after its first successfully added
+                        // property.
+                        if (!ReferenceEquals(rows.LastOrDefault(), prow))
+                            rows.Add(prow);
 
                     }
                     catch (Exception)
