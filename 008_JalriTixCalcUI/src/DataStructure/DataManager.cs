@@ -81,6 +81,7 @@ namespace JalriTix.Calc.UI.DataStructure
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
@@ -128,24 +129,25 @@ namespace JalriTix.Calc.UI.DataStructure
         public static bool SaveJsonAsEncryptedFile(string filePath, ParameterCalculationConfigs pcs)
         {
             bool isSaved = false;
+            string tmpJson = Path.ChangeExtension(Path.GetTempPath() + Guid.NewGuid().ToString(), fileEncExtension);
 
             try
             {
-                string tmpJson = Path.ChangeExtension(Path.GetTempPath() + Guid.NewGuid().ToString(), fileEncExtension);
-
                 WriteJsonStructureToFile(tmpJson, pcs);
 
                 EncryptFile(tmpJson, filePath, passwordEnc, m_salt, m_iterations);
-
-                if (File.Exists(tmpJson))
-                {
-                    File.Delete(tmpJson);
-                }
 
                 isSaved = true;
             }
             catch (Exception)
             {
+            }
+            finally
+            {
+                if (File.Exists(tmpJson))
+                {
+                    File.Delete(tmpJson);
+                }
             }
 
             return isSaved;
@@ -224,7 +226,7 @@ namespace JalriTix.Calc.UI.DataStructure
 
                 ICryptoTransform transform = aes.CreateEncryptor(aes.Key, aes.IV);
 
-                using (FileStream destination = new FileStream(destinationFilename, FileMode.CreateNew, FileAccess.Write, FileShare.None))
+                using (FileStream destination = new FileStream(destinationFilename, FileMode.Create, FileAccess.Write, FileShare.None))
                 {
                     using (CryptoStream cryptoStream = new CryptoStream(destination, transform, CryptoStreamMode.Write))
                     {
@@ -239,6 +241,7 @@ namespace JalriTix.Calc.UI.DataStructure
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
