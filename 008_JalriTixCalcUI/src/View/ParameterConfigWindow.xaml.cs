@@ -44,9 +44,10 @@ namespace JalriTix.Calc.UI.View
             // order.
             List<BuiltInCategoryModel> sortedBuiltinCats = builtinCats.OrderBy(x => x.BuiltInCategory).ToList();
 
-            // BuiltInCategories is assigned after DataContext, and this property does not raise
-            // PropertyChanged. Bindings read it when they first evaluate.
+            // BuiltInCategories is assigned after DataContext, so PropertyChanged is raised for
+            // it to let the bindings read the new value.
             BuiltInCategories = sortedBuiltinCats.Convert();
+            OnPropertyChanged(nameof(BuiltInCategories));
         }
 
         #region Eventhandler
@@ -56,7 +57,7 @@ namespace JalriTix.Calc.UI.View
             // A new panel and its Formula share one instance, so edits in the panel go straight
             // into the configuration's Formulas list.
             FormulaPanel uc = new FormulaPanel { FormulaVM = new Formula() };
-            uc.FormulaVM.Id = Guid.NewGuid().ToByteArray().ToString();
+            uc.FormulaVM.Id = Guid.NewGuid().ToString();
             uc.DeleteFormula += FormulaPanel_DeleteFormula;
             // The formula is added to the model and to the visible panel together, which keeps
             // both lists in the same order.
