@@ -1,4 +1,4 @@
-// Stand-in for Revit's geometry: bound lines and arcs, curve loops, planes, and solids kept as the corner points
+// Stand-in for Revit's geometry: bound and unbound lines, bound arcs, curve loops, planes, and solids kept as the corner points
 // of a prism (a box or an extruded polygon) with their planar faces, volume and bounding box.
 using System;
 using System.Collections.Generic;
@@ -16,10 +16,11 @@ namespace Autodesk.Revit.DB
     public abstract class Curve : GeometryObject
     {
         internal XYZ p0, p1;
+        internal bool unbound;
         public abstract XYZ GetEndPoint(int index);
         public abstract double Length { get; }
         public double ApproximateLength => Length;
-        public bool IsBound => true;
+        public bool IsBound => !unbound;
         public abstract XYZ Evaluate(double parameter, bool normalized);
         public abstract Curve CreateTransformed(Transform transform);
         public virtual IList<XYZ> Tessellate() => new List<XYZ> { GetEndPoint(0), GetEndPoint(1) };
@@ -44,12 +45,12 @@ namespace Autodesk.Revit.DB
                 bool overlap = curve.Distance(a) < 1e-9 || curve.Distance(b) < 1e-9 || Distance(c) < 1e-9 || Distance(d) < 1e-9;
                 return overlap ? SetComparisonResult.Equal : SetComparisonResult.Disjoint;
             }
-            // Closest points of the two lines; they intersect where those coincide within both segments.
+            // Closest points of the two lines; they intersect where those coincide within both segments (an unbound line has no ends).
             double uu = u.DotProduct(u), uv = u.DotProduct(v), vv = v.DotProduct(v), uw = u.DotProduct(w), vw = v.DotProduct(w);
             double den = uu * vv - uv * uv;
             double s = (uv * vw - vv * uw) / den, t = (uu * vw - uv * uw) / den;
             var p = a + u * s;
-            if (s < -1e-9 || s > 1 + 1e-9 || t < -1e-9 || t > 1 + 1e-9 || p.DistanceTo(c + v * t) > 1e-6) return SetComparisonResult.Disjoint;
+            if ((!unbound && (s < -1e-9 || s > 1 + 1e-9)) || (!curve.unbound && (t < -1e-9 || t > 1 + 1e-9)) || p.DistanceTo(c + v * t) > 1e-6) return SetComparisonResult.Disjoint;
             results.Append(new IntersectionResult { XYZPoint = p, Parameter = s });
             return SetComparisonResult.Overlap;
         }
@@ -66,7 +67,7 @@ namespace Autodesk.Revit.DB
             if (endpoint1.DistanceTo(endpoint2) < 1e-9) throw new Exceptions.ArgumentsInconsistentException("Curve length is too small for Revit's tolerance.");
             return new Line { p0 = endpoint1, p1 = endpoint2 };
         }
-        public static Line CreateUnbound(XYZ origin, XYZ direction) => new Line { p0 = origin, p1 = origin + direction };
+        public static Line CreateUnbound(XYZ origin, XYZ direction) => new Line { p0 = origin, p1 = origin + direction, unbound = true };
         public XYZ Direction => (p1 - p0).Normalize();
         public XYZ Origin => p0;
         public override XYZ GetEndPoint(int index) => index == 0 ? p0 : p1;

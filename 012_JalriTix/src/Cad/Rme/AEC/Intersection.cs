@@ -74,7 +74,7 @@ namespace JalriTix.Cad.Rme.AEC
         internal bool IsSlitCloserToUpperLevel()
         {
             double diffUp = LevelUpperSlab.ProjectElevation - GetMiddlePointofTemporaryBoundingBox();
-            double diffLw = GetMiddlePointofTemporaryBoundingBox() - LevelUpperSlab.ProjectElevation; 
+            double diffLw = GetMiddlePointofTemporaryBoundingBox() - LevelLowerSlab.ProjectElevation; 
           
 
             if (diffUp < diffLw)
@@ -192,9 +192,11 @@ namespace JalriTix.Cad.Rme.AEC
             double xVector = WallTools.GetWallDirection.X;
             double yVector = WallTools.GetWallDirection.Y;
 
-            // The plane origin is the bounding box Max. The basis keeps only the X and Y parts of
-            // the wall direction, on separate axes.
-            return Plane.CreateByOriginAndBasis(BoundingBox.Max, new XYZ(xVector, 0, 0), new XYZ(0, yVector, 0));
+            XYZ basisX = new XYZ(xVector, yVector, 0).Normalize();
+
+            // The plane origin is the bounding box Max. The basis follows the wall direction in
+            // plan, with the second axis horizontal and perpendicular to it.
+            return Plane.CreateByOriginAndBasis(BoundingBox.Max, basisX, XYZ.BasisZ.CrossProduct(basisX));
         }
         internal WallTools WallTools { get { return m_WallTools; } set { m_WallTools = value; } }
         internal MepTools MEPTools { get { return m_mepTools; } }
@@ -294,7 +296,7 @@ namespace JalriTix.Cad.Rme.AEC
 
             if(PfVTypeDef == CutOuts.PfVType.Slit)
             {
-                MasterDepth = maxBbox.Max.Y;
+                MasterDepth = maxBbox.Max.Y - maxBbox.Min.Y;
 
             }
             else
@@ -358,7 +360,7 @@ namespace JalriTix.Cad.Rme.AEC
             var cur1 = new XYZ(line2.GetEndPoint(0).X, line2.GetEndPoint(0).Y, 0);
             var cur2 = new XYZ(line2.GetEndPoint(1).X, line2.GetEndPoint(1).Y, 0);
 
-            var result = Line.CreateBound(cur1, cur2).Intersect(Line.CreateBound(cut1, cut2), out intersectionResultArr);
+            var result = Line.CreateUnbound(cur1, cur2 - cur1).Intersect(Line.CreateUnbound(cut1, cut2 - cut1), out intersectionResultArr);
             var intersectionResult = intersectionResultArr.Cast<IntersectionResult>();
             
             return intersectionResult.ElementAt(0).XYZPoint;
