@@ -321,8 +321,8 @@ namespace JalriTix.Cad.Rme.AEC {
 
                     if (pipe != null) {
                         if (pipe.get_Parameter(BuiltInParameter.RBS_PIPE_INSULATION_THICKNESS).AsDouble() != 0) {
-                            width = pipe.get_Parameter(BuiltInParameter.RBS_PIPE_INSULATION_THICKNESS).AsDouble() + this.GetInsulationAddon(e);
-                            height = pipe.get_Parameter(BuiltInParameter.RBS_PIPE_INSULATION_THICKNESS).AsDouble() + this.GetInsulationAddon(e);
+                            width = pipe.Diameter + this.GetInsulationAddon(pipe);
+                            height = pipe.Diameter + this.GetInsulationAddon(pipe);
                         } else {
                             width = pipe.Diameter + this.GetInsulationAddon(e);
                             height = pipe.Diameter + this.GetInsulationAddon(e);
