@@ -106,8 +106,8 @@ namespace JalriTix.Cad.Rme.AEC
         #region LinkedDocs
         /// <summary>
         /// Finds walls, also in linked models, that a straight pipe crosses along its own length.
-        /// Each reference is resolved through a link instance, so walls in the host model would not
-        /// resolve.
+        /// References into linked models are resolved through their link instance, and walls in the
+        /// host model are taken directly.
         /// </summary>
         public IList<Element> GetWalls(UIDocument uidoc, Element pipeElem)
         {
@@ -145,7 +145,9 @@ namespace JalriTix.Cad.Rme.AEC
             {
                 RevitLinkInstance instance = doc.GetElement(reference) as RevitLinkInstance;
 
-                Element wallElement = instance.GetLinkDocument().GetElement(reference.LinkedElementId);
+                Element wallElement = instance != null
+                    ? instance.GetLinkDocument().GetElement(reference.LinkedElementId)
+                    : doc.GetElement(reference);
 
                 list.Add(wallElement);
             }
@@ -156,8 +158,8 @@ namespace JalriTix.Cad.Rme.AEC
         #endregion
         /// <summary>
         /// Sets the base line points from a straight wall, offset by half the wall width. Only
-        /// walls running along +X are treated as horizontal; every other direction is handled as if
-        /// the wall ran along -Y.
+        /// walls running along +X are treated as horizontal; every other direction is offset
+        /// perpendicular to the wall's own direction.
         /// </summary>
         public void CreateWallPoints(Element wallElement)
         {
@@ -173,8 +175,8 @@ namespace JalriTix.Cad.Rme.AEC
             }
             else
             {
-                Pt1 = new XYZ(point.X - (wall.Width * 0.5), point.Y, point.Z);
-                Pt2 = new XYZ(point.X - (wall.Width * 0.5), point.Y- length, point.Z);
+                Pt1 = point + new XYZ(line.Direction.Y, -line.Direction.X, 0) * (wall.Width * 0.5);
+                Pt2 = Pt1 + line.Direction * length;
             }
 
             this.WallThickness = wall.Width;
