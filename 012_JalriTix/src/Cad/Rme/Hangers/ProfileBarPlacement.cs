@@ -114,6 +114,9 @@ namespace JalriTix.Cad.Rme.Hangers
                             }
                         }
 
+                        // The family document is only needed for the lookup table.
+                        doc.Close(false);
+
                         // set the value to the instance parameter value
                         IList<Parameter> parameters = fi.GetParameters(_profileBarlaenge);
                         // If every entry is shorter than the box, value stays 0 and the length is
