@@ -39,8 +39,8 @@ namespace JalriTix.Cad.Rme.Hangers
 
             // The crop spans 1.5 times the axis length across, padded vertically by tol, and looks
             // tol/2 deep.
-            XYZ min = new XYZ(-length * 0.75, maxZ - tol, -tol * 0.5);
-            XYZ max = new XYZ(length * 0.75, minZ + tol, 0);
+            XYZ min = new XYZ(-length * 0.75, maxZ - (startPT.Z + 0.5 * vecV.Z) - tol, -tol * 0.5);
+            XYZ max = new XYZ(length * 0.75, minZ - (startPT.Z + 0.5 * vecV.Z) + tol, 0);
 
             // section transformation
             XYZ center = startPT + 0.5 * vecV;
