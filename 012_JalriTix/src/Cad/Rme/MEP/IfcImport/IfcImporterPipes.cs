@@ -58,6 +58,7 @@ namespace JalriTix.Cad.Rme.MEP.IfcImport
                         // Mapping rows are built from the same grouping keys, so a match is
                         // expected for every segment.
                         var mapping = selectorViewModel.GroupingMapping.FirstOrDefault(x => x.GroupName == segmentObject.GetGroupingKey());
+                        var level = selectorViewModel.LevelMapping.FirstOrDefault(x => x.LevelName == segmentObject.LevelName)?.SelectedLevel;
                         
                         // Ids stay -1 until the user picks a type, so a group left unmapped
                         // creates no pipe and is skipped silently.
@@ -66,11 +67,12 @@ namespace JalriTix.Cad.Rme.MEP.IfcImport
                             sub1.Start();
                             // The pipe runs straight from the first to the last point;
                             // intermediate points are ignored. Points are converted from
-                            // millimetres, and the level is the active view's level, so a view
-                            // with no level makes this throw and the segment is only logged.
+                            // millimetres, and the level is the one the user mapped the segment's
+                            // IFC level to, else the active view's level, or the document's first
+                            // level when the view has none.
                             pipe = Pipe.Create(doc, new ElementId(mapping.SelectedSystemType.Id),
                                 new ElementId(mapping.SelectedPipeType.Id),
-                                doc.ActiveView.GenLevel.Id,
+                                level != null ? new ElementId(level.Id) : doc.ActiveView.GenLevel?.Id ?? new FilteredElementCollector(doc).OfClass(typeof(Level)).FirstElementId(),
                                 RmeUtils.ConvertMM3DPointToXYZ(segmentObject.Points.First()),
                                 RmeUtils.ConvertMM3DPointToXYZ(segmentObject.Points.Last()));
                             sub1.Commit();
