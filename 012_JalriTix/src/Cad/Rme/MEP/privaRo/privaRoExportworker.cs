@@ -175,6 +175,7 @@ namespace JalriTix.Cad.Rme.MEP.privaRo
                     catch (Exception e)
                     {
                         MessageBox.Show(e.Message);
+                        throw;
                     }
                     m_exportWorker.MappingBuiltIn.Language = RmeUtils.GetLanguageCode(revitCmd.Application.Application.Language, true);
                     m_exportWorker.MappingUser.Language = RmeUtils.GetLanguageCode(revitCmd.Application.Application.Language, true);
@@ -313,6 +314,7 @@ namespace JalriTix.Cad.Rme.MEP.privaRo
                 catch (Exception e)
                 {
                     MessageBox.Show(e.Message);
+                    return Result.Failed;
                 }
                 m_exportWorker.MappingBuiltIn.Language = RmeUtils.GetLanguageCode(revitCmd.Application.Application.Language, true);
                 m_exportWorker.MappingUser.Language = RmeUtils.GetLanguageCode(revitCmd.Application.Application.Language, true);
