@@ -345,9 +345,8 @@ namespace JalriTix.Cad.Rme.Params
                 {
                     ElementId type = insulation.GetTypeId();
                     // Reads the shared parameter "privaRo_InsulationCode" from the insulation
-                    // type; if it is missing, the exception propagates to GetPrivaRoInformation
-                    // and ends the export of that element.
-                    return (elem.Document.GetElement(type) as DuctInsulationType).LookupParameter("privaRo_InsulationCode").AsValueString();
+                    // type; if it is missing, the result is null.
+                    return (elem.Document.GetElement(type) as DuctInsulationType)?.LookupParameter("privaRo_InsulationCode")?.AsValueString();
                 }
             }
 
@@ -363,7 +362,7 @@ namespace JalriTix.Cad.Rme.Params
         private static void AddLengthParameter(MEPMemberCollectionObject objMEP, Element elem)
         {
             // The length parameter is found by its display name, which depends on the Revit UI
-            // language; in any other language this 1000 stays and is converted as if it were feet.
+            // language; any other language reads the built-in curve length parameter.
             double revitValue = 1000.0;
 
             // First throws if no parameter has the expected name, which ends the export of that
@@ -378,6 +377,8 @@ namespace JalriTix.Cad.Rme.Params
                 revitValue = elem.GetOrderedParameters().First(test => test.Definition.Name == "Lunghezza").AsDouble();
             else if (elem.Document.Application.Language == LanguageType.English_GB)
                 revitValue = elem.GetOrderedParameters().First(test => test.Definition.Name == "Length").AsDouble();
+            else
+                revitValue = elem.get_Parameter(BuiltInParameter.CURVE_ELEM_LENGTH).AsDouble();
 
             //Zwingend notwendig
             revitValue = UnitConversion.ConvertFromFeetToMM(revitValue);
