@@ -205,7 +205,7 @@ namespace JalriTix.Cad.Rme.Utils
 		public static BoundingBoxXYZ GetAlignedBoundingBoxFromElement(Element elem, WallTools wallTools)
 		{
 			Options options = new Options();
-			GeometryElement g = elem.get_Geometry(options).GetTransformed(Transform.Identity);
+			GeometryElement g = elem.get_Geometry(options)?.GetTransformed(Transform.Identity);
 
 			if (g != null)
 			{
