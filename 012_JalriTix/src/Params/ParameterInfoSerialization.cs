@@ -22,8 +22,9 @@ namespace Params
           }
         }
       }
-      catch (System.Exception)
+      catch (System.Exception ex)
       {
+        MessageBox.Show("Could not write file '" + filePath + "': " + ex.Message);
       }
     }
     public static ParameterInfos ReadJsonStructureFromFile(string filePath)
