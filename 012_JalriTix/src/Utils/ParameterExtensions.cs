@@ -100,14 +100,7 @@ namespace JalriTix.Utils
                             break;
 
                         case StorageType.Integer:
-                            // The result is AsInteger only when AsString parses as a nonzero
-                            // integer. Otherwise it is 0.
-                            var i = 0;
-                            if (int.TryParse(par.AsString(), out i))
-                            {
-                                i = i != 0 ? par.AsInteger() : 0;
-                            }
-                            value = i;
+                            value = par.AsInteger();
                             break;
 
                         case StorageType.Double:
