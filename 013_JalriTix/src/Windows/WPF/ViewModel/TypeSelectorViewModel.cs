@@ -36,6 +36,7 @@ namespace JalriTix.Windows.WPF.ViewModel {
   public string LevelName {get;set;}
   public JalriTix.Windows.WPF.Model.SelectorObject SelectedLevel{get {
    return selectedLevel;}set {selectedLevel=value;
+   PropertyChangedEventHandler handler=PropertyChanged;if(handler!=null) {handler(this,new PropertyChangedEventArgs("SelectedLevel"));}
   }}}
  /// <summary>
  /// Pairs a pipe group name with a selected pipe type and system type.
@@ -44,7 +45,9 @@ namespace JalriTix.Windows.WPF.ViewModel {
   public string GroupName {get;set;}
   public SelectorObject SelectedPipeType{get {
    return selectedPipeType;}set {selectedPipeType=value;
+   PropertyChangedEventHandler handler=PropertyChanged;if(handler!=null) {handler(this,new PropertyChangedEventArgs("SelectedPipeType"));}
   }}public SelectorObject SelectedSystemType{get {
    return selectedSystemType;}set {selectedSystemType=value;
+   PropertyChangedEventHandler handler=PropertyChanged;if(handler!=null) {handler(this,new PropertyChangedEventArgs("SelectedSystemType"));}
   }}}
 }
