@@ -509,11 +509,16 @@ namespace JalriTix.Utils
 		// (set) Token: 0x0600035D RID: 861 RVA: 0x00014EE4 File Offset: 0x000130E4
 		public object this[string key]
 		{
-			// The key may be a dotted path; only the segment after the last '.' is looked up, so
-			// "Group.Width" reads the value stored under "Width". A key with no '.' is used as is,
+			// The key may be a dotted path; the whole key is looked up first, and if it was never
+			// stored only the segment after the last '.' is looked up, so "Group.Width" reads the
+			// value stored under "Width". A key with no '.' is used as is,
 			// and a missing segment makes the dictionary lookup throw rather than return null.
 			get
 			{
+				if (this.PropertyValues.ContainsKey(key))
+				{
+					return this.PropertyValues[key];
+				}
 				string[] array = key.Split(new char[]
 				{
 					'.'
@@ -522,9 +527,8 @@ namespace JalriTix.Utils
 			}
 			set
 			{
-				// An existing key is matched against the whole key, not the last dotted segment
-				// the getter uses, so "Group.Width" and "Width" are separate entries on write but
-				// read the same entry.
+				// An existing key is matched against the whole key, which the getter also tries
+				// before the last dotted segment, so "Group.Width" and "Width" are separate entries.
 				if (this.PropertyValues.ContainsKey(key))
 				{
 					if (value == null)
