@@ -16,15 +16,15 @@ namespace Belmevex.Suite.ACD
         protected ILocalLogManager LocalLogService { get; } = IoC.Kernel.Get<ILocalLogManager>(LocalLogManager.LOCAL_LOG_SERVICE_BINDING_NAME);
 
         /// <summary>
-        /// Startup work is deferred to the Idle event. This assumes an active document exists, or
-        /// WriteMessage throws.
+        /// Startup work is deferred to the Idle event. The message is skipped when no document
+        /// is active.
         /// </summary>
         public void Initialize()
         {
-            // The handler is never removed, so the check and StartupTask run again on every Idle
-            // event.
+            // The handler removes itself on the first Idle event, so the check and StartupTask run
+            // once.
             Autodesk.AutoCAD.ApplicationServices.Core.Application.Idle += Application_Idle;
-            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("Initializing Belmevex Suite for AutoCAD MEP ...\n");
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument?.Editor.WriteMessage("Initializing Belmevex Suite for AutoCAD MEP ...\n");
         }
 
         public void Terminate()
@@ -38,6 +38,7 @@ namespace Belmevex.Suite.ACD
         /// </summary>
         private async void Application_Idle(object sender, EventArgs e)
         {
+            Autodesk.AutoCAD.ApplicationServices.Core.Application.Idle -= Application_Idle;
             var localAppDataFolderPath = ConfigurationsUtil.BelmevexSuiteLocalAppDataFolderPath;
             var userIniDataFilePath = CommonHelper.UserIniDataFile.FilePath;
             // Both paths must name the same product, and the first two characters (the drive
