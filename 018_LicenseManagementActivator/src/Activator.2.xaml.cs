@@ -38,7 +38,7 @@ namespace LicenseManagement.Activator
 
             // The user data folder matches the one used by Activator, so cookies and storage are
             // shared between the two windows.
-            var env = Microsoft.Web.WebView2.Core.CoreWebView2Environment.CreateAsync(null, userFolder).Result;
+            var env = await Microsoft.Web.WebView2.Core.CoreWebView2Environment.CreateAsync(null, userFolder);
 
             await container.EnsureCoreWebView2Async(env);
 
