@@ -68,7 +68,7 @@ namespace LicenseManagement.Activator
                             Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData),
                             "LicenseManagement.Activator");
 
-            var env = Microsoft.Web.WebView2.Core.CoreWebView2Environment.CreateAsync(null, userFolder).Result;
+            var env = await Microsoft.Web.WebView2.Core.CoreWebView2Environment.CreateAsync(null, userFolder);
 
 
             await ActivatorBrowser.EnsureCoreWebView2Async(env);
