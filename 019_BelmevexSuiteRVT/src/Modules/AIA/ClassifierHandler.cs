@@ -47,9 +47,8 @@ namespace Belmevex.Suite.RVT.Modules.AIA
             foreach (Family ifcol in ifcollector)
             {
                 FamilyInfoCollection col = new FamilyInfoCollection();
-                // FamilyCategory is dereferenced without a check, so a family without a category
-                // throws here.
-                col.Category = ifcol.FamilyCategory.Name;
+                // A family without a category gets no category name.
+                col.Category = ifcol.FamilyCategory?.Name;
                 col.Name = ifcol.Name;
                 // Type ids are stored as integers and rebuilt into ElementIds later, which depends
                 // on ElementId.IntegerValue round-tripping.
