@@ -488,13 +488,12 @@ namespace Belmevex.Suite.RVT.Modules.AIA
                 if (!uidoc.Document.IsFamilyDocument)
                 {
                     var selElements = uidoc.Selection.GetElementIds();
-                    // With several elements selected, the panel is refreshed only if a selected id
-                    // is missing from the saved ids; the check does not notice when the selection
-                    // is only a subset of the saved one.
+                    // With several elements selected, the panel is refreshed only if the counts
+                    // differ or a selected id is missing from the saved ids.
                     if (selElements.Count > 1 && savedElementIds.Count > 1)
                     {
                         // check if the selected elements contains the same elements as the saved elements
-                        bool hasDifference = false;
+                        bool hasDifference = selElements.Count != savedElementIds.Count;
                         foreach (var item in selElements)
                         {
                             if (!savedElementIds.Any(x => x.IntegerValue == item.IntegerValue))
