@@ -35,7 +35,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA.Parameters
 
         private static void AddParameter(List<BIMObjectProperties> lst, Parameter para)
         {
-            if (para.Definition is InternalDefinition)
+            if (para.Definition is InternalDefinition && (para.Definition as InternalDefinition).BuiltInParameter != BuiltInParameter.INVALID)
             {
                 var def = (para.Definition as InternalDefinition);
 
