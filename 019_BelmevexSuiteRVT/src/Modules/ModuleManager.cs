@@ -52,7 +52,7 @@ namespace Belmevex.Suite.RVT.Modules
                     userSettings.Add(new ModuleBase
                     {
                         Module = (Module)Enum.Parse(typeof(Module), ((Module)revitModule).ToString()),
-                        DisplayName = revitModule.GetAttribute<DisplayAttribute>().Name,
+                        DisplayName = ((RevitModule)revitModule).GetAttribute<DisplayAttribute>().Name,
                         Visible = true
                     });
                 }
@@ -68,7 +68,7 @@ namespace Belmevex.Suite.RVT.Modules
                         userSettings.Add(new ModuleBase()
                         {
                             Module = mod,
-                            DisplayName = mod.GetAttribute<DisplayAttribute>().Name,
+                            DisplayName = ((RevitModule)revitModule).GetAttribute<DisplayAttribute>().Name,
                             Visible = false
                         });
                     }
