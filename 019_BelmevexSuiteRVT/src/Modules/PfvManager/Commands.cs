@@ -39,16 +39,17 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
                 Result res = Result.Failed;
                 try
                 {
-                    SetPfVCalc_private(commandData, ref message, ref res);
-                    // Succeeded is set after the call returns, so it overwrites any value written
-                    // into res by CalculateWallPfVParams.
+                    // Succeeded is set before the call, so any value written into res by
+                    // CalculateWallPfVParams is kept.
                     res = Result.Succeeded;
+                    SetPfVCalc_private(commandData, ref message, ref res);
                 }
                 catch (Exception e)
                 {
+                    res = Result.Failed;
                     LogService.Log($"{e.Message}", LogEventLevel.Error);
                 }
-                // Only an exception leaves res at Failed.
+                // An exception sets res to Failed.
                 return res;
             }
             private void SetPfVCalc_private(ExternalCommandData commandData, ref string message, ref Result res)
@@ -144,13 +145,14 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
                 Result res = Result.Failed;
                 try
                 {
-                    CreateManualPfVSlaveWall_private(commandData, ref message, ref res);
-                    // The result from CreateSlavePfVWall is overwritten here; any normal return is
-                    // reported as Succeeded.
+                    // Succeeded is set before the call; the result from CreateSlavePfVWall is
+                    // what gets reported.
                     res = Result.Succeeded;
+                    CreateManualPfVSlaveWall_private(commandData, ref message, ref res);
                 }
                 catch (Exception e)
                 {
+                    res = Result.Failed;
                     LogService.Log($"{e.Message}", LogEventLevel.Error);
                 }
                 return res;
