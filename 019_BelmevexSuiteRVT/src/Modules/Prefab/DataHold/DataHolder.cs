@@ -53,10 +53,10 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.DataHold
 
                 var prefabJobsFromDoc = Utils.Utils.GetPrefabJobsFromElements(doc);
 
-                // A project counts as new only when neither its title nor its path is already
-                // held.
+                // A project counts as new only when neither its title nor its non-empty path is
+                // already held.
                 if (!ProjectsPrefabJobCollection.Any(p => p.ProjecTitle == doc.Title) &&
-                    !ProjectsPrefabJobCollection.Any(p => p.ProjectPath == doc.PathName))
+                    (string.IsNullOrEmpty(doc.PathName) || !ProjectsPrefabJobCollection.Any(p => p.ProjectPath == doc.PathName)))
                 {
                     ProjectsPrefabJobCollection.Add(new PrefabJobHolderModel()
                     {
@@ -116,16 +116,16 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.DataHold
         {
             try
             {
-                // Runs only when both path and title differ from the new document and the holder
+                // Runs only when path or title differs from the new document and the holder
                 // exists.
-                if (currentDoc != doc.PathName && currentDocTitle != doc.Title && ProjectsPrefabJobCollection != null)
+                if ((currentDoc != doc.PathName || currentDocTitle != doc.Title) && ProjectsPrefabJobCollection != null)
                 {
                     if (ProjectsPrefabJobCollection.Any(x => x.ProjecTitle == currentDocTitle))
                     {
-                        // The check above matches by title but this lookup matches by path; if no
-                        // entry has that path, the null result throws and only the log line is
-                        // written.
-                        ProjectsPrefabJobCollection.FirstOrDefault(x => x.ProjectPath == currentDoc).PrefabJobs =
+                        // The check above matches by title but this lookup matches by path and
+                        // title; if no entry has both, the null result throws and only the log
+                        // line is written.
+                        ProjectsPrefabJobCollection.FirstOrDefault(x => x.ProjectPath == currentDoc && x.ProjecTitle == currentDocTitle).PrefabJobs =
                             PrefabricationJobs.Instance.PrefabJobs.ToList();
                     }
                 }
