@@ -70,9 +70,11 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.UI.View
         {
             string folderPath = string.Empty;
             Filepicker filePicker = new Filepicker();
-            // The dialog result is ignored, so cancelling still continues with whatever path the
-            // picker returns.
-            filePicker.SaveFileDialog(out folderPath);
+            // Cancelling the dialog ends the export without writing anything.
+            if (!filePicker.SaveFileDialog(out folderPath))
+            {
+                return;
+            }
 
             string path = folderPath.ToString();
 
