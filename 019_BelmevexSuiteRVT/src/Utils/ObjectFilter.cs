@@ -46,7 +46,7 @@ namespace Belmevex.Suite.RVT.Utils
         {
             IList<Parameter> parameters = new List<Parameter>();
 
-             parameters = collector.ToElements().FirstOrDefault().GetOrderedParameters();
+             parameters = collector.ToElements().FirstOrDefault()?.GetOrderedParameters() ?? parameters;
             
             return parameters;
         }
@@ -82,7 +82,7 @@ namespace Belmevex.Suite.RVT.Utils
         /// </summary>
         public static double GetParameterValueDouble(Parameter parameter)
         {
-            Regex rx = new Regex(@"(?:[0-9]+)?(?:\.[0-9]+)?(?:E-?[0-9]+)?(?=\b)",
+            Regex rx = new Regex(@"-?(?:[0-9]+)?(?:\.[0-9]+)?(?:E-?[0-9]+)?(?=\b)",
                        RegexOptions.Compiled);
             
             string valueString = parameter.AsValueString().Replace(',','.');
