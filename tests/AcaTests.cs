@@ -190,18 +190,37 @@ namespace Belmevex.Suite.Tests
             Space a = null, b = null;
             NewDrawing((db, tr, ms) => { a = AddSpace(db, ms, "1", 0, 1, 1); b = AddSpace(db, ms, "2", 5, 1, 1); });
             var dt = new DataTable();
-            foreach (var c in new[] { "Handle", "BeltalioCAFM:RaumNummer", "BeltalioCAFM:Reinigungsflaeche", "BeltalioCAFM:Geschoss", "Comment" })
+            foreach (var c in new[] { "Handle", "BeltalioCAFM:RaumNummer", "BeltalioCAFM:Reinigungsflaeche", "BeltalioCAFM:Geschoss", "Comment", "BeltalioCAFM:NettoFlaecheMitEinbauten" })
                 dt.Columns.Add(c, typeof(string));
-            dt.Rows.Add("header", "", "", "", "");
-            dt.Rows.Add(a.Handle.ToString(), "R-101", "12,5 m²", "1.204", "x");
-            dt.Rows.Add(b.Handle.ToString(), "R-102", "7.25", "2", "y");
+            dt.Rows.Add("header", "", "", "", "", "");
+            dt.Rows.Add(a.Handle.ToString(), "R-101", "12,5 m²", "1.204", "x", "10,5m");
+            dt.Rows.Add(b.Handle.ToString(), "R-102", "7.25", "2", "y", "3");
 
-            Assert.Empty(Dismissing(new ImportProps(dt, 1) { HandleColumn = 0, PropertyColumns = new List<int> { 1, 2, 3, 4 } }.ApplyDataTableToProps));
+            Assert.Empty(Dismissing(new ImportProps(dt, 1) { HandleColumn = 0, PropertyColumns = new List<int> { 1, 2, 3, 4, 5 } }.ApplyDataTableToProps));
 
             Assert.Equal("R-101", Value(a, "BeltalioCAFM", "RaumNummer"));
             Assert.Equal("12.5", Value(a, "BeltalioCAFM", "Reinigungsflaeche"));
             Assert.Equal("1204", Value(a, "BeltalioCAFM", "Geschoss"));
             Assert.Equal("7.25", Value(b, "BeltalioCAFM", "Reinigungsflaeche"));
+            Assert.Equal("10.5", Value(a, "BeltalioCAFM", "NettoFlaecheMitEinbauten"));
+        }
+
+        [Fact]
+        public void ImportPropsReadsFeetAndInchesAndLogsADashInsteadOfWritingZero()
+        {
+            Space a = null, b = null;
+            NewDrawing((db, tr, ms) => { db.Insunits = UnitsValue.Inches; a = AddSpace(db, ms, "1", 0, 1, 1); b = AddSpace(db, ms, "2", 5, 1, 1); Set(b, "Reinigungsflaeche", 9.0); });
+            var dt = new DataTable();
+            foreach (var c in new[] { "Handle", "BeltalioCAFM:Reinigungsflaeche" })
+                dt.Columns.Add(c, typeof(string));
+            dt.Rows.Add("header", "");
+            dt.Rows.Add(a.Handle.ToString(), "5'-10 1/2\"");
+            dt.Rows.Add(b.Handle.ToString(), "-");
+
+            Assert.Single(Dismissing(new ImportProps(dt, 1) { HandleColumn = 0, PropertyColumns = new List<int> { 1 } }.ApplyDataTableToProps));
+
+            Assert.Equal("70.5", Value(a, "BeltalioCAFM", "Reinigungsflaeche"));
+            Assert.Equal("9", Value(b, "BeltalioCAFM", "Reinigungsflaeche"));
         }
 
         [Fact]
@@ -378,5 +397,6 @@ namespace Belmevex.Suite.Tests
                 Assert.Equal("9", attributes["BeltalioCAFM:NettoFlaeche"]);
             }
         }
+
     }
 }
