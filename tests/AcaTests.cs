@@ -366,6 +366,32 @@ namespace Belmevex.Suite.Tests
         }
 
         [Fact]
+        public void WallIsGeneratedBetweenTwoParallelLinesSlopingDown()
+        {
+            var lines = new[] { new Line(new Point3d(0, 3000, 0), new Point3d(4000, 0, 0)), new Line(new Point3d(144, 3192, 0), new Point3d(4144, 192, 0)) };
+            var doc = NewDrawing((db, tr, ms) => { foreach (var l in lines) ms.AppendEntity(l); });
+            var settings = new JalriTix.Cad.Aca.GeoLib.Settings();
+            var borders = new JalriTix.Cad.Aca.GeoLib.Borders();
+            var neighbours = new JalriTix.Cad.Aca.GeoLib.Neighbours();
+            var handler = new JalriTix.Cad.Aca.BuildingEditor.BuildingHandler();
+            foreach (var l in lines) handler.CollectLines(l, borders, neighbours, settings);
+            var geo = new JalriTix.Cad.Aca.GeoLib.GeoUtils { MySettings = settings };
+            geo.FindNeighboursFromBorders(borders, neighbours);
+            geo.FindColinearNeighbours(neighbours);
+            geo.ExtendMasterNeigbours(neighbours);
+
+            handler.GenerateWalls(neighbours, settings);
+
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                var ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(doc.Database), OpenMode.ForRead);
+                var wall = ms.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<Wall>().Single();
+                Assert.Equal(240, wall.InstanceWidth, 6);
+                Assert.Equal(new[] { 72.0, 3096.0, 4072.0, 96.0 }, new[] { wall.StartPoint.X, wall.StartPoint.Y, wall.EndPoint.X, wall.EndPoint.Y }.Select(v => Math.Round(v, 6)));
+            }
+        }
+
+        [Fact]
         public void ConfigurationEditorOpensOnTheLibrarysSettings()
         {
             var shown = Dismissing(JalriTix.Cad.Aca.ACAConfiguration.EditConfiguration, f => ((JalriTix.ConfigManager.Editor.ConfigEditor)f).ConfigFilename);
