@@ -424,5 +424,24 @@ namespace Belmevex.Suite.Tests
             }
         }
 
+        [Fact]
+        public void FmBlocksInExplodeModeKeepAnObjectWhoseExplodeGivesNoBlock()
+        {
+            Autodesk.Aec.Building.Elec.DatabaseServices.Device device = null;
+            NewDrawing((db, tr, ms) =>
+            {
+                var style = new Autodesk.Aec.Building.Elec.DatabaseServices.DeviceStyle();
+                new Autodesk.Aec.Building.Elec.DatabaseServices.DictionaryDeviceStyle(db).AddNewRecord("Sensor", style);
+                device = new Autodesk.Aec.Building.Elec.DatabaseServices.Device { StyleId = style.ObjectId };
+                ms.AppendEntity(device);
+                PropertyDataServices.AddPropertySet(device, new DictionaryPropertySetDefinitions(db).GetAt("BeltalioCAFM_Inventar"));
+            });
+            string config = typeof(BlockFMTools).Assembly.Location + ".config", text = File.ReadAllText(config);
+            File.WriteAllText(config, text.Replace("\"InsertBlock\" value=\"True\"", "\"InsertBlock\" value=\"False\""));
+            try { new BlockFMTools().CreateBlockDefs(); }
+            finally { File.WriteAllText(config, text); }
+
+            Assert.False(device.IsErased);
+        }
     }
 }
