@@ -224,6 +224,22 @@ namespace Belmevex.Suite.Tests
         }
 
         [Fact]
+        public void PropertySelectionLeavesOutAnObjectFailingAnEarlierCondition()
+        {
+            Space a = null, b = null;
+            var doc = NewDrawing((db, tr, ms) => { a = AddSpace(db, ms, "1", 0, 1, 1); b = AddSpace(db, ms, "2", 5, 1, 1); Set(a, "Geschoss", 2); Set(b, "Geschoss", 2); });
+            var set = (PropertySet)PropertyDataServices.GetPropertySets(a)[0].GetObject(OpenMode.ForRead);
+            var conditions = new PropCheckedDictionary();
+            conditions.Add(PropertySetType.ObjectBased, set.PropertySetDefinition, set.PropertyNameToId("RaumNummer"), "2");
+            conditions.Add(PropertySetType.ObjectBased, set.PropertySetDefinition, set.PropertyNameToId("Geschoss"), "2");
+
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+                conditions.SetImpliedSelectionSet(doc.Database, tr, doc.Editor);
+
+            Assert.Equal(new[] { b.ObjectId }, doc.Editor.SelectImplied().Value.GetObjectIds());
+        }
+
+        [Fact]
         public void RoomRelationsLinkTheBlocksInsideASpaceToIt()
         {
             Space space = null;
