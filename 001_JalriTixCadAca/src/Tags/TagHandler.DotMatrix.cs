@@ -9,7 +9,7 @@ namespace JalriTix.Cad.Aca.Tags
     {
         /// <summary>
         /// Writes the code as a dot-matrix (Data Matrix) image; like the QR code, any failure is
-        /// swallowed, so attaching the image afterwards may find no file.
+        /// reported and passed on, so no image is attached afterwards.
         /// </summary>
         private void CreateDotMatrixFileForActualLayout(string fileNameCode, string code)
         {
@@ -25,8 +25,10 @@ namespace JalriTix.Cad.Aca.Tags
                     dotMatrixImage.Save(fileNameCode, ImageFormat.Png);
                 }
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
+                Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("\nCould not write code image: " + ex.Message);
+                throw;
             }
         }
     }
