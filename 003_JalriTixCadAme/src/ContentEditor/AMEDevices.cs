@@ -235,15 +235,14 @@ namespace JalriTix.Cad.Ame.ContentEditor
         // stopping.
         offsetfactor = 100.0f;
       }
-      // The drawing setup text height scales the whole layout, so spacing follows the drawing's
-      // annotation size.
-      double dfactor = JalriTix.Cad.Aca.Utils.GeneralAcaTools.GetDrawingSetupVariables().TextHeight;
-
       trans = tm.StartTransaction();
       Autodesk.AutoCAD.DatabaseServices.BlockTable bt = (Autodesk.AutoCAD.DatabaseServices.BlockTable)trans.GetObject(db.BlockTableId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead, false);
       Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)trans.GetObject(bt[Autodesk.AutoCAD.DatabaseServices.BlockTableRecord.ModelSpace], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite, false);
       try
       {
+        // The drawing setup text height scales the whole layout, so spacing follows the drawing's
+        // annotation size.
+        double dfactor = JalriTix.Cad.Aca.Utils.GeneralAcaTools.GetDrawingSetupVariables().TextHeight;
         Aec.DatabaseServices.DictionaryDeviceStyle deviceStyles = new Aec.DatabaseServices.DictionaryDeviceStyle(db);
         Point3D startpoint = new Point3D();
         double rotation = 0.0f;
