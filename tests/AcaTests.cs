@@ -273,6 +273,7 @@ namespace Belmevex.Suite.Tests
             Assert.Equal(PointResult.CurveNotClosed, RoomRelationTools.isPointInside(new Point3d(1, 1, 0), pl));
             pl.Closed = true;
             Assert.Equal(PointResult.PointInsideCurve, RoomRelationTools.isPointInside(new Point3d(1, 1, 0), pl));
+            Assert.Equal(PointResult.PointInsideCurve, RoomRelationTools.isPointInside(new Point3d(0.25, 1, 0), pl));
             Assert.Equal(PointResult.PointOnCurve, RoomRelationTools.isPointInside(new Point3d(4, 1, 0), pl));
             Assert.Equal(PointResult.PointOutsideCurve, RoomRelationTools.isPointInside(new Point3d(2, 3, 0), pl));
             Assert.Equal(PointResult.PointOutsideCurve, RoomRelationTools.isPointInside(new Point3d(9, 1, 0), pl));
