@@ -206,6 +206,12 @@ namespace Belmevex.Suite.Tests
 
             Assert.Equal(new[] { "1;1000;1;KR;Kanal rechteckig;" + duct.Handle + ";A=400;B=300;L=1500" }, File.ReadAllLines(Path.Combine(Folder, "Export.imp")));
             Assert.Equal("notOrdered", new MyPropertyManager().GetPropertyValue(duct, "privaRo", "productionHistory"));
+
+            File.Delete(Path.Combine(Folder, "Export.imp"));
+            File.WriteAllText(Path.Combine(Folder, "UserMapping.txt"), "Revit;;Rectangular Duct;;2222;UR;User duct;;\n");
+            doc.Editor.Input.Enqueue(duct.Handle.ToString());
+            Assert.Single(AcaTests.Dismissing(() => new KlimaxExporter_MemberDataCollection().StartExport(FileFormat.IMP)));
+            Assert.StartsWith("1;1000;1;KR;", File.ReadAllLines(Path.Combine(Folder, "Export.imp")).Single());
         }
 
         [Fact]
