@@ -500,9 +500,9 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 }
                 device.Location = blockReference.Position;
 
-                // Example of the rotation add-on: a positive add-on of 90 degrees is added to the
-                // block rotation. A negative add-on with a block rotation of 0.5 rad and an add-on
-                // of -0.2 rad gives -(0.5 + 0.2) = -0.7 rad.
+                // Example of the rotation add-on: the add-on is added to the block rotation,
+                // whether it is positive or negative; a block rotation of 0.5 rad and an add-on
+                // of -0.2 rad give 0.3 rad.
                 if (AMEDevObj.AddOnForRotation != 0.0f)
                 {
                   double red = blockReference.Rotation;
@@ -513,8 +513,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                   }
                   else
                   {
-                    red = red - rad;
-                    red = red * -1;
+                    red = red + rad;
                   }
                   device.Rotation = red;
                 }
