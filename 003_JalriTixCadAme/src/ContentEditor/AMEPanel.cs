@@ -290,8 +290,9 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 // stays in the drawing as a reference.
                 bRef.SetLayerId(AMEReplacementLayer.getLayer("Replaced_EL-Symbol", 8, "Continuous", null, true), true);
               }
-              catch
+              catch (System.Exception ex)
               {
+                _log.AddLogEntry(string.Format("Replacement failed for BlockRef : {0} ({1})", bRef.Name, ex.Message), LogLevel.Error, bRef.Handle.ToString());
               }
             }
             else
@@ -461,8 +462,9 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 // onto the replacement layer.
                 bRef.Scale = sc;
               }
-              catch
+              catch (System.Exception ex)
               {
+                _log.AddLogEntry(string.Format("Replacement failed for BlockRef : {0} ({1})", bRef.DisplayName, ex.Message), LogLevel.Error, bRef.Handle.ToString());
               }
             }
             else
