@@ -73,6 +73,11 @@ namespace Belmevex.Suite.Tests
             presenter.UpdateExternalProperties(view.Rows);
             Assert.Equal("EI90", wall.Parameters[0].Value);
 
+            // a writable parameter keeps the guideline's read-only; the element has one row
+            wall.Parameters[3].Readonly = false;
+            presenter.SetProperties(new List<ObjectContainer> { wall });
+            Assert.True(view.Rows.Single().Properties["Manufacturer"].ReadOnlyProperty);
+
             // by name, the parent classification: its unmapped property gets no row entry
             settings.IsIdentifiedById = false;
             presenter.SetMappingCode("Wall");
