@@ -129,6 +129,11 @@ namespace Belmevex.Suite.Tests
                 File.WriteAllText(file, DataManager.CreateJSONStructure(Configs()));
                 Assert.ThrowsAny<Newtonsoft.Json.JsonException>(() => DataManager.LoadJSONFromExtensibleStorage(DataManager.LoadJsonAsEncryptedFile(file)));
                 Assert.Equal("", DataManager.LoadJsonAsEncryptedFile(file + ".missing"));
+
+                // saving over an existing file replaces it; saving into a missing folder fails
+                Assert.True(DataManager.SaveJsonAsEncryptedFile(file, Configs()));
+                AssertSameConfigs(DataManager.LoadJSONFromExtensibleStorage(DataManager.LoadJsonAsEncryptedFile(file)));
+                Assert.False(DataManager.SaveJsonAsEncryptedFile(Path.Combine(file + ".missing", "calc.configenc"), Configs()));
             }
             finally
             {
