@@ -22,6 +22,7 @@ namespace Belmevex.Suite.Tests
             var row = new PropertyRow();
             row.Add(new PropertySpec("Width", typeof(int).AssemblyQualifiedName, "Element"), 400);
             row["Material"] = "Steel";
+            row["Pset.Material"] = "Concrete";
             using (var form = new Form())
             using (var grid = new PropertyGrid { Parent = form, SelectedObject = row })
             {
@@ -30,6 +31,7 @@ namespace Belmevex.Suite.Tests
                 Assert.Equal(400, width.Value);
                 Assert.Equal("Element", width.Parent.Label);
                 Assert.Equal("Steel", Find(grid, "Material").Value);
+                Assert.Equal("Concrete", Find(grid, "Pset.Material").Value);
 
                 width.PropertyDescriptor.SetValue(grid.SelectedObject, 500);
                 Assert.Equal(500, row["Width"]);
