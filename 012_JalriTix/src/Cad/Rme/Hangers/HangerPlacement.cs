@@ -176,6 +176,8 @@ namespace JalriTix.Cad.Rme.Hangers
                 }
             }
 
+            familyDocument.Close(false);
+
             using (Autodesk.Revit.DB.Transaction transaction = new Autodesk.Revit.DB.Transaction(RevitDoc))
             {
                 transaction.Start("Hanger dimensions");
