@@ -146,7 +146,10 @@ namespace Belmevex.Suite.Tests
                 "109\tWallType\tName=Basic\tWidth=0.5",
                 "110\tWall\tCategory=OST_Walls\tType=109\tLevel=100\tCurve=0,5,0;20,5,0",
                 "111\tFloor\tCategory=OST_Floors\tLevel=101\tBox=0,20,11;10,30,12",
-                Duct(120, "5,0,4;5,10,4"), Duct(121, "5,25,6;5,25,16"), Duct(122, "30,0,4;30,10,4"));
+                Duct(120, "5,0,4;5,10,4"), Duct(121, "5,25,6;5,25,16"), Duct(122, "30,0,4;30,10,4"),
+                "112\tWall\tCategory=OST_Walls\tType=109\tLevel=100\tCurve=40,0,0;50,10,0", Duct(123, "40,5,4;50,5,4"),
+                "124\tPipe\tCategory=OST_PipeCurves\tType=105\tLevel=100\tCurve=10,0,4;10,10,4\t@RBS_PIPE_DIAMETER_PARAM=0.5",
+                "125\tPipeInsulation\tCategory=OST_PipeInsulations\tHost=124\tThickness=0.1");
             var settings = GlobalSettingsPfV.Instance;
             settings.LevelLowerWall = settings.LevelLowerSlab = (Level)doc.GetElement(new ElementId(101));
             settings.WallRectangularCutoutFamilyTypeId = settings.SlabRectangularCutoutFamilyTypeId = 107;
@@ -165,6 +168,14 @@ namespace Belmevex.Suite.Tests
             Assert.Equal("5,25,11", At(floor));
 
             Assert.Empty(cutOuts.PlaceCutouts(doc, new[] { ducts[2] }, PfVHost.Wall, CutOuts.PfVType.Slave));
+
+            // a diagonal wall: the opening sits on its face where the duct crosses it
+            Assert.Equal("45.353553,5,4", At(cutOuts.PlaceCutouts(doc, new[] { doc.GetElement(new ElementId(123)) }, PfVHost.Wall, CutOuts.PfVType.Slave).Single()));
+            // an insulated pipe: its diameter with the insulation on both sides
+            settings.WallRoundCutoutFamilyTypeId = 107;
+            settings.PfVDiameter = "PfV Width";
+            var pipe = cutOuts.PlaceCutouts(doc, new[] { doc.GetElement(new ElementId(124)) }, PfVHost.Wall, CutOuts.PfVType.Slave).Single();
+            Assert.Equal(0.5 + 0.2 + 100 / 304.8, pipe.LookupParameter("PfV Width").AsDouble(), 6);
         }
 
         [Fact]
