@@ -131,6 +131,11 @@ namespace Belmevex.Suite.Tests
             Assert.Equal(0.0, duct.MEPDataFields[MEPMemberCollectionObject.InsulationThicknessName]);
             Assert.Equal(2, duct.Connectors.Count);
             Assert.Equal(2, export.MepMemberCollection.MyMEPExportObjects.Count);
+
+            // Revit in a language whose name for the length the export does not know
+            var dutch = new MEPMemberCollectionObject();
+            ParamprivaRoSupport.GetPrivaRoInformation(Open(new Application { Language = LanguageType.Dutch }).GetElement(new ElementId(110)), ref dutch, SourceManufacturerEnum.RME);
+            Assert.Equal(3048.0, dutch.MEPDataFields["Int_Length"]);
         }
 
         [Fact]
