@@ -177,9 +177,6 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
                 try
                 {
                     CreateManualPfVSlitFloor_private(commandData, ref message, ref res);
-
-                    // The result from CreateSlitPfVFloor is overwritten here as well.
-                    res = Result.Succeeded;
                 }
                 catch (Exception e)
                 {
@@ -207,9 +204,6 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
                 try
                 {
                     CreateManualPfVSlitWall_private(commandData, ref message, ref res);
-
-                    // The result from CreateSlitPfVWall is overwritten in the same way.
-                    res = Result.Succeeded;
                 }
                 catch (Exception e)
                 {
@@ -236,8 +230,6 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
                 try
                 {
                     CutOuts cutOuts = new CutOuts(LogService);
-                    // Unlike the slave-wall command, this returns the CutOuts result directly
-                    // instead of forcing Succeeded.
                     res = cutOuts.CreateSlavePfVFloor(commandData);
                 }
                 catch (Exception e)
@@ -352,9 +344,6 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
                 try
                 {
                     CreateManualPlacePfVSlaveWallAutomatic_private(commandData, ref message, ref res);
-                    // Same pattern: a normal return always yields Succeeded whatever
-                    // CreateSlavePfVWallAutomatic set.
-                    res = Result.Succeeded;
                 }
                 catch (Exception e)
                 {
