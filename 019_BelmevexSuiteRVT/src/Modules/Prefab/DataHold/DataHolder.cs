@@ -138,7 +138,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.DataHold
         }
 
         /// <summary>
-        /// Drops the held jobs of a closing document, matched by path only.
+        /// Drops the held jobs of a closing document, matched by path and title.
         /// </summary>
         internal static void ReleasePrefabJobsFromClosingDoc(Document document)
         {
@@ -146,10 +146,10 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.DataHold
             {
                 if (ProjectsPrefabJobCollection != null)
                 {
-                    if (ProjectsPrefabJobCollection.Any(x => x.ProjectPath == document.PathName))
+                    if (ProjectsPrefabJobCollection.Any(x => x.ProjectPath == document.PathName && x.ProjecTitle == document.Title))
                     {
                         ProjectsPrefabJobCollection.Remove(
-                            ProjectsPrefabJobCollection.FirstOrDefault(x => x.ProjectPath == document.PathName));
+                            ProjectsPrefabJobCollection.FirstOrDefault(x => x.ProjectPath == document.PathName && x.ProjecTitle == document.Title));
                     }
                 }
             }
