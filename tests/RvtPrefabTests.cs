@@ -121,6 +121,24 @@ namespace Belmevex.Suite.Tests
             DataHolder.GetPrefabJobsForCurrentProject(doc);
             var job = PrefabricationJobs.Instance.PrefabJobs.Single();
             Assert.Equal(("Riser 1", PrefabJobType.Pipes), (job.PrefabJobName, job.PrefabJobConfigType));
+
+            // two unsaved projects (no path) each show their own jobs, and a job added to the second's list outlives a switch
+            doc.Save();
+            var unsaved = new[] { "Riser 2", "Riser 3" }.Select(name =>
+            {
+                var project = doc.Application.NewProjectDocument(doc.PathName);
+                PrefabricationJobs.Instance.SelectedPrefabJob = name;
+                PrefabricationHandler.SetPrefabJobParameters(project, new[] { 110, 120 }.Select(i => project.GetElement(new ElementId(i))).ToList());
+                DataHolder.GetPrefabJobsForCurrentProject(project);
+                Assert.Equal(name, PrefabricationJobs.Instance.PrefabJobs.Single().PrefabJobName);
+                return project;
+            }).ToList();
+            PrefabricationJobs.Instance.PrefabJobs.Add(new PrefabJobModel { PrefabJobName = "Riser 4" });
+            DataHolder.SavePreviousPrefabJobs("", unsaved[1].Title, unsaved[0]);
+            DataHolder.GetPrefabJobsForCurrentProject(unsaved[0]);
+            DataHolder.SavePreviousPrefabJobs("", unsaved[0].Title, unsaved[1]);
+            DataHolder.GetPrefabJobsForCurrentProject(unsaved[1]);
+            Assert.Equal(new[] { "Riser 3", "Riser 4" }, PrefabricationJobs.Instance.PrefabJobs.Select(j => j.PrefabJobName));
         }
 
         [Fact]
