@@ -94,6 +94,11 @@ namespace Belmevex.Suite.Tests
             CommandHandler.ApplyCalculations(Command(doc), new Belmevex.Tracker.LogManager());
             Assert.Equal(121.5, doc.GetElement(new ElementId(110)).LookupParameter("Section").AsDouble(), 6);
             Assert.Equal(123, doc.GetElement(new ElementId(111)).LookupParameter("Section").AsDouble(), 6);
+            // a negative value keeps its sign: 121.5 - 200, then -78.5 - 200
+            StaticDataStructureVM.ParameterCalculationConfigs.CalculationConfigs[0].Formulas[0] = new Formula { TargetParameter = "Section", Calculation = "[Section]-200" };
+            CommandHandler.ApplyCalculations(Command(doc), new Belmevex.Tracker.LogManager());
+            CommandHandler.ApplyCalculations(Command(doc), new Belmevex.Tracker.LogManager());
+            Assert.Equal(-278.5, doc.GetElement(new ElementId(110)).LookupParameter("Section").AsDouble(), 6);
 
             StaticDataStructureVM.ParameterCalculationConfigs.CalculationConfigs[0].Formulas[0] = new Formula { TargetParameter = "Mark", Calculation = "[Weight]*2" };
             var output = new StringWriter();
