@@ -223,6 +223,17 @@ namespace Belmevex.Suite.Tests
             presenter.UpdateExternalProperties(view.Rows);
             EditorPanelController.ApplyChanges(new UIDocument(doc));
             Assert.Equal("EI90", instance.LookupParameter("Fire Rating").AsString());
+
+            // deselecting one of three selected elements hands the other two to the pane
+            if (EditorPanelController.ExternalEventForElementSelection == null)
+                EditorPanelController.ExternalEventForElementSelection = ExternalEvent.Create(null);
+            var uiApp = new UIApplication(app);
+            foreach (var ids in new[] { new[] { 200, 201, 210 }, new[] { 200, 210 } })
+            {
+                uiApp.ActiveUIDocument.Selection.SetElementIds(ids.Select(i => new ElementId(i)).ToList());
+                new Commands.AIASelectionHandlingCmd().IsCommandAvailable(uiApp, null);
+            }
+            Assert.Equal(new[] { 200, 210 }, EditorPanelController.elementIdCollection.Select(i => i.IntegerValue));
         }
     }
 }
