@@ -131,15 +131,17 @@ namespace Belmevex.Suite.Tests
         [Fact]
         public void LayersAreCreatedUpdatedPrefixedAndMadeCurrentFromANestedPick()
         {
-            ObjectId inner = ObjectId.Null;
+            ObjectId inner = ObjectId.Null, byLayer = ObjectId.Null;
             var doc = Open("layers.dwg", (db, tr, ms) =>
             {
                 AddLayer(db, tr, "Walls");
                 AddLayer(db, tr, "Xref$0$Walls");
                 var lay = AddLayer(db, tr, "Arch-Doors");
                 var circle = new Circle(Point3d.Origin, new Vector3d(0, 0, 1), 1) { LayerId = lay, ColorIndex = 3 };
-                AddBlock(db, tr, "Door", circle);
+                var plain = new Circle(Point3d.Origin, new Vector3d(0, 0, 1), 2) { LayerId = lay };
+                AddBlock(db, tr, "Door", circle, plain);
                 inner = circle.ObjectId;
+                byLayer = plain.ObjectId;
             });
             var tools = new LayerTools();
 
@@ -158,6 +160,12 @@ namespace Belmevex.Suite.Tests
             var current = Get<LayerTableRecord>(doc.Database.Clayer);
             Assert.Equal("Doors", current.Name);
             Assert.Equal(3, current.Color.ColorIndex);
+            // An entity drawn ByLayer gives the layer the colour and linetype of its own layer.
+            doc.Editor.Input.Enqueue(byLayer.Handle.ToString());
+            tools.LayerSetActualInBlock(new ArrayList { "-" });
+            current = Get<LayerTableRecord>(doc.Database.Clayer);
+            Assert.Equal(7, current.Color.ColorIndex);
+            Assert.Equal("Continuous", Get<LinetypeTableRecord>(current.LinetypeObjectId).Name);
 
             doc.Editor.Input.Enqueue("P_");
             tools.Layerprefix();
