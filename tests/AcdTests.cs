@@ -212,6 +212,13 @@ namespace Belmevex.Suite.Tests
             Assert.True(single.CollectObjectIDs(true));
             Assert.Equal(new[] { b }, single.ObjectIDs);
 
+            // An allowed base class admits the entities derived from it only.
+            var curves = new Selection();
+            curves.AllowedClasses.Add(typeof(Curve), false);
+            doc.Editor.Input.Enqueue(a.Handle + " " + b.Handle);
+            Assert.True(curves.CollectObjectIDs(false));
+            Assert.Equal(new[] { a }, curves.ObjectIDs);
+
             var implied = new Selection();
             implied.AllowedClasses.Add(typeof(Circle), false);
             doc.Editor.PickFirst = new[] { a };
