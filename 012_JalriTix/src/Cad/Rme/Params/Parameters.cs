@@ -40,13 +40,13 @@ namespace JalriTix.Cad.Rme.Params
                             {
                                 // The internal foot value is converted to millimetres for the
                                 // export field only.
-                                obj.AddMEPDataField((object)information, (object)new UnitFoot().ToMillimeters(para.AsDouble()).ToString());
+                                obj.AddMEPDataField(information, new UnitFoot().ToMillimeters(para.AsDouble()).ToString());
                             }
                         }
                         else
                         {
 
-                            obj.AddMEPDataField((object)information, (object)para.AsValueString());
+                            obj.AddMEPDataField(information, para.AsValueString());
                         }
 
                         // The returned text always uses the display string, so it can show a
@@ -62,13 +62,13 @@ namespace JalriTix.Cad.Rme.Params
                         if (id.IntegerValue >= 0)
                         {
 
-                            obj.AddMEPDataField((object)information, (object)document.GetElement(id).Name);
+                            obj.AddMEPDataField(information, document.GetElement(id).Name);
                             information = information + " : " + document.GetElement(id).Name;
                         }
                         else
                         {
 
-                            obj.AddMEPDataField((object)information, (object)id.IntegerValue.ToString());
+                            obj.AddMEPDataField(information, id.IntegerValue.ToString());
                             information = information + " : " + id.IntegerValue.ToString();
                         }
 
@@ -80,12 +80,12 @@ namespace JalriTix.Cad.Rme.Params
 
                             if (para.AsInteger() == 0)
                             {
-                                obj.AddMEPDataField((object)information, (object)"False");
+                                obj.AddMEPDataField(information, "False");
                                 information += " : False";
                             }
                             else
                             {
-                                obj.AddMEPDataField((object)information, (object)"True");
+                                obj.AddMEPDataField(information, "True");
                                 information += " : True";
                             }
                         }
@@ -96,11 +96,11 @@ namespace JalriTix.Cad.Rme.Params
                             {
                                 // A non-yes/no integer is treated as feet when converting to
                                 // metric, the same way as a double length.
-                                obj.AddMEPDataField((object)information, (object)new UnitFoot().ToMillimeters((float)para.AsInteger()).ToString());
+                                obj.AddMEPDataField(information, new UnitFoot().ToMillimeters((float)para.AsInteger()).ToString());
                             }
                             else
                             {
-                                obj.AddMEPDataField((object)information, (object)para.AsInteger().ToString());
+                                obj.AddMEPDataField(information, para.AsInteger().ToString());
                             }
                             information = information + " : " + para.AsInteger().ToString();
                         }
@@ -108,13 +108,13 @@ namespace JalriTix.Cad.Rme.Params
                         break;
                     case StorageType.String:
 
-                        obj.AddMEPDataField((object)information, (object)para.AsString());
+                        obj.AddMEPDataField(information, para.AsString());
                         information = information + " : " + para.AsString();
                         break;
 
                     case StorageType.None:
 
-                        obj.AddMEPDataField((object)information, (object)"Unexposed parameter.");
+                        obj.AddMEPDataField(information, "Unexposed parameter.");
                         // This replaces the parameter name entirely instead of appending to it.
                         information = "Unexposed parameter.";
                         break;

@@ -52,12 +52,12 @@ namespace JalriTix.Cad.Rme.Params
                 throw new Exception("No SharedParameter File configured!");
             // Looks up the group by exact, case-sensitive name and creates it in the open file
             // when absent, which writes to that file.
-            DefinitionGroup definitionGroup = SharedParams.RawConvertSetToList<DefinitionGroup>((System.Collections.IEnumerable)definitionFile.Groups).FirstOrDefault<DefinitionGroup>((Func<DefinitionGroup, bool>)(g => g.Name == group));
+            DefinitionGroup definitionGroup = SharedParams.RawConvertSetToList<DefinitionGroup>(definitionFile.Groups).FirstOrDefault<DefinitionGroup>(g => g.Name == group);
             if (definitionGroup == null)
                 definitionGroup = definitionFile.Groups.Create(group);
             // Returns the existing definition or null; no definition is ever created here, so a
             // name missing from the file yields null and the later attach step skips it.
-            return SharedParams.RawConvertSetToList<Definition>((System.Collections.IEnumerable)definitionGroup.Definitions).FirstOrDefault<Definition>((Func<Definition, bool>)(d => d.Name == name));
+            return SharedParams.RawConvertSetToList<Definition>(definitionGroup.Definitions).FirstOrDefault<Definition>(d => d.Name == name);
         }
 
         public static void SetSharedParameterFileTemporary(Autodesk.Revit.ApplicationServices.Application app, string filenname)
@@ -92,45 +92,45 @@ namespace JalriTix.Cad.Rme.Params
             {
                 // A null filename means no shared parameter file is configured, so the method
                 // returns without touching the project.
-                DefinitionFile sharedParameterFile = (DefinitionFile)null;
+                DefinitionFile sharedParameterFile = null;
                 if (app.SharedParametersFilename != null)
                     sharedParameterFile = app.OpenSharedParameterFile();
                 if (sharedParameterFile == null)
                     return;
                 // Searches all groups and takes the first definition with this name; the group
                 // given to the create step is not used for matching.
-                IEnumerable<ExternalDefinition> source = ((System.Collections.IEnumerable)sharedParameterFile.Groups).Cast<DefinitionGroup>().SelectMany(dg => ((System.Collections.IEnumerable)dg.Definitions).Cast<ExternalDefinition>(), (dg, d) => new { dg, d }).Where(a => a.d.Name == name).Select(a => a.d);
+                IEnumerable<ExternalDefinition> source = sharedParameterFile.Groups.Cast<DefinitionGroup>().SelectMany(dg => dg.Definitions.Cast<ExternalDefinition>(), (dg, d) => new { dg, d }).Where(a => a.d.Name == name).Select(a => a.d);
                 if (source == null || source.Count<ExternalDefinition>() < 1)
                     return;
                 ExternalDefinition definition = source.First<ExternalDefinition>();
                 // Bindings are written to the active UI document, not to a document passed in, so
                 // the active document must be the one being set up.
-                BindingMap parameterBindings = new UIApplication((Autodesk.Revit.ApplicationServices.Application)app).ActiveUIDocument.Document.ParameterBindings;
+                BindingMap parameterBindings = new UIApplication(app).ActiveUIDocument.Document.ParameterBindings;
                 // An existing binding keeps its type or instance kind; only categories it lacks
                 // are added and the binding is reinserted.
-                if (((DefinitionBindingMap)parameterBindings).Contains((Definition)definition))
+                if (parameterBindings.Contains(definition))
                 {
-                    ElementBinding elementBinding = ((DefinitionBindingMap)parameterBindings)[(Definition)definition] as ElementBinding;
+                    ElementBinding elementBinding = ((DefinitionBindingMap)parameterBindings)[definition] as ElementBinding;
                     foreach (Category cat in cats)
                     {
                         // Insert returns false when the category is not accepted, and in that case
                         // the binding is not reinserted.
-                        if (!((ElementBinding)elementBinding).Categories.Contains(cat) && ((ElementBinding)elementBinding).Categories.Insert(cat))
-                            parameterBindings.ReInsert((Definition)definition, (Binding)elementBinding);
+                        if (!elementBinding.Categories.Contains(cat) && elementBinding.Categories.Insert(cat))
+                            parameterBindings.ReInsert(definition, elementBinding);
                     }
                 }
                 else
                 {
-                    Binding binding = (Binding)app.Create.NewTypeBinding(cats);
+                    Binding binding = app.Create.NewTypeBinding(cats);
                     // The type binding created first is always replaced here, so only the inst
                     // flag decides the binding kind.
                     if (inst)
-                        binding = (Binding)app.Create.NewInstanceBinding(cats);
+                        binding = app.Create.NewInstanceBinding(cats);
                     else
-                        binding = (Binding)app.Create.NewTypeBinding(cats);
+                        binding = app.Create.NewTypeBinding(cats);
                     // A new binding places the parameter in the given properties group; for
                     // existing bindings the group is left unchanged.
-                    parameterBindings.Insert((Definition)definition, binding, group);
+                    parameterBindings.Insert(definition, binding, group);
                 }
             }
             catch (Exception e)
@@ -150,12 +150,12 @@ namespace JalriTix.Cad.Rme.Params
             DefinitionFile sharedParameterFile = app.OpenSharedParameterFile();
             if (sharedParameterFile == null)
                 throw new Exception("No SharedParameter File configured!");
-            IEnumerable<ExternalDefinition> enumerable = ((System.Collections.IEnumerable)sharedParameterFile.Groups).Cast<DefinitionGroup>().SelectMany(dg => ((System.Collections.IEnumerable)dg.Definitions).Cast<ExternalDefinition>(), (dg, d) => new { dg, d }).Where(a => a.d.Name == name).Select(a => a.d);
+            IEnumerable<ExternalDefinition> enumerable = sharedParameterFile.Groups.Cast<DefinitionGroup>().SelectMany(dg => dg.Definitions.Cast<ExternalDefinition>(), (dg, d) => new { dg, d }).Where(a => a.d.Name == name).Select(a => a.d);
             if (enumerable == null || enumerable.Count<ExternalDefinition>() < 1)
                 return;
             // Matches family parameters by name only, so a non-shared parameter of the same name
             // also blocks adding the shared one.
-            bool flag = ((IEnumerable<FamilyParameter>)familyManager.GetParameters()).Any<FamilyParameter>((Func<FamilyParameter, bool>)(p => p.Definition.Name == name));
+            bool flag = familyManager.GetParameters().Any<FamilyParameter>(p => p.Definition.Name == name);
             ExternalDefinition externalDefinition = enumerable.First<ExternalDefinition>();
             if (externalDefinition == null || flag)
                 return;
