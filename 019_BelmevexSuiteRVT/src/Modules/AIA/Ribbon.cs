@@ -25,8 +25,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA
                 var buttonData = new Autodesk.Revit.UI.PushButtonData("AIAEditor",
                                     "AIA.Editor",
                                     AssemblyFullName,
-                                    typeof(AIAShowDockableWindow).FullName)
-                                    as Autodesk.Revit.UI.PushButtonData;
+                                    typeof(AIAShowDockableWindow).FullName);
 
                 Autodesk.Revit.UI.PushButton b = panel.AddItem(buttonData) as Autodesk.Revit.UI.PushButton;
                 // The icon path is resolved from the package root, so the Content folder has to
@@ -44,8 +43,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA
                 var buttonData2 = new Autodesk.Revit.UI.PushButtonData("AIASettings",
                     "AIA.Editor\r\n" + JalriTix.Localizator.TranslationProvider.GetTranslation("Settings"),
                     AssemblyFullName,
-                    typeof(AIAShowSettings).FullName)
-                    as Autodesk.Revit.UI.PushButtonData;
+                    typeof(AIAShowSettings).FullName);
 
                 Autodesk.Revit.UI.PushButton b2 = panel.AddItem(buttonData2) as Autodesk.Revit.UI.PushButton;
                 b2.ToolTip = JalriTix.Localizator.TranslationProvider.GetTranslation("Opens setting panel for AIA.Editor.");
@@ -62,8 +60,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA
                 var buttonData3 = new Autodesk.Revit.UI.PushButtonData("AIAClassifier",
                     "AIA.Editor\r\n" + JalriTix.Localizator.TranslationProvider.GetTranslation("Classifier"),
                     AssemblyFullName,
-                    typeof(AIAShowClassifierWindow).FullName)
-                    as Autodesk.Revit.UI.PushButtonData;
+                    typeof(AIAShowClassifierWindow).FullName);
 
                 Autodesk.Revit.UI.PushButton b3 = panel.AddItem(buttonData3) as Autodesk.Revit.UI.PushButton;
                 b3.ToolTip = JalriTix.Localizator.TranslationProvider.GetTranslation("Opens classifier panel for AIA.Editor.");
@@ -77,8 +74,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA
                 Autodesk.Revit.UI.PushButtonData buttonData4 = new Autodesk.Revit.UI.PushButtonData("HelpAIA",
                     JalriTix.Localizator.TranslationProvider.GetTranslation("Help\r\nAIAEditor"),
                     AssemblyFullName,
-                    typeof(Help.AIAEditorHelpCommand).FullName)
-                        as Autodesk.Revit.UI.PushButtonData;
+                    typeof(Help.AIAEditorHelpCommand).FullName);
 
                 Autodesk.Revit.UI.PushButton b4 = panel.AddItem(buttonData4) as Autodesk.Revit.UI.PushButton;
 

@@ -54,7 +54,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
             // or renaming a command class needs no change here but its namespace must stay
             // loadable from this assembly.
             var wallData = new PushButtonData(wallName, TranslationProvider.GetTranslation("Wall Slave"), base.AssemblyFullName, typeof(Commands.PlacePfVSlaveWallCmd).FullName); //wall data
-            var wallPushbutton = groupButton.AddPushButton(wallData) as PushButton; //adds wall data to button
+            var wallPushbutton = groupButton.AddPushButton(wallData); //adds wall data to button
             wallPushbutton.ToolTip = TranslationProvider.GetTranslation("Creates manual PfV elements for walls"); //tooltip 
             // The doubled backslash yields two separators in the path, which Windows path handling
             // tolerates, so the file still resolves.
@@ -65,14 +65,14 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
             wallPushbutton.SetContextualHelp(new ContextualHelp(ContextualHelpType.Url, ConfigurationsUtil.GetAppSetting("PfVManager.CreateWallPfVUrl")));
 
             var wallSlitData = new PushButtonData(wallSlitName, TranslationProvider.GetTranslation("Wall Slit"), base.AssemblyFullName, typeof(Commands.PlacePfVSlitWallCmd).FullName);//wall slit data
-            var wallSlitPushbutton = groupButton.AddPushButton(wallSlitData) as PushButton; //push button adds data to button
+            var wallSlitPushbutton = groupButton.AddPushButton(wallSlitData); //push button adds data to button
             wallSlitPushbutton.ToolTip = TranslationProvider.GetTranslation("Creates manual PfV slits for walls"); //tool tip
             wallSlitPushbutton.Image = new BitmapImage(new Uri(System.IO.Path.Combine(GetRootPackagePath(AssemblyPath), "Content\\\\" + "PfVKlein.png"), UriKind.Absolute));
             wallSlitPushbutton.LargeImage = new BitmapImage(new Uri(System.IO.Path.Combine(GetRootPackagePath(AssemblyPath), "Content\\\\" + "PfV32x32.png"), UriKind.Absolute));
             wallSlitPushbutton.SetContextualHelp(new ContextualHelp(ContextualHelpType.Url, ConfigurationsUtil.GetAppSetting("PfVManager.CreateWallSlitUrl")));
 
             var masterWallData = new PushButtonData(masterWallName, TranslationProvider.GetTranslation("Wall Master"), base.AssemblyFullName, typeof(Commands.PlacePfVMasterWallCmd).FullName);
-            var masterWallPushbutton = groupButton.AddPushButton(masterWallData) as PushButton;
+            var masterWallPushbutton = groupButton.AddPushButton(masterWallData);
             masterWallPushbutton.ToolTip = TranslationProvider.GetTranslation("Sets Master PfV for Wall");
             masterWallPushbutton.Image = new BitmapImage(new Uri(System.IO.Path.Combine(GetRootPackagePath(AssemblyPath), "Content\\\\" + "PfVMasterKlein.png"), UriKind.Absolute));
             masterWallPushbutton.LargeImage = new BitmapImage(new Uri(System.IO.Path.Combine(GetRootPackagePath(AssemblyPath), "Content\\\\" + "PfVMasterPfv.png"), UriKind.Absolute));
@@ -98,7 +98,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
             string floorMasterName = "PfVSlabMaster";
 
             var floorSlaveData = new PushButtonData(floorSlaveName, TranslationProvider.GetTranslation("Floor/Ceiling Slave"), base.AssemblyFullName, typeof(Commands.PlacePfVSlaveFloorCmd).FullName);
-            var floorSlavePushbutton = groupButton.AddPushButton(floorSlaveData) as PushButton;
+            var floorSlavePushbutton = groupButton.AddPushButton(floorSlaveData);
             floorSlavePushbutton.ToolTip = TranslationProvider.GetTranslation("Creates manual PfV elements for floors / ceilings");
             floorSlavePushbutton.Image = new BitmapImage(new Uri(System.IO.Path.Combine(GetRootPackagePath(AssemblyPath), "Content\\\\" + "PfVKlein.png"), UriKind.Absolute));
             floorSlavePushbutton.LargeImage = new BitmapImage(new Uri(System.IO.Path.Combine(GetRootPackagePath(AssemblyPath), "Content\\\\" + "PfV32x32.png"), UriKind.Absolute));
@@ -108,7 +108,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
             floorSlavePushbutton.SetContextualHelp(new ContextualHelp(ContextualHelpType.Url, ConfigurationsUtil.GetAppSetting("PfVManager.CreateFloorPfVUrl")));
 
             var floorSlitData = new PushButtonData(floorSlitName, TranslationProvider.GetTranslation("Floor/Ceiling Slit"), base.AssemblyFullName, typeof(Commands.PlacePfVSlitFloorCmd).FullName);
-            var floorSlitPushbutton = groupButton.AddPushButton(floorSlitData) as PushButton;
+            var floorSlitPushbutton = groupButton.AddPushButton(floorSlitData);
             floorSlitPushbutton.ToolTip = TranslationProvider.GetTranslation("Creates manual PfV slits for floors / ceilings");
             floorSlitPushbutton.Image = new BitmapImage(new Uri(System.IO.Path.Combine(GetRootPackagePath(AssemblyPath), "Content\\\\" + "PfVKlein.png"), UriKind.Absolute));
             floorSlitPushbutton.LargeImage = new BitmapImage(new Uri(System.IO.Path.Combine(GetRootPackagePath(AssemblyPath), "Content\\\\" + "PfV32x32.png"), UriKind.Absolute));
@@ -116,7 +116,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager
             floorSlitPushbutton.SetContextualHelp(new ContextualHelp(ContextualHelpType.Url, ConfigurationsUtil.GetAppSetting("PfVManager.CreateFloorSlitUrl")));
 
             var masterFloorData = new PushButtonData(floorMasterName, TranslationProvider.GetTranslation("Floor-Ceiling Master"), base.AssemblyFullName, typeof(Commands.PlacePfVMasterFloorCmd).FullName);
-            var masterFloorPushbutton = groupButton.AddPushButton(masterFloorData) as PushButton;
+            var masterFloorPushbutton = groupButton.AddPushButton(masterFloorData);
             masterFloorPushbutton.ToolTip = TranslationProvider.GetTranslation("Sets Master PfV for floors / ceilings");
             masterFloorPushbutton.Image = new BitmapImage(new Uri(System.IO.Path.Combine(GetRootPackagePath(AssemblyPath), "Content\\\\" + "PfVMasterKlein.png"), UriKind.Absolute));
             masterFloorPushbutton.LargeImage = new BitmapImage(new Uri(System.IO.Path.Combine(GetRootPackagePath(AssemblyPath), "Content\\\\" + "PfVMasterPfv.png"), UriKind.Absolute));

@@ -142,7 +142,7 @@ namespace Belmevex.Suite.RVT.Storage.XStorage
             var filter = new ExtensibleStorageFilter(this.StorageSettingsSchemaGuid);
             foreach (DataStorage dataStorage in dataStorageCollector.OfClass(typeof(DataStorage)).WherePasses(filter))
             {
-                var jsonSettingsEntity = ((Element)(DataStorage)dataStorage).GetEntity(MyProjectSettingsSchema.GetSchema(this.StorageSettingsSchemaGuid, this.StorageSettingsSchemaName));
+                var jsonSettingsEntity = dataStorage.GetEntity(MyProjectSettingsSchema.GetSchema(this.StorageSettingsSchemaGuid, this.StorageSettingsSchemaName));
                 if (jsonSettingsEntity.IsValid())
                 {
                     return jsonSettingsEntity;
@@ -160,7 +160,7 @@ namespace Belmevex.Suite.RVT.Storage.XStorage
             public static Schema GetSchema(Guid schemaGuid)
             {
                 Schema getschema = Schema.Lookup(schemaGuid);
-                if (getschema != (Schema)null)
+                if (getschema != null)
                 {
                     return getschema;
                 }
@@ -175,7 +175,7 @@ namespace Belmevex.Suite.RVT.Storage.XStorage
             public static Schema GetSchema(Guid schemaGuid, string schemaName)
             {
                 Schema getschema = Schema.Lookup(schemaGuid);
-                if (getschema != (Schema)null)
+                if (getschema != null)
                 {
                     return getschema;
                 }

@@ -29,7 +29,7 @@ namespace Belmevex.Suite.RVT.Modules.AIA.Utils
             // Specify the id of the built-in Project Browser dockable Pane
             DockablePaneId paneId = new DockablePaneId(Autodesk.Revit.UI.DockablePanes.BuiltInDockablePanes.ProjectBrowser.Guid);
 
-            data.FrameworkElement = this as FrameworkElement;
+            data.FrameworkElement = this;
             data.FrameworkElement.MinWidth = 100;
             data.FrameworkElement.Width = 350;
             data.FrameworkElement.HorizontalAlignment = HorizontalAlignment.Stretch;
