@@ -51,11 +51,11 @@ namespace JalriTix.Windows.Forms.Project
     /// Count, IsReadOnly and the indexer forward straight to the backing store, so an out-of-range
     /// index throws as the underlying IList does.
     /// </summary>
-    public int Count => ((IList<DirectoryConf>)myBackingStore).Count;
+    public int Count => myBackingStore.Count;
 
-    public bool IsReadOnly => ((IList<DirectoryConf>)myBackingStore).IsReadOnly;
+    public bool IsReadOnly => myBackingStore.IsReadOnly;
 
-    public DirectoryConf this[int index] { get => ((IList<DirectoryConf>)myBackingStore)[index]; set => ((IList<DirectoryConf>)myBackingStore)[index] = value; }
+    public DirectoryConf this[int index] { get => myBackingStore[index]; set => myBackingStore[index] = value; }
 
     #endregion Properties
   }
