@@ -96,7 +96,7 @@ namespace JalriTix.Utils
 
 		void ICollection.CopyTo(Array array, int index)
 		{
-			((ICollection)this.innerList.ToArray()).CopyTo(array, index);
+			this.innerList.ToArray().CopyTo(array, index);
 		}
 	}
 }
