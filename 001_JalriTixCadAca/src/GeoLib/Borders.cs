@@ -47,7 +47,7 @@ namespace JalriTix.Cad.Aca.GeoLib
             if (val.GetType() == typeof(Autodesk.AutoCAD.Geometry.LineSegment2d))
             {
                 BorderObject bo = new BorderObject();
-                Autodesk.AutoCAD.Geometry.LineSegment2d ln = (Autodesk.AutoCAD.Geometry.LineSegment2d)val;
+                Autodesk.AutoCAD.Geometry.LineSegment2d ln = val;
                 bo.AddBorder(ln);
                 bo.IsFromSpace = bIsFromSpace;
                 try

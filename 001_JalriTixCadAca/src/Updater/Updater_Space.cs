@@ -462,7 +462,7 @@ namespace JalriTix.Cad.Aca.Updater
                             }
                             else
                             {
-                                pMan.SetValuesFromPropertyByName(valsWf[0], valsWf[1], space, (double)0.0);
+                                pMan.SetValuesFromPropertyByName(valsWf[0], valsWf[1], space, 0.0);
                             }
 
                             string[] valsCf = _conf.AppSettings.Settings["RoomNettoSpaceCleaningCalc"].Value.Split(new char[] { ':' });
@@ -475,7 +475,7 @@ namespace JalriTix.Cad.Aca.Updater
                             }
                             else
                             {
-                                pMan.SetValuesFromPropertyByName(valsCf[0], valsCf[1], space, (double)0.0);
+                                pMan.SetValuesFromPropertyByName(valsCf[0], valsCf[1], space, 0.0);
                             }
                         }
                     }
