@@ -138,7 +138,7 @@ namespace JalriTix.Cad.Acd.Kontextmenu
                 CreateEventHandler();
                 foreach (var item in _lstContextMenues)
                 {
-                    Autodesk.AutoCAD.ApplicationServices.Application.AddDefaultContextMenuExtension((ContextMenuExtension)item);
+                    Autodesk.AutoCAD.ApplicationServices.Application.AddDefaultContextMenuExtension(item);
                 }
             }
             catch (Exception)
@@ -159,7 +159,7 @@ namespace JalriTix.Cad.Acd.Kontextmenu
                 foreach (var secondElement in m_appMenu.MenuItems)
                 {
                     MenuItem subItem = (MenuItem)secondElement;
-                    if (subItem.Text == (string)newColl[0])
+                    if (subItem.Text == newColl[0])
                     {
                         msubItem = subItem;
                         bFound = true;
@@ -196,7 +196,7 @@ namespace JalriTix.Cad.Acd.Kontextmenu
                 foreach (var secondElement in parentItem.MenuItems)
                 {
                     subItem = (MenuItem)secondElement;
-                    if (subItem.Text == (string)newColl[0])
+                    if (subItem.Text == newColl[0])
                     {
                         bFound = true;
                         break;
