@@ -559,7 +559,7 @@ namespace JalriTix.Cad.Rme.AEC {
         /// Pipes and ducts take their X axis from connector 0's coordinate system. Any element type
         /// not handled here gets the zero vector.
         /// </summary>
-        public Vector3d GetElementXvecctor(Element el) {
+        public Vector3d GetElementXVector(Element el) {
             if (IsFabricationPart(el)) {
                 FabricationPart elfab = el as FabricationPart;
                 XYZ bc = elfab.GetTransform().BasisX;

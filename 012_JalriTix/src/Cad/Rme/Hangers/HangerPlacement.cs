@@ -227,7 +227,7 @@ namespace JalriTix.Cad.Rme.Hangers
 
                     var box = e.get_BoundingBox(RevitDoc.ActiveView);
 
-                    var prefabVector = intersection.MEPTools.GetElementXvecctor(e);
+                    var prefabVector = intersection.MEPTools.GetElementXVector(e);
 
                     var elementVector = intersection.MEPTools.SignConvertion(prefabVector);
 

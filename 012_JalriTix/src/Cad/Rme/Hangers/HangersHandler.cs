@@ -56,7 +56,7 @@ namespace JalriTix.Cad.Rme.Hangers
                 // Read as display text and parsed later; null when the box lacks the length
                 // parameter.
                 string length = GetDummyBoxLength(sel);
-                Vector3d xVec = intersection.MEPTools.GetElementXvecctor(sel);
+                Vector3d xVec = intersection.MEPTools.GetElementXVector(sel);
                 // The profile bar is rotated onto this sign-converted vector, not the raw x vector
                 // of the box.
                 Vector3d flipVec = intersection.MEPTools.SignConvertion(xVec);
