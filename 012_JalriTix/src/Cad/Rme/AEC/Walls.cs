@@ -53,7 +53,7 @@ namespace JalriTix.Cad.Rme.AEC
 
                 // Half the type width, because the wall is created on its centre line and must be
                 // moved so one face lies on the picked line.
-                double distFromMidle = wall.WallType.Width * 0.5;
+                double distFromMiddle = wall.WallType.Width * 0.5;
 
                 XYZ normVector = (end - start);
                 
@@ -61,7 +61,7 @@ namespace JalriTix.Cad.Rme.AEC
                 
                 // Z cross direction gives the horizontal left-hand normal of start to end, so the
                 // wall body ends up on the left of the picked line as seen from above.
-                XYZ moveVec = (XYZ.BasisZ.CrossProduct(normVector)).Normalize() * distFromMidle;
+                XYZ moveVec = (XYZ.BasisZ.CrossProduct(normVector)).Normalize() * distFromMiddle;
                 
                 ElementTransformUtils.MoveElement(doc, wall.Id, moveVec);
                 ok = true;

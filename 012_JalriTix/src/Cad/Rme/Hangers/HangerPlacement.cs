@@ -48,13 +48,13 @@ namespace JalriTix.Cad.Rme.Hangers
         /// length, e.g. 300 − (40 + 25) = 235 mm. The display strings are parsed with "." as the
         /// decimal separator.
         /// </summary>
-        private double GetHangerRodLength(string Clamp_redius, string Adapter_height, double Length_intersection, Autodesk.Revit.DB.Instance Instance) 
+        private double GetHangerRodLength(string Clamp_radius, string Adapter_height, double Length_intersection, Autodesk.Revit.DB.Instance Instance) 
         {
             NumberFormatInfo numberFormatInfo = new NumberFormatInfo();
             numberFormatInfo.NumberDecimalSeparator = ".";
             numberFormatInfo.NumberGroupSeparator = ",";
 
-            string clampHeight = Parameters.GetParameter(Instance, Clamp_redius).AsValueString();
+            string clampHeight = Parameters.GetParameter(Instance, Clamp_radius).AsValueString();
             string AdapterHeight = Parameters.GetParameter(Instance, Adapter_height).AsValueString();
 
             double addValues = Convert.ToDouble(clampHeight,numberFormatInfo) + Convert.ToDouble(AdapterHeight, numberFormatInfo);

@@ -60,14 +60,14 @@ namespace JalriTix.Cad.Rme.Params
             return SharedParams.RawConvertSetToList<Definition>(definitionGroup.Definitions).FirstOrDefault<Definition>(d => d.Name == name);
         }
 
-        public static void SetSharedParameterFileTemporary(Autodesk.Revit.ApplicationServices.Application app, string filenname)
+        public static void SetSharedParameterFileTemporary(Autodesk.Revit.ApplicationServices.Application app, string fileName)
         {
-            if (System.IO.File.Exists(filenname))
+            if (System.IO.File.Exists(fileName))
             {
                 // The previous filename is captured only when the bundled file exists, so a
                 // missing file leaves the active setting and the stored value untouched.
                 m_originalSharedParameterFile = app.SharedParametersFilename;
-                app.SharedParametersFilename = filenname;
+                app.SharedParametersFilename = fileName;
             }
         }
 
@@ -180,14 +180,14 @@ namespace JalriTix.Cad.Rme.Params
             return Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location);
         }
 
-        private static string GetContenttDirectory()
+        private static string GetContentDirectory()
         {
             // The content folder is expected to be a sibling of the assembly folder, one level up.
             return Path.GetFullPath(Path.Combine(GetExecutingAssembly(), @"..\Content\"));
         }
         private static string GetSharedParamFilePath()
         {
-            return Path.Combine(GetContenttDirectory(), sharedParameterFile);
+            return Path.Combine(GetContentDirectory(), sharedParameterFile);
         }
 
         public static bool CreateJalriTixMEPVOBParameters(Document doc)

@@ -602,7 +602,7 @@ namespace JalriTix.Cad.Rme.MEP.Vob.Prefabrication
 		private static Connector GetBoundedConnector(Element fittingElement, Element pipe)
 		{
 			var fittingInstance = fittingElement as FamilyInstance;
-			Connector boundetConnector = null;
+			Connector boundConnector = null;
 			// The last connector that belongs to a system and references the pipe wins. The method
 			// returns null if none is found, and the caller's catch then swallows the failure.
 			foreach (Connector connector in fittingInstance.MEPModel.ConnectorManager.Connectors)
@@ -613,14 +613,14 @@ namespace JalriTix.Cad.Rme.MEP.Vob.Prefabrication
 					{
 						if (subConnector.Owner.Id == pipe.Id)
 						{
-							boundetConnector = connector;
+							boundConnector = connector;
 							break;
 						}
 					}
 				}
 
 			}
-			return boundetConnector;
+			return boundConnector;
 		}
 		private static double GetNominalDiameter(Element pipe)
 		{
