@@ -144,7 +144,7 @@ namespace JalriTix.Cad.Aca.BuildingEditor
         /// neighbour parameter hides the field of the same name, so wide polylines fill the
         /// collection passed in.
         /// </summary>
-        public void CollectLines(DBObject myObject, Borders _myBorderColl, Neighbours _myNeighbourColl, GeoLib.Settings _genSeetings)
+        public void CollectLines(DBObject myObject, Borders _myBorderColl, Neighbours _myNeighbourColl, GeoLib.Settings _genSettings)
         {
             if (_myBorderColl == null)
             {
@@ -208,7 +208,7 @@ namespace JalriTix.Cad.Aca.BuildingEditor
                         ADDB.Line myLine = (ADDB.Line)loopObj;
 
                         // Lines no longer than MaxWallWith are skipped and produce no border.
-                        if (myLine.Length > _genSeetings.SettingsWalls.MaxWallWith)
+                        if (myLine.Length > _genSettings.SettingsWalls.MaxWallWith)
                         {
                             BorderObject refBorColl = new BorderObject();
                             refBorColl.AddBorder(myLine);
@@ -244,7 +244,7 @@ namespace JalriTix.Cad.Aca.BuildingEditor
 
                     // Polylines with width become neighbours only when the setting allows it;
                     // otherwise they add nothing.
-                    if (_genSeetings.SettingsGeneral.UsePolylinesWithThicknessAsNeighbour)
+                    if (_genSettings.SettingsGeneral.UsePolylinesWithThicknessAsNeighbour)
                     {
                         DBObjectCollection iObjColl = new DBObjectCollection();
 
@@ -289,7 +289,7 @@ namespace JalriTix.Cad.Aca.BuildingEditor
                         {
                             ADDB.Line myLine = (ADDB.Line)loopObj;
 
-                            if (myLine.Length > _genSeetings.SettingsWalls.MaxWallWith)
+                            if (myLine.Length > _genSettings.SettingsWalls.MaxWallWith)
                             {
                                 BorderObject refBorColl = new BorderObject();
 

@@ -43,9 +43,9 @@ namespace JalriTix.Cad.Aca.Updater
                     List<ObjectId> idsFoundSpaces = new List<ObjectId>();
                     List<ObjectId> idsMVBlocksRe = new List<ObjectId>();
                     List<ObjectId> idsMVBlocksRd = new List<ObjectId>();
-                    List<ObjectId> idsMasselemens = new List<ObjectId>();
+                    List<ObjectId> idsMassElements = new List<ObjectId>();
 
-                    CollectDbObjects(tr, btr, idsFoundSpaces, idsMVBlocksRe, idsMVBlocksRd, idsMasselemens);
+                    CollectDbObjects(tr, btr, idsFoundSpaces, idsMVBlocksRe, idsMVBlocksRd, idsMassElements);
 
                     MyPropertyManager myPropMan = new MyPropertyManager();
                     Dictionary<string, List<string>> duplicateRoomcodes = new Dictionary<string, List<string>>();
@@ -53,7 +53,7 @@ namespace JalriTix.Cad.Aca.Updater
                     // Order matters: relations must exist before the areas are summed, and the
                     // sums must exist before results are written. Each step catches its own
                     // exceptions, so the commit below can still save partial results.
-                    spacePerformRelations(tr, spaces, myPropMan, idsFoundSpaces, idsMVBlocksRe, idsMVBlocksRd, idsMasselemens, ref duplicateRoomcodes);
+                    spacePerformRelations(tr, spaces, myPropMan, idsFoundSpaces, idsMVBlocksRe, idsMVBlocksRd, idsMassElements, ref duplicateRoomcodes);
                     spaceCalculateAreas(tr, spaces, myPropMan);
                     writeSpaceResults(tr, spaces, myPropMan, duplicateRoomcodes);
                     printDuplicateRoomCodes(duplicateRoomcodes);
@@ -169,8 +169,8 @@ namespace JalriTix.Cad.Aca.Updater
         /// <param name="idsSpaces"></param>
         /// <param name="idsMVBlocksRe"></param>
         /// <param name="idsMvBlocksRd"></param>
-        /// <param name="idsMasselemens"></param>
-        private static void CollectDbObjects (Transaction tr, BlockTableRecord btr, List<ObjectId> idsSpaces, List<ObjectId> idsMVBlocksRe, List<ObjectId> idsMvBlocksRd, List<ObjectId> idsMasselemens)
+        /// <param name="idsMassElements"></param>
+        private static void CollectDbObjects (Transaction tr, BlockTableRecord btr, List<ObjectId> idsSpaces, List<ObjectId> idsMVBlocksRe, List<ObjectId> idsMvBlocksRd, List<ObjectId> idsMassElements)
         {
             try
             {
@@ -224,7 +224,7 @@ namespace JalriTix.Cad.Aca.Updater
                             {
                                 MassElementStyle masselemstyle = tr.GetObject(masselem.StyleId, OpenMode.ForRead, false) as MassElementStyle;
                                 if (masselemstyle != null && (new List<string>(_conf.AppSettings.Settings["MassElemStyle"].Value.Split(new char[] { ';' }))).Contains(masselemstyle.AlternateName))
-                                    idsMasselemens.Add(obj.Id);
+                                    idsMassElements.Add(obj.Id);
                             }
                         }
                     }
@@ -313,14 +313,14 @@ namespace JalriTix.Cad.Aca.Updater
         /// trimmed, so a relation value with extra whitespace does not match. Every space with a
         /// code is recorded under it by handle, so duplicates can be found afterwards.
         /// </summary>
-        private static void spacePerformRelations(Transaction tr, List<SpaceElement> elements, MyPropertyManager pMan, List<ObjectId> idsSpaces, List<ObjectId> idsMVBlocksRe, List<ObjectId> idsMVBlocksRd, List<ObjectId> idsMasselemens, ref Dictionary<string, List<string>> duplicateRoomCodes)
+        private static void spacePerformRelations(Transaction tr, List<SpaceElement> elements, MyPropertyManager pMan, List<ObjectId> idsSpaces, List<ObjectId> idsMVBlocksRe, List<ObjectId> idsMVBlocksRd, List<ObjectId> idsMassElements, ref Dictionary<string, List<string>> duplicateRoomCodes)
         {
             string[] vals0 = _conf.AppSettings.Settings["RoomCode"].Value.Split(new char[] { ':' });
             string[] vals1 = _conf.AppSettings.Settings["RoomRelationProperty"].Value.Split(new char[] { ':' });
 
             try
             {
-                List<ObjectId> firstMatchedIdsMasselemens = new List<ObjectId>();
+                List<ObjectId> firstMatchedIdsMassElements = new List<ObjectId>();
 
                 foreach (ObjectId id in idsSpaces)
                 {
@@ -394,13 +394,13 @@ namespace JalriTix.Cad.Aca.Updater
                             }
 
 
-                            foreach (ObjectId idMassElem in idsMasselemens)
+                            foreach (ObjectId idMassElem in idsMassElements)
                             {
                                 // A mass element is assigned to the first space whose room code
                                 // matches and is skipped for every later space, so a duplicated
                                 // room code only gets it once. Blocks have no such guard and are
                                 // counted in every space with a matching code.
-                                if (firstMatchedIdsMasselemens.Contains(idMassElem))
+                                if (firstMatchedIdsMassElements.Contains(idMassElem))
                                     continue;
                                 MassElement masselem = tr.GetObject(idMassElem, OpenMode.ForRead, false) as MassElement;
                                 if (masselem != null)
@@ -414,7 +414,7 @@ namespace JalriTix.Cad.Aca.Updater
                                         if (valuePr0str == valuePr1)
                                         {
                                             se.IdsMassElements.Add(masselem.Id);
-                                            firstMatchedIdsMasselemens.Add(idMassElem);
+                                            firstMatchedIdsMassElements.Add(idMassElem);
                                         }
                                     }
                                 }

@@ -29,12 +29,12 @@ namespace JalriTix.Cad.Aca.Utils  {
 			Aec.DictionaryDisplaySet DisplayPropStyles = new Aec.DictionaryDisplaySet(db,false);
 
 			try {
-				JalriTix.Cad.Acd.Utilities.Selection myClassSelecter = new Selection() {AddMessage = "Select AEC entities :",
+				JalriTix.Cad.Acd.Utilities.Selection myClassSelector = new Selection() {AddMessage = "Select AEC entities :",
 				                                                             AllowedClasses  = {{ typeof(Aec.Geo),false},},
 				                                                             RemoveMessage = "Remove AEC entities :"};
 			
-				myClassSelecter.CollectObjectIDs(false);
-				foreach (Acd.ObjectId id in myClassSelecter.ObjectIDs) {
+				myClassSelector.CollectObjectIDs(false);
+				foreach (Acd.ObjectId id in myClassSelector.ObjectIDs) {
 					Aec.Geo currentGeo = trans.GetObject(id,Acd.OpenMode.ForRead) as Aec.Geo;
 					// Overrides are cleared before the representations are inspected, so after
 					// deletion the override lookup falls to the default display properties.
