@@ -159,7 +159,7 @@ namespace Belmevex.Suite.RVT.Utils
         /// Adds one entry for every enum value, including duplicates, into the caller's list, with
         /// empty display names, and returns that same list.
         /// </summary>
-        public static List<BuiltInCategoryModel> GetBuiltInCategories(Document doc, List<BuiltInCategoryModel> bultinCategories)
+        public static List<BuiltInCategoryModel> GetBuiltInCategories(Document doc, List<BuiltInCategoryModel> builtinCategories)
         {
             var cats = doc.Settings.Categories;
 
@@ -167,7 +167,7 @@ namespace Belmevex.Suite.RVT.Utils
             {
                 try
                 {
-                    bultinCategories.Add(new BuiltInCategoryModel()
+                    builtinCategories.Add(new BuiltInCategoryModel()
                     {
                         BuiltInCategory = bic.ToString(),
                         CategoryDisplayName = ""
@@ -177,7 +177,7 @@ namespace Belmevex.Suite.RVT.Utils
 
             }
 
-            return bultinCategories;
+            return builtinCategories;
         }
 
     }
