@@ -139,14 +139,14 @@ namespace JalriTix.Calc.UI.View
             string sourcePath_imp_exp = @"Content\importexport.png";
             string sourcePath_save = @"Content\save.png";
             string sourcePath_add = @"Content\add.png";
-            string sourcePath_maintainace = @"Content\maintainance.ico";
+            string sourcePath_maintenance = @"Content\maintainance.ico";
 
             GetSourcesBase getSourcesBase = new GetSourcesBase();
 
             this.imgImportExport.Source = getSourcesBase.SourceImg(sourcePath_imp_exp);
             this.imgSave.Source = getSourcesBase.SourceImg(sourcePath_save);
             this.imgAdd.Source = getSourcesBase.SourceImg(sourcePath_add);
-            this.imgIcon.Source = getSourcesBase.SourceImg(sourcePath_maintainace);
+            this.imgIcon.Source = getSourcesBase.SourceImg(sourcePath_maintenance);
         }
 
         public void GetSetVersion()
