@@ -16,7 +16,7 @@ namespace JalriTix.Windows.Forms.ExplorerTree
         string Depo;
 
         private IContainer components;
-        private TreeView TVDirectorys;
+        private TreeView TVDirectories;
         private TextBox TBDirectory;
         private Button BTBrowse;
         private FolderBrowserDialog folderBrowserDialog1;
@@ -36,7 +36,7 @@ namespace JalriTix.Windows.Forms.ExplorerTree
         /// <summary>
         /// Gibt den Baum Control zum weiteren bearbeiten heraus
         /// </summary>
-        public TreeView Tree { get { return this.TVDirectorys; } }
+        public TreeView Tree { get { return this.TVDirectories; } }
 
         /// <summary>
         /// Null until assigned; the array reference is stored as given.
