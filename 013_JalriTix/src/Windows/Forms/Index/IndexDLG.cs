@@ -115,11 +115,11 @@ namespace JalriTix.Windows.Forms.Index
           // be non-null here.
           if(!MyIndexContainer.IsExternal)
           {
-            FileInfo tempFilee = new FileInfo(MyIndexContainer.FilenamePac);
+            FileInfo tempFile = new FileInfo(MyIndexContainer.FilenamePac);
 
             // The image sits in a "Capture" folder next to the drawing. Dots in the base name and
             // dashes in the GUID become underscores, giving <name>_<guid>_start.png.
-            return tempFilee.DirectoryName + "\\Capture\\" + tempFilee.Name.RemoveExtension().Replace('.', '_') + "_" + CurrentView.Myguid.ToString().Replace('-', '_') + "_start.png";
+            return tempFile.DirectoryName + "\\Capture\\" + tempFile.Name.RemoveExtension().Replace('.', '_') + "_" + CurrentView.Myguid.ToString().Replace('-', '_') + "_start.png";
           }
 
           else
@@ -130,9 +130,9 @@ namespace JalriTix.Windows.Forms.Index
 
             if (File.Exists(xrefPath))
             {
-              FileInfo tempFilee = new FileInfo(xrefPath);
+              FileInfo tempFile = new FileInfo(xrefPath);
 
-              return tempFilee.DirectoryName + "\\Capture\\" + tempFilee.Name.RemoveExtension().Replace('.', '_') + "_" + CurrentView.Myguid.ToString().Replace('-', '_') + "_start.png";
+              return tempFile.DirectoryName + "\\Capture\\" + tempFile.Name.RemoveExtension().Replace('.', '_') + "_" + CurrentView.Myguid.ToString().Replace('-', '_') + "_start.png";
             }
           }
         }
@@ -154,10 +154,10 @@ namespace JalriTix.Windows.Forms.Index
         {
           if(!MyIndexContainer.IsExternal)
           {
-            FileInfo tempFilee = new FileInfo(MyIndexContainer.FilenamePac);
+            FileInfo tempFile = new FileInfo(MyIndexContainer.FilenamePac);
 
             // Same scheme as the start image, with the "_end" suffix instead.
-            return tempFilee.DirectoryName + "\\Capture\\" + tempFilee.Name.RemoveExtension().Replace('.', '_') + "_" + CurrentView.Myguid.ToString().Replace('-', '_') + "_end.png";
+            return tempFile.DirectoryName + "\\Capture\\" + tempFile.Name.RemoveExtension().Replace('.', '_') + "_" + CurrentView.Myguid.ToString().Replace('-', '_') + "_end.png";
           }
 
           else
@@ -166,9 +166,9 @@ namespace JalriTix.Windows.Forms.Index
 
             if(File.Exists(xrefPath))
             {
-              FileInfo tempFilee = new FileInfo(xrefPath);
+              FileInfo tempFile = new FileInfo(xrefPath);
 
-              return tempFilee.DirectoryName + "\\Capture\\" + tempFilee.Name.RemoveExtension().Replace('.', '_') + "_" + CurrentView.Myguid.ToString().Replace('-', '_') + "_end.png";
+              return tempFile.DirectoryName + "\\Capture\\" + tempFile.Name.RemoveExtension().Replace('.', '_') + "_" + CurrentView.Myguid.ToString().Replace('-', '_') + "_end.png";
             }          
           }
         }
