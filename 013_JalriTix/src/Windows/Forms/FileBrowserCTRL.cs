@@ -12,6 +12,6 @@ namespace JalriTix.Windows.Forms {
   /// </summary>
   public List<DirectoryInfo>DirectoryList{get;set;}
   private int currentIndex;
-  public string ExtentionsList{get;set;}
+  public string ExtensionsList{get;set;}
  }
 }
