@@ -166,12 +166,7 @@ namespace JalriTix.Cad.Rme.Params
 
         public static bool IsSharedParameterFileExist()
         {
-            bool flag = false;
-            if (File.Exists(GetSharedParamFilePath()))
-            {
-                flag = true;
-            }
-            return flag;
+            return File.Exists(GetSharedParamFilePath());
         }
 
         private static string GetExecutingAssembly()
