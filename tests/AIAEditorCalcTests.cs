@@ -14,7 +14,7 @@ namespace Belmevex.Suite.Tests
 {
     public class AIAEditorCalcTests
     {
-        // The host's (019's) settings: none stored in the document, the project settings handed in.
+        // The host's (Belmevex.Suite.RVT's) settings: none stored in the document, the project settings handed in.
         private class NoGuidelineSettings : IGuidelineSettingsManager
         {
             public string GuidelineFile { get; set; }

@@ -20,7 +20,7 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Belmevex.Suite.Tests
 {
-    /// <summary>001's CAFM and property-set jobs on drawings built in the AutoCAD stand-in (settings from JalriTix.Cad.Aca.dll.config).</summary>
+    /// <summary>JalriTix.Cad.Aca's CAFM and property-set jobs on drawings built in the AutoCAD stand-in (settings from JalriTix.Cad.Aca.dll.config).</summary>
     public class AcaTests
     {
         /// <summary>A new active drawing (metres) with the CAFM property-set definitions and styles of the shipped settings.</summary>

@@ -19,7 +19,7 @@ using PrivaRoCommands = Belmevex.Suite.ACD.Modules.privaRo.Commands;
 
 namespace Belmevex.Suite.Tests
 {
-    /// <summary>The AutoCAD MEP plug-in (015): start-up and shut-down, and its commands on stand-in drawings.</summary>
+    /// <summary>The AutoCAD MEP plug-in (Belmevex.Suite.ACD): start-up and shut-down, and its commands on stand-in drawings.</summary>
     [Collection("LicenseServer")]
     public class AcdPluginTests
     {

@@ -12,7 +12,7 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Belmevex.Suite.Tests
 {
-    /// <summary>002's drawing helpers on drawings built in the AutoCAD stand-in, and the host program.</summary>
+    /// <summary>JalriTix.Cad.Acd's drawing helpers on drawings built in the AutoCAD stand-in, and the host program.</summary>
     public class AcdTests
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "acd-" + Guid.NewGuid().ToString("N"));

@@ -18,7 +18,7 @@ using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
 
 namespace Belmevex.Suite.Tests
 {
-    /// <summary>003's privaRo export of ducts drawn in the AutoCAD stand-in, through 013's export manager.</summary>
+    /// <summary>JalriTix.Cad.Ame's privaRo export of ducts drawn in the AutoCAD stand-in, through JalriTix's export manager.</summary>
     public class AmeTests : IDisposable
     {
         internal static readonly string Folder = Path.Combine(Path.GetDirectoryName(new Uri(typeof(ExportManager).Assembly.CodeBase).LocalPath), "privaRo");

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace Belmevex.Suite.Tests
 {
-    /// <summary>012 (JalriTix for Revit) on documents of the Revit stand-in, and the Revit host program with its test add-in.</summary>
+    /// <summary>JalriTix.Cad.Rme (JalriTix for Revit) on documents of the Revit stand-in, and the Revit host program with its test add-in.</summary>
     public class RmeTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "RmeTests" + Guid.NewGuid().ToString("N"));

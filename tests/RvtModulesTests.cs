@@ -22,7 +22,7 @@ using Xunit;
 
 namespace Belmevex.Suite.Tests
 {
-    /// <summary>The Revit add-in's AIA editor, MEP utils and PfV manager modules (019 over 012) on stand-in documents.</summary>
+    /// <summary>The Revit add-in's AIA editor, MEP utils and PfV manager modules (Belmevex.Suite.RVT over JalriTix.Cad.Rme) on stand-in documents.</summary>
     public class RvtModulesTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "RvtModulesTests" + Guid.NewGuid().ToString("N"));

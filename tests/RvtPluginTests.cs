@@ -16,7 +16,7 @@ using CalcCommands = Belmevex.Suite.RVT.Modules.Prefab.Calc.Commands;
 
 namespace Belmevex.Suite.Tests
 {
-    /// <summary>The Revit add-in (019), started once in this process as the Revit host starts it.</summary>
+    /// <summary>The Revit add-in (Belmevex.Suite.RVT), started once in this process as the Revit host starts it.</summary>
     [Collection("LicenseServer")]
     public class RvtPluginTests
     {
@@ -25,7 +25,7 @@ namespace Belmevex.Suite.Tests
 
         static readonly Lazy<(Application app, UIControlledApplication ui)> Started = new Lazy<(Application, UIControlledApplication)>(() =>
         {
-            // The add-in binds the shared parameters from Content beside 012's folder, as loaded (the runner's shadow copy).
+            // The add-in binds the shared parameters from Content beside JalriTix.Cad.Rme's folder, as loaded (the runner's shadow copy).
             var rme = typeof(JalriTix.Cad.Rme.Params.SharedParams).Assembly;
             string name = "Revit_Gemeinsame_Parameter_BuYL.txt", content = Path.Combine(Path.GetDirectoryName(rme.Location), "..", "Content");
             Directory.CreateDirectory(content);

@@ -20,7 +20,7 @@ using Xunit;
 
 namespace Belmevex.Suite.Tests
 {
-    /// <summary>The Revit add-in's prefab module (019 with 012): VOB, prefab jobs and export, hangers, and its licence gate.</summary>
+    /// <summary>The Revit add-in's prefab module (Belmevex.Suite.RVT with JalriTix.Cad.Rme): VOB, prefab jobs and export, hangers, and its licence gate.</summary>
     public class RvtPrefabTests : IDisposable
     {
         readonly string dir = Path.Combine(Path.GetTempPath(), "RvtPrefabTests" + Guid.NewGuid().ToString("N"));

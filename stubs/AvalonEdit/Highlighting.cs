@@ -1,4 +1,4 @@
-// Stand-in for ICSharpCode.AvalonEdit.Highlighting and .Xshd: only what 008 calls (loading a syntax
+// Stand-in for ICSharpCode.AvalonEdit.Highlighting and .Xshd: only what JalriTix.Calc.UI calls (loading a syntax
 // definition from an .xshd file, by its name); compile-only, WPF cannot run under Mono.
 using System.Xml;
 using ICSharpCode.AvalonEdit.Highlighting.Xshd;

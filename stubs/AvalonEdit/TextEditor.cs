@@ -1,4 +1,4 @@
-// Stand-in for ICSharpCode.AvalonEdit.TextEditor: only what 008 calls; compile-only, WPF cannot run under Mono.
+// Stand-in for ICSharpCode.AvalonEdit.TextEditor: only what JalriTix.Calc.UI calls; compile-only, WPF cannot run under Mono.
 using System;
 using System.Windows.Controls;
 using ICSharpCode.AvalonEdit.Highlighting;

@@ -1,4 +1,4 @@
-// Stand-in for Guideline.Model.Enums: the enums the AIA editor (007) names.
+// Stand-in for Guideline.Model.Enums: the enums the AIA editor (JalriTix.Rvt.AIA.Editor.UI) names.
 namespace Guideline.Model.Enums
 {
     public enum Status

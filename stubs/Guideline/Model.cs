@@ -1,5 +1,5 @@
 // Stand-in for Guideline.Model.Model: the guideline's domain, classifications, properties, property sets,
-// enum and simple assignments and mappings, as plain objects; only the members the AIA editor (007) calls.
+// enum and simple assignments and mappings, as plain objects; only the members the AIA editor (JalriTix.Rvt.AIA.Editor.UI) calls.
 using System.Collections.Generic;
 using System.ComponentModel;
 using Guideline.Model.Enums;

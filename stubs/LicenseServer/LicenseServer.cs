@@ -1,4 +1,4 @@
-// Stand-in for the licence server behind 010's ApiClient: answers its routes on 127.0.0.1 and always
+// Stand-in for the licence server behind LicenseManagement.ApiClient's ApiClient: answers its routes on 127.0.0.1 and always
 // refuses - it holds no licence, activates nothing, takes nothing back and knows no product.
 using System;
 using System.Net;

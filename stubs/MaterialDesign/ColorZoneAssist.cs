@@ -1,4 +1,4 @@
-// Stand-in for MaterialDesignThemes.Wpf (ColorZoneAssist, ColorZoneMode): only what 018 calls; compile-only, WPF cannot run under Mono.
+// Stand-in for MaterialDesignThemes.Wpf (ColorZoneAssist, ColorZoneMode): only what LicenseManagement.Activator calls; compile-only, WPF cannot run under Mono.
 using System.Windows;
 
 namespace MaterialDesignThemes.Wpf

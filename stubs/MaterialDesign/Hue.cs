@@ -1,4 +1,4 @@
-// Stand-in for MaterialDesignColors.Hue: only what 018 calls; compile-only, WPF cannot run under Mono.
+// Stand-in for MaterialDesignColors.Hue: only what LicenseManagement.Activator calls; compile-only, WPF cannot run under Mono.
 using System.Windows.Media;
 
 namespace MaterialDesignColors

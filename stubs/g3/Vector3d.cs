@@ -1,4 +1,4 @@
-// Stand-in for geometry3Sharp's Vector3d (not served on NuGet here): a 3D vector of doubles with the maths 012's
+// Stand-in for geometry3Sharp's Vector3d (not served on NuGet here): a 3D vector of doubles with the maths JalriTix.Cad.Rme's
 // hangers and MEP tools call.
 using System;
 

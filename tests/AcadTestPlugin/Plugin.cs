@@ -1,4 +1,4 @@
-// Test plug-in for the AutoCAD host program: runs 002's layer-prefix helper as commands.
+// Test plug-in for the AutoCAD host program: runs JalriTix.Cad.Acd's layer-prefix helper as commands.
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.Runtime;
 using JalriTix.Cad.Acd.Utilities;
