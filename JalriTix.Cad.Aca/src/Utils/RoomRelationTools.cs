@@ -119,7 +119,7 @@ namespace JalriTix.Cad.Aca.Utils
             Editor editor = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor;
             using (Transaction tr = acCurDb.TransactionManager.StartTransaction())
             {
-                Curve testCurve = poly as Curve;
+                Curve testCurve = poly;
                 if (testCurve != null)
                 {
                     if (!testCurve.Closed)
