@@ -217,7 +217,7 @@ namespace JalriTix.Cad.Acd.Layout
                                         DBDictionary newDic = (DBDictionary)newDb.PlotSettingsDictionaryId.GetObject(OpenMode.ForRead);
                                         // Reads from the side database, whose outer transaction is
                                         // still open here.
-                                        PlotSettings acPltSetOrig = (PlotSettings)((ObjectId)newDic.GetAt(acLayCloned.PlotSettingsName)).GetObject(OpenMode.ForRead);
+                                        PlotSettings acPltSetOrig = (PlotSettings)newDic.GetAt(acLayCloned.PlotSettingsName).GetObject(OpenMode.ForRead);
                                         acPltSetClon.CopyFrom(acPltSetOrig);
                                     }
                                 }

@@ -390,7 +390,7 @@ namespace JalriTix.Cad.Acd.Utilities
                         names.Add(blkdef.Name);
                         // Takes the first mapping whose new block name is contained in the
                         // definition name; mappings with an empty BlockNameNew are not considered.
-                        var item = (MappingItem) mapping.Values.FirstOrDefault(x=> !string.IsNullOrEmpty(x.BlockNameNew) && blkdef.Name.Contains(x.BlockNameNew));
+                        var item = mapping.Values.FirstOrDefault(x=> !string.IsNullOrEmpty(x.BlockNameNew) && blkdef.Name.Contains(x.BlockNameNew));
                         if (item != null && !string.IsNullOrEmpty(item.BlockNameNew) && !lst.Contains(item.BlockNameNew))
                         {
                            lst.Add(item.BlockNameNew);
