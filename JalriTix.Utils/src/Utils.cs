@@ -364,7 +364,7 @@ namespace JalriTix.Utils
 		{
 			get
 			{
-				return ((ICollection<PropertySpec>)this.innerList).Count;
+				return this.innerList.Count;
 			}
 		}
 
@@ -374,7 +374,7 @@ namespace JalriTix.Utils
 		{
 			get
 			{
-				return ((ICollection<PropertySpec>)this.innerList).IsReadOnly;
+				return this.innerList.IsReadOnly;
 			}
 		}
 	}
