@@ -240,25 +240,25 @@ namespace JalriTix.Cad.Rme.Params
             {
                 if (connector.Domain == Domain.DomainHvac)
                 {
-                    MEPConnector objConnetor = new MEPConnector();
+                    MEPConnector objConnector = new MEPConnector();
 
-                    objConnetor.Number = nr;
-                    objConnetor.Device = IsDeviceConnector(connector);
-                    objConnetor.Fitlength = IsFitLength(connector);
+                    objConnector.Number = nr;
+                    objConnector.Device = IsDeviceConnector(connector);
+                    objConnector.Fitlength = IsFitLength(connector);
 
                     if (connector.Shape == ConnectorProfileType.Rectangular)
                     {
-                        objConnetor.Height = UnitConversion.ConvertFromFeetToMM(connector.Height);
-                        objConnetor.Width = UnitConversion.ConvertFromFeetToMM(connector.Width);
+                        objConnector.Height = UnitConversion.ConvertFromFeetToMM(connector.Height);
+                        objConnector.Width = UnitConversion.ConvertFromFeetToMM(connector.Width);
                     }
                     else if (connector.Shape == ConnectorProfileType.Round)
                     {
                         // Connectors expose a radius, so the diameter is twice it before
                         // converting feet to millimetres.
-                        objConnetor.Diameter = UnitConversion.ConvertFromFeetToMM(connector.Radius * 2.0);
+                        objConnector.Diameter = UnitConversion.ConvertFromFeetToMM(connector.Radius * 2.0);
                     }
 
-                    objMEP.Connectors.Add(objConnetor);
+                    objMEP.Connectors.Add(objConnector);
 
                     nr++;
                 }
