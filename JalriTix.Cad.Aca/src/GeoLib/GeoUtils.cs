@@ -192,13 +192,13 @@ namespace JalriTix.Cad.Aca.GeoLib
                                 double iMeter = myNObj.My2DLine.GetDistanceTo(mySubNeighbourObj.My2DLine);
                                 double iMeterCustom = GeoUtils.GetShortestDistanceBetween2PointSet(myNObj.GetPointSet(), mySubNeighbourObj.GetPointSet());
 
-                                bool bIsOverlaping = false;
+                                bool bIsOverlapping = false;
                                 // A non-null overlap means the segments share a stretch; their
                                 // distance is then 0, so they pass the gap check.
                                 LineSegment2d myOverlapSegment = (LineSegment2d)myNObj.My2DLine.Overlap(mySubNeighbourObj.My2DLine);
                                 if (myOverlapSegment != null)
                                 {
-                                    bIsOverlaping = true;
+                                    bIsOverlapping = true;
                                 }
 
                                 // Widths are compared after rounding to RoundFactor digits. With 2

@@ -284,8 +284,8 @@ namespace JalriTix.Cad.Aca.Property.Exchange
                                     // culture, so "2,5 m" gives 2.5 whatever the machine's decimal
                                     // separator is. If no number is found, Parse throws, and the
                                     // catch below logs it.
-                                    Regex isNumberic = new Regex(@"-?(?:[0-9]+)?(?:\.[0-9]+)?(?:E-?[0-9]+)?(?=\b|[^0-9.])", RegexOptions.Compiled);
-                                    Match mNumber = isNumberic.Match(dtValue.ToString().Replace(',', '.'));
+                                    Regex isNumeric = new Regex(@"-?(?:[0-9]+)?(?:\.[0-9]+)?(?:E-?[0-9]+)?(?=\b|[^0-9.])", RegexOptions.Compiled);
+                                    Match mNumber = isNumeric.Match(dtValue.ToString().Replace(',', '.'));
 
                                     value = double.Parse(mNumber.ToString(), System.Globalization.CultureInfo.InvariantCulture);
 
