@@ -355,11 +355,11 @@ namespace JalriTix.Cad.Ame.ContentEditor
           elementSelection.CollectObjectIDs(false);
         }
 
-        Autodesk.Aec.DatabaseServices.Dictionary difinitionDict = new Aec.DatabaseServices.DictionaryDeviceStyle(db);
+        Autodesk.Aec.DatabaseServices.Dictionary definitionDict = new Aec.DatabaseServices.DictionaryDeviceStyle(db);
 
         // The style is cloned under a size-tagged name rather than edited, so devices left on the
         // old style keep their scale.
-        Autodesk.AutoCAD.DatabaseServices.ObjectId newStyleId = difinitionDict.CloneEntry(ds, GetSizeName(ds.Name, vec, oldvec));
+        Autodesk.AutoCAD.DatabaseServices.ObjectId newStyleId = definitionDict.CloneEntry(ds, GetSizeName(ds.Name, vec, oldvec));
 
         Aec.DatabaseServices.DeviceStyle newElDefinition = trans.GetObject(newStyleId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite) as Aec.DatabaseServices.DeviceStyle;
 
@@ -454,15 +454,15 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 // rescaled after the device is added.
                 blockReference.UpgradeOpen();
 
-                Autodesk.Aec.DatabaseServices.Dictionary deviceSytleDictionary = new Aec.DatabaseServices.DictionaryDeviceStyle(acDB);
+                Autodesk.Aec.DatabaseServices.Dictionary deviceStyleDictionary = new Aec.DatabaseServices.DictionaryDeviceStyle(acDB);
                 // A target style missing from the drawing is imported from the source file named
                 // in the mapping, before its id is looked up.
-                if (!deviceSytleDictionary.Has(AMEDevObj.TargetStyleName, trans))
+                if (!deviceStyleDictionary.Has(AMEDevObj.TargetStyleName, trans))
                 {
                   AMEStyleUtils.ImportStyle(AMEDevObj.TargetStyleSourceFile, AMEDevObj.TargetStyleName, StyleType.AMEDevice);
                 }
                 Aec.DatabaseServices.Device device = new Aec.DatabaseServices.Device();
-                device.StyleId = deviceSytleDictionary.GetAt(AMEDevObj.TargetStyleName);
+                device.StyleId = deviceStyleDictionary.GetAt(AMEDevObj.TargetStyleName);
                 device.SetDatabaseDefaults(acDB);
                 Autodesk.AutoCAD.Geometry.Scale3d scale = blockReference.ScaleFactors;
                 Autodesk.Aec.DatabaseServices.Dictionary dict = new Aec.DatabaseServices.DictionaryElectricalSystemDefinition(acDB);
