@@ -175,11 +175,11 @@ namespace JalriTix.Cad.Ame.ContentEditor
 
         private void ExportWriteTranslationData(Hashtable myHash)
         {
-            foreach (Object goro in myHash.Keys)
+            foreach (Object key in myHash.Keys)
             {
-                ArrayList mydata = (ArrayList)myHash[goro];
+                ArrayList mydata = (ArrayList)myHash[key];
 
-                string sKey = goro.ToString();
+                string sKey = key.ToString();
 
                 // Export writes a .csv, not .xlsx: ChangeExtension turns "Plant_(DE)K.xlsx" into
                 // "Plant_(DE)K.csv". An existing file is overwritten, because append is false.
@@ -756,9 +756,9 @@ namespace JalriTix.Cad.Ame.ContentEditor
 
         private void ImportApplyDeviceDefChanges()
         {
-            foreach (object goro in _myDeviceStyleHash.Keys)
+            foreach (object key in _myDeviceStyleHash.Keys)
             {
-                ArrayList mydata = ImportDataLines(_myDeviceStyleHash[goro]);
+                ArrayList mydata = ImportDataLines(_myDeviceStyleHash[key]);
                 foreach (string s in mydata)
                 {
                     ImportChangeDeviceDef(s);
@@ -861,30 +861,30 @@ namespace JalriTix.Cad.Ame.ContentEditor
         /// </summary>
         private void ImportApplySystemDefChanges()
         {
-            foreach (object goro in _mySystemDefHash.Keys)
+            foreach (object key in _mySystemDefHash.Keys)
             {
-                ArrayList mydata = ImportDataLines(_mySystemDefHash[goro]);
+                ArrayList mydata = ImportDataLines(_mySystemDefHash[key]);
                 foreach (string s in mydata)
                 {
                     // Apply Changes to Drawing
                     // get class - to make changes to the right dictionary
-                    if (goro.ToString() == TranslatorExtensions.DUCT_SYSTEMS.ToString())
+                    if (key.ToString() == TranslatorExtensions.DUCT_SYSTEMS.ToString())
                     {
                         ImportChangesSystemDuctDef(s);
                     }
-                    else if (goro.ToString() == TranslatorExtensions.ELECTRICAL_SYSTEMS.ToString())
+                    else if (key.ToString() == TranslatorExtensions.ELECTRICAL_SYSTEMS.ToString())
                     {
                         ImportChangesSystemElectricalDef(s);
                     }
-                    else if (goro.ToString() == TranslatorExtensions.PIPING_SYSTEMS.ToString())
+                    else if (key.ToString() == TranslatorExtensions.PIPING_SYSTEMS.ToString())
                     {
                         ImportChangesSystemPipeDef(s);
                     }
-                    else if (goro.ToString() == TranslatorExtensions.PLUMBING_SYSTEMS.ToString())
+                    else if (key.ToString() == TranslatorExtensions.PLUMBING_SYSTEMS.ToString())
                     {
                         ImportChangesSystemPlumbingDef(s);
                     }
-                    else if (goro.ToString() == TranslatorExtensions.SCHEMA_SYSTEMS.ToString())
+                    else if (key.ToString() == TranslatorExtensions.SCHEMA_SYSTEMS.ToString())
                     {
                         ImportChangesSystemSchemaDef(s);
                     }
@@ -1267,10 +1267,10 @@ namespace JalriTix.Cad.Ame.ContentEditor
             // do not go to _myLogDlg.
             LogDLG logger = new LogDLG();
 
-            foreach (object goro in _myLayerkeyHash.Keys)
+            foreach (object key in _myLayerkeyHash.Keys)
             {
                 // Layer data is taken from the table as a DataTable, one row per spreadsheet line.
-                DataTable myTable = (DataTable)_myLayerkeyHash[goro];
+                DataTable myTable = (DataTable)_myLayerkeyHash[key];
                 foreach (DataRow row in myTable.Rows)
                 {
                     // Row 0 is the header line written by the export, and is skipped.
@@ -1529,9 +1529,9 @@ namespace JalriTix.Cad.Ame.ContentEditor
 
         private void ImportApplySchemaSymbolDefChanges()
         {
-            foreach (object goro in _mySymbolStyleHash.Keys)
+            foreach (object key in _mySymbolStyleHash.Keys)
             {
-                ArrayList mydata = ImportDataLines(_mySymbolStyleHash[goro]);
+                ArrayList mydata = ImportDataLines(_mySymbolStyleHash[key]);
                 foreach (string s in mydata)
                 {
                     ImportChangeSymbolDef(s);
