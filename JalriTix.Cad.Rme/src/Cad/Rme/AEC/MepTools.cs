@@ -585,7 +585,7 @@ namespace JalriTix.Cad.Rme.AEC {
         /// (1,-2,0) becomes (-1,-2,0). Every other vector is returned as a copy with the same
         /// values.
         /// </summary>
-        public Vector3d SignConvertion(Vector3d vector3D) {
+        public Vector3d SignConversion(Vector3d vector3D) {
             if (vector3D.x < 0 & vector3D.y < 0) {
                 return new Vector3d(-vector3D.x, vector3D.y, vector3D.z);
             }

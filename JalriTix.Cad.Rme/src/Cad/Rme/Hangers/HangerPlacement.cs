@@ -229,7 +229,7 @@ namespace JalriTix.Cad.Rme.Hangers
 
                     var prefabVector = intersection.MEPTools.GetElementXVector(e);
 
-                    var elementVector = intersection.MEPTools.SignConvertion(prefabVector);
+                    var elementVector = intersection.MEPTools.SignConversion(prefabVector);
 
                     var xVector = new g3.Vector3d(1, 0, 0);
 

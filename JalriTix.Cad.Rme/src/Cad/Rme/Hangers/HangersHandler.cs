@@ -59,7 +59,7 @@ namespace JalriTix.Cad.Rme.Hangers
                 Vector3d xVec = intersection.MEPTools.GetElementXVector(sel);
                 // The profile bar is rotated onto this sign-converted vector, not the raw x vector
                 // of the box.
-                Vector3d flipVec = intersection.MEPTools.SignConvertion(xVec);
+                Vector3d flipVec = intersection.MEPTools.SignConversion(xVec);
 
                 // Place single hanger below all intersected elements
                 if (clashElements.Count == 1)
