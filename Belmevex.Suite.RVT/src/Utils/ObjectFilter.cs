@@ -12,7 +12,7 @@ namespace Belmevex.Suite.RVT.Utils
     /// </summary>
     public static class ObjectFilter
     {
-        public static FilteredElementCollector GetElementyByCategory(Document doc, string category)
+        public static FilteredElementCollector GetElementsByCategory(Document doc, string category)
         {
             FilteredElementCollector collector = new FilteredElementCollector(doc).WhereElementIsNotElementType();
             

@@ -141,7 +141,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.Calc
                     {
                         if (config.IsConfigOn)
                         {
-                            FilteredElementCollector collector = ObjectFilter.GetElementyByCategory(doc, config.Category);
+                            FilteredElementCollector collector = ObjectFilter.GetElementsByCategory(doc, config.Category);
                             foreach (Element element in collector.ToElements())
                             {
                                 if (stopOperation)
