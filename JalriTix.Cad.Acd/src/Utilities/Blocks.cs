@@ -17,7 +17,7 @@ namespace JalriTix.Cad.Acd.Utilities
     public class Blocks
     {
         /// <summary>
-        /// Each of these characters is replaced by an underscore in CheckBlockNameForIlegalChars;
+        /// Each of these characters is replaced by an underscore in CheckBlockNameForIllegalChars;
         /// the underscore itself is listed, so replacing it changes nothing, and duplicates such as
         /// '=' and '?' only repeat a no-op pass.
         /// </summary>
@@ -332,7 +332,7 @@ namespace JalriTix.Cad.Acd.Utilities
         /// </summary>
         /// <param name="blockname">blockname to validate</param>
         /// <returns>the valid blockname</returns>
-        public static string CheckBlockNameForIlegalChars(string blockname)
+        public static string CheckBlockNameForIllegalChars(string blockname)
         {
             string strNewName = blockname;
 
