@@ -136,11 +136,11 @@ namespace Belmevex.Suite.Tests
         {
             using (LogDLG log = new LogDLG())
             {
-                Assert.False(log.HasLogEntrys());
+                Assert.False(log.HasLogEntries());
                 log.AddLogEntry("No Mapping found for BlockRef : A", LogLevel.Warning, "2F1");
                 log.AddLogEntry("Device failure : x", LogLevel.Error);
                 log.AddLogEntry("Nicht verankerter MvBlock", LogLevel.FEHLER, "3A");
-                Assert.True(log.HasLogEntrys());
+                Assert.True(log.HasLogEntries());
                 log.Show();
                 ListView list = log.Controls.OfType<ListView>().Single();
                 Assert.Null(log.GetCurrentHandle());
@@ -149,7 +149,7 @@ namespace Belmevex.Suite.Tests
                 Assert.Equal("Error", list.Items[2].Text);
                 Assert.NotNull(log.ZoomButton);
                 log.EraseLog();
-                Assert.False(log.HasLogEntrys());
+                Assert.False(log.HasLogEntries());
             }
         }
 

@@ -83,7 +83,7 @@ namespace Belmevex.Suite.Tests
 
             export.WriteExport(FileFormat.IMPXML, SourceManufacturerEnum.RME, ref log);
 
-            Assert.False(log.HasLogEntrys());
+            Assert.False(log.HasLogEntries());
             Assert.Equal(new[] { "1;1000;1;KR;Kanal rechteckig;h3;A=400;B=300;L=1500", "2;2000;2;RR;Rundrohr;h1;D=200;L=1000" }, ImpRows());
             Project project = export.ReadImport(FileFormat.XML, ref log);
             Assert.Equal("Plant", project.name);
@@ -129,7 +129,7 @@ namespace Belmevex.Suite.Tests
 
             log.EraseLog();
             Assert.Null(export.ReadImport(FileFormat.XML, ref log));
-            Assert.True(log.HasLogEntrys());
+            Assert.True(log.HasLogEntries());
         }
 
         [Fact]

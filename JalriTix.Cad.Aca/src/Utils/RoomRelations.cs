@@ -148,7 +148,7 @@ namespace JalriTix.Cad.Aca.Utils {
 									                              spcSelect.ObjectIDs.Count, assignments));
 									// The log dialog is shown after each space that produced log
 									// entries.
-									if (logger.HasLogEntrys())
+									if (logger.HasLogEntries())
 										logger.ShowDialog();
 									count++;
 								}

@@ -74,7 +74,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 }
                 mvBlock.Commit();
             }
-            if (_log.HasLogEntrys())
+            if (_log.HasLogEntries())
             {
                 this._log.ShowDialog();
             }
@@ -150,7 +150,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                     }
                 }
                 trans.Commit();
-                if (this._log.HasLogEntrys())
+                if (this._log.HasLogEntries())
                 {
                     this._log.ShowDialog();
                 }

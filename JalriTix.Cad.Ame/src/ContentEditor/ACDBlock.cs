@@ -115,7 +115,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
 
             // The dialog opens when the log holds any entry, including entries from an earlier
             // call on this instance, because the log is never cleared.
-            if (_log.HasLogEntrys())
+            if (_log.HasLogEntries())
             {
                 // display form
                 _log.ShowDialog();

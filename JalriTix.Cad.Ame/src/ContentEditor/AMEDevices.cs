@@ -555,7 +555,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
       }
       // The log dialog only appears when at least one block could not be mapped or replaced. The entries are
       // added before the commit, but the dialog is shown after it.
-      if (_log.HasLogEntrys())
+      if (_log.HasLogEntries())
       {
         _log.ShowDialog();
       }

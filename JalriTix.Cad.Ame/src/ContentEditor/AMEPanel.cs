@@ -307,7 +307,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
       }
       // The log opens only when there are entries. It is never cleared, so entries from earlier
       // runs on the same instance show up again.
-      if (_log.HasLogEntrys())
+      if (_log.HasLogEntries())
       { _log.ShowDialog(); }
     }
 
@@ -475,7 +475,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
         }
         tr.Commit();
       }
-      if (_log.HasLogEntrys())
+      if (_log.HasLogEntries())
       { _log.ShowDialog(); }
     }
 

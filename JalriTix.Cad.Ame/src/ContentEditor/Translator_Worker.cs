@@ -161,7 +161,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 }
 
                 // LogDlg
-                if (_myLogDlg.HasLogEntrys())
+                if (_myLogDlg.HasLogEntries())
                 {
                     _myLogDlg.ShowDialog();
                     _myLogDlg.EraseLog();
@@ -672,7 +672,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 }
 
                 // LogDlg
-                if (_myLogDlg.HasLogEntrys())
+                if (_myLogDlg.HasLogEntries())
                 {
                     _myLogDlg.ShowDialog();
                     _myLogDlg.EraseLog();
@@ -1297,7 +1297,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 }
             }
 
-            if (logger.HasLogEntrys())
+            if (logger.HasLogEntries())
             {
                 // Open logger
                 logger.Show();

@@ -301,7 +301,7 @@ namespace JalriTix.Cad.Ame.Tag
 
 
 
-                if (m_logdlg.HasLogEntrys())
+                if (m_logdlg.HasLogEntries())
 
                 {
 

@@ -177,7 +177,7 @@ namespace JalriTix.Cad.Ame.privaRo
                         // The log is passed by reference so warnings collected while writing end
                         // up in the same dialog that is shown below.
                         this.m_exportWorker.WriteExport(format, sourceManufacturer, ref m_log);
-                        if (m_log.HasLogEntrys()) 
+                        if (m_log.HasLogEntries()) 
                         {
                             this.m_log.ShowDialog();
                         }

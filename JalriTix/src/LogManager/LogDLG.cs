@@ -56,7 +56,7 @@ namespace JalriTix.LogManager
             listViewLog.Items.Add(item);
         }
 
-        public bool HasLogEntrys()
+        public bool HasLogEntries()
         {
             return listViewLog.Items.Count > 0;
         }

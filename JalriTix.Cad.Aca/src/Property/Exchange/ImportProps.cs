@@ -443,7 +443,7 @@ namespace JalriTix.Cad.Aca.Property.Exchange
             }
             // The log dialog opens only once, after all rows are done, and only when there are
             // entries.
-            if (m_logMan.HasLogEntrys())
+            if (m_logMan.HasLogEntries())
                 m_logMan.ShowDialog();
         }
 

@@ -187,7 +187,7 @@ namespace JalriTix.Cad.Aca.Utils.Project.Manager
                     Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("Execution time constructs : minutes = {0}; seconds = {1}; miliseconds = {2}",
                         stopwatch.Elapsed.Minutes, stopwatch.Elapsed.Seconds, stopwatch.Elapsed.TotalMilliseconds);
 
-                    if (logDlg.HasLogEntrys())
+                    if (logDlg.HasLogEntries())
                         logDlg.ShowDialog();
                 }
                 catch (Exception)
@@ -230,7 +230,7 @@ namespace JalriTix.Cad.Aca.Utils.Project.Manager
                 Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("Execution time views : minutes = {0}; seconds = {1}; miliseconds = {2}",
                     stopwatch.Elapsed.Minutes, stopwatch.Elapsed.Seconds, stopwatch.Elapsed.TotalMilliseconds);
 
-                if (logDlg.HasLogEntrys())
+                if (logDlg.HasLogEntries())
                     logDlg.ShowDialog();
             }
         }
@@ -268,7 +268,7 @@ namespace JalriTix.Cad.Aca.Utils.Project.Manager
                 Application.DocumentManager.MdiActiveDocument.Editor.WriteMessage("Execution time sheets : minutes = {0}; seconds = {1}; miliseconds = {2}",
                     stopwatch.Elapsed.Minutes, stopwatch.Elapsed.Seconds, stopwatch.Elapsed.TotalMilliseconds);
 
-                if (logDlg.HasLogEntrys())
+                if (logDlg.HasLogEntries())
                     logDlg.ShowDialog();
             }
         }

@@ -228,7 +228,7 @@ namespace JalriTix.Cad.Rme.MEP.privaRo
 
                         logService.Log($"privaRo exporter : {m_exportWorker.MepMemberCollection.MyMEPExportObjects.Count} objects has been exported by privaRo exporter", Serilog.Events.LogEventLevel.Information);
 
-                        if (m_log.HasLogEntrys())
+                        if (m_log.HasLogEntries())
                         {
                             m_log.ShowDialog();
                         }
