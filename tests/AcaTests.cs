@@ -172,7 +172,7 @@ namespace Belmevex.Suite.Tests
             // not for block references, and no set of an unknown definition
             pm.CheckForPsetAtEntity("BeltalioCAFM", bref.ObjectId, true);
             Assert.Empty(PropertyDataServices.GetPropertySets(bref));
-            Assert.False(pm.AddPropertySetToEntitiy("Missing", space.ObjectId));
+            Assert.False(pm.AddPropertySetToEntity("Missing", space.ObjectId));
 
             Assert.True(pm.SetValuesFromPropertyByName("BeltalioCAFM", "RaumNummer", space, "A-12"));
             Assert.True(pm.SetValuesFromPropertyByName("BeltalioCAFM", "Geschoss", space, 3));

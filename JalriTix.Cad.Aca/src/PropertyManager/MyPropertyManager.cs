@@ -119,7 +119,7 @@ namespace JalriTix.Cad.Aca.PropertyManager
                 // Attaching runs inside this outer transaction, so its changes become final only
                 // with the commit below.
                 if (!bHasProps & bApply)
-                    bHasProps = AddPropertySetToEntitiy(_sPropsetname, ent.Id);
+                    bHasProps = AddPropertySetToEntity(_sPropsetname, ent.Id);
 
                 trans.Commit();
             }
@@ -130,7 +130,7 @@ namespace JalriTix.Cad.Aca.PropertyManager
         //
         // assings propery set id to entity
         //
-        public bool AddPropertySetToEntitiy(string _sPropsetname, ObjectId entId)
+        public bool AddPropertySetToEntity(string _sPropsetname, ObjectId entId)
         {
 
              bool bSuccess = false;
@@ -295,7 +295,7 @@ namespace JalriTix.Cad.Aca.PropertyManager
                         {
                             // Each call opens its own nested transaction under myT, so nothing is
                             // final before myT commits.
-                            AddPropertySetToEntitiy(pso.Name, entId);
+                            AddPropertySetToEntity(pso.Name, entId);
                         }
                     }
                 }

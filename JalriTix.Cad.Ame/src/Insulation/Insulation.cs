@@ -139,7 +139,7 @@ namespace JalriTix.Cad.Ame.Insulation
                         mymember.InsulationThickness = myiso.IsoThickness;
 
                         Aca.PropertyManager.MyPropertyManager mmgr = new Aca.PropertyManager.MyPropertyManager();
-                        mmgr.AddPropertySetToEntitiy(mConf.AppSettings.Settings["IsoPSetName"].Value.ToString(), myid);
+                        mmgr.AddPropertySetToEntity(mConf.AppSettings.Settings["IsoPSetName"].Value.ToString(), myid);
                         // The property named by IsoPSetPropertyName in the set IsoPSetName
                         // receives the insulation name, so schedules can read which insulation
                         // type was applied.

@@ -70,7 +70,7 @@ namespace JalriTix.Cad.Ame.privaRo
                             ImportPSet(pMan);
                         }
                         // Attach the property set to the element
-                        pMan.AddPropertySetToEntitiy(AMEConfiguration.ConfigMan.GetValueForAppsetting("PSetNameprivaRo"), id);
+                        pMan.AddPropertySetToEntity(AMEConfiguration.ConfigMan.GetValueForAppsetting("PSetNameprivaRo"), id);
                     }
                 } 
                 catch (Exception)
@@ -267,7 +267,7 @@ namespace JalriTix.Cad.Ame.privaRo
                                 if (!pMan.CheckForPsetAtEntity(AMEConfiguration.ConfigMan.GetValueForAppsetting("PSetNameprivaRo"), id, addPset))
                                 {
                                     ImportPSet(pMan);
-                                    pMan.AddPropertySetToEntitiy(AMEConfiguration.ConfigMan.GetValueForAppsetting("PSetNameprivaRo").ToString(), id);
+                                    pMan.AddPropertySetToEntity(AMEConfiguration.ConfigMan.GetValueForAppsetting("PSetNameprivaRo").ToString(), id);
                                 }
                                 }
                             }
