@@ -369,7 +369,7 @@ namespace Belmevex.Suite.Tests
             var geo = new JalriTix.Cad.Aca.GeoLib.GeoUtils { MySettings = settings };
             geo.FindNeighboursFromBorders(borders, neighbours);
             geo.FindColinearNeighbours(neighbours);
-            geo.ExtendMasterNeigbours(neighbours);
+            geo.ExtendMasterNeighbours(neighbours);
 
             handler.GenerateWalls(neighbours, settings);
 
@@ -395,7 +395,7 @@ namespace Belmevex.Suite.Tests
             var geo = new JalriTix.Cad.Aca.GeoLib.GeoUtils { MySettings = settings };
             geo.FindNeighboursFromBorders(borders, neighbours);
             geo.FindColinearNeighbours(neighbours);
-            geo.ExtendMasterNeigbours(neighbours);
+            geo.ExtendMasterNeighbours(neighbours);
 
             handler.GenerateWalls(neighbours, settings);
 

@@ -8,7 +8,7 @@ namespace JalriTix.Cad.Aca.GeoLib
     /// <summary>
     /// Turns border lines into wall candidates in three passes meant to run in order:
     /// FindNeighboursFromBorders pairs parallel borders, FindColinearNeighbours groups them under
-    /// masters, and ExtendMasterNeigbours stretches each master.
+    /// masters, and ExtendMasterNeighbours stretches each master.
     /// </summary>
     public class GeoUtils
     {
@@ -244,7 +244,7 @@ namespace JalriTix.Cad.Aca.GeoLib
         /// For each master, gathers its endpoints plus those of all subs whose MasterKey equals the
         /// master's collection key, and widens the master over them.
         /// </summary>
-        public void ExtendMasterNeigbours(Neighbours myNeighbourCollection)
+        public void ExtendMasterNeighbours(Neighbours myNeighbourCollection)
         {
             if (myNeighbourCollection == null)
             {
