@@ -168,7 +168,7 @@ namespace Belmevex.Suite.Tests
             row.Add(new PropertySpec("Length", typeof(string).AssemblyQualifiedName, "Element") { ReadOnlyProperty = true }, "1200");
             using (GenericPropertiesDLG props = new GenericPropertiesDLG())
             {
-                props.MySelectedObjekts = new PropertyRowCollection { row };
+                props.MySelectedObjects = new PropertyRowCollection { row };
                 props.Show();
                 GridItem root = props.Controls.OfType<PropertyGrid>().Single().SelectedGridItem;
                 while (root.Parent != null)

@@ -127,7 +127,7 @@ namespace JalriTix.Cad.Rme.MEP.privaRo
                     trans.RollBack();
 
                     // Show Propertiegrid
-                    propertieDlg.MySelectedObjekts = w_prc;
+                    propertieDlg.MySelectedObjects = w_prc;
                     propertieDlg.ShowDialog();
                     result = Result.Succeeded;
                 }
