@@ -14,7 +14,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.DataHold
     /// </summary>
     public class PrefabJobHolderModel
     {
-        public string ProjecTitle { get; set; }
+        public string ProjectTitle { get; set; }
 
         public string ProjectPath { get; set; }
 
@@ -55,12 +55,12 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.DataHold
 
                 // A project counts as new only when neither its title nor its non-empty path is
                 // already held.
-                if (!ProjectsPrefabJobCollection.Any(p => p.ProjecTitle == doc.Title) &&
+                if (!ProjectsPrefabJobCollection.Any(p => p.ProjectTitle == doc.Title) &&
                     (string.IsNullOrEmpty(doc.PathName) || !ProjectsPrefabJobCollection.Any(p => p.ProjectPath == doc.PathName)))
                 {
                     ProjectsPrefabJobCollection.Add(new PrefabJobHolderModel()
                     {
-                        ProjecTitle = doc.Title,
+                        ProjectTitle = doc.Title,
                         ProjectPath = doc.PathName,
                         PrefabJobs = prefabJobsFromDoc.ToList()
                     });
@@ -72,7 +72,7 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.DataHold
                 {
                     // The lookup goes by title, so a project matched earlier only by path returns
                     // here with the shared list still empty.
-                    var prefabJobsListFromHolder = ProjectsPrefabJobCollection.FirstOrDefault(x => x.ProjecTitle == doc.Title)?.PrefabJobs;
+                    var prefabJobsListFromHolder = ProjectsPrefabJobCollection.FirstOrDefault(x => x.ProjectTitle == doc.Title)?.PrefabJobs;
                     if (prefabJobsListFromHolder == null)
                     {
                         return;
@@ -120,12 +120,12 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.DataHold
                 // exists.
                 if ((currentDoc != doc.PathName || currentDocTitle != doc.Title) && ProjectsPrefabJobCollection != null)
                 {
-                    if (ProjectsPrefabJobCollection.Any(x => x.ProjecTitle == currentDocTitle))
+                    if (ProjectsPrefabJobCollection.Any(x => x.ProjectTitle == currentDocTitle))
                     {
                         // The check above matches by title but this lookup matches by path and
                         // title; if no entry has both, the null result throws and only the log
                         // line is written.
-                        ProjectsPrefabJobCollection.FirstOrDefault(x => x.ProjectPath == currentDoc && x.ProjecTitle == currentDocTitle).PrefabJobs =
+                        ProjectsPrefabJobCollection.FirstOrDefault(x => x.ProjectPath == currentDoc && x.ProjectTitle == currentDocTitle).PrefabJobs =
                             PrefabricationJobs.Instance.PrefabJobs.ToList();
                     }
                 }
@@ -146,10 +146,10 @@ namespace Belmevex.Suite.RVT.Modules.Prefab.DataHold
             {
                 if (ProjectsPrefabJobCollection != null)
                 {
-                    if (ProjectsPrefabJobCollection.Any(x => x.ProjectPath == document.PathName && x.ProjecTitle == document.Title))
+                    if (ProjectsPrefabJobCollection.Any(x => x.ProjectPath == document.PathName && x.ProjectTitle == document.Title))
                     {
                         ProjectsPrefabJobCollection.Remove(
-                            ProjectsPrefabJobCollection.FirstOrDefault(x => x.ProjectPath == document.PathName && x.ProjecTitle == document.Title));
+                            ProjectsPrefabJobCollection.FirstOrDefault(x => x.ProjectPath == document.PathName && x.ProjectTitle == document.Title));
                     }
                 }
             }
