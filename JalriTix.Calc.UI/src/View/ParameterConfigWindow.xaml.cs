@@ -168,7 +168,7 @@ namespace JalriTix.Calc.UI.View
         #region Syntax Highlighting
         // user defined properties from Syntax.Xshd XML-file
         public XshdSyntaxDefinition SyntaxXshd { get; set; }
-        public IHighlightingDefinition SyntaxHighlightingDefition { get; set; }
+        public IHighlightingDefinition SyntaxHighlightingDefinition { get; set; }
         // Load & Create xshd file, to be used in the avalonEdit text editor Control
         public void LoadSyntaxHighlighter()
         {
