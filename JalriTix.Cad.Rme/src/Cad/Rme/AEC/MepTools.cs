@@ -75,8 +75,7 @@ namespace JalriTix.Cad.Rme.AEC {
         /// Throws when no base line can be built for the element.
         /// </summary>
         internal XYZ GetOriginPoint(Element el) {
-            XYZ bp = this.GetBaseLineForMEPElement(el).GetEndPoint(0);
-            return bp;
+            return this.GetBaseLineForMEPElement(el).GetEndPoint(0);
         }
 
         /// <summary>
@@ -563,18 +562,15 @@ namespace JalriTix.Cad.Rme.AEC {
             if (IsFabricationPart(el)) {
                 FabricationPart elfab = el as FabricationPart;
                 XYZ bc = elfab.GetTransform().BasisX;
-                Vector3d vector = new Vector3d(bc.X, bc.Y, bc.Z);
-                return vector;
+                return new Vector3d(bc.X, bc.Y, bc.Z);
             } else if (IsFamilyInstance(el)) {
                 FamilyInstance famInst = el as FamilyInstance;
                 XYZ bc = famInst.GetTransform().BasisX;
-                Vector3d vector = new Vector3d(bc.X, bc.Y, bc.Z);
-                return vector;
+                return new Vector3d(bc.X, bc.Y, bc.Z);
             } else if (IsPipe(el) || IsDuct(el)) {
                 MEPCurve mepcurve = el as MEPCurve;
                 XYZ bc = mepcurve.ConnectorManager.Lookup(0).CoordinateSystem.BasisX;
-                Vector3d vector = new Vector3d(bc.X, bc.Y, bc.Z);
-                return vector;
+                return new Vector3d(bc.X, bc.Y, bc.Z);
             } else {
                 return new Vector3d(0, 0, 0);
             }
@@ -618,8 +614,7 @@ namespace JalriTix.Cad.Rme.AEC {
             XYZ adjPoint = new XYZ(foundationMinXCurveMidPoint.X, foundationMinXCurveMidPoint.Y, mep.Z);
             XYZ adjPoint2 = new XYZ(foundationMaxXCurveMidPoint.X, foundationMaxXCurveMidPoint.Y, mep.Z);
 
-            Line BaseCurve = Line.CreateBound(adjPoint, adjPoint2);
-            return BaseCurve;
+            return Line.CreateBound(adjPoint, adjPoint2);
         }
 
         /// <summary>
@@ -645,8 +640,7 @@ namespace JalriTix.Cad.Rme.AEC {
             XYZ adjPoint = new XYZ(foundationMinXCurveMidPoint.X, foundationMinXCurveMidPoint.Y, 0);
             XYZ adjPoint2 = new XYZ(foundationMaxXCurveMidPoint.X, foundationMaxXCurveMidPoint.Y, 0);
 
-            Line BaseCurve = Line.CreateBound(adjPoint, adjPoint2);
-            return BaseCurve;
+            return Line.CreateBound(adjPoint, adjPoint2);
         }
     }
 }
