@@ -172,8 +172,7 @@ namespace JalriTix.Cad.Acd.Utilities
         /// </summary>
         public static Document GetDocument()
         {
-            Document mdoc = Application.DocumentManager.MdiActiveDocument;
-            return mdoc;
+            return Application.DocumentManager.MdiActiveDocument;
         }
 
         public static Editor GetEditor()
