@@ -88,8 +88,7 @@ namespace JalriTix.Cad.Aca.GeoLib
             {
                 Point2d p1 = new Point2d(this.MyStartPoint.X, this.MyStartPoint.Y);
                 Point2d p2 = new Point2d(this.MyEndPoint.X, this.MyEndPoint.Y);
-                LineSegment2d _MyDBLine = new LineSegment2d(p1, p2);
-                return _MyDBLine;
+                return new LineSegment2d(p1, p2);
             }
         }
 
