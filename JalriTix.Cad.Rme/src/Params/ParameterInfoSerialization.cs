@@ -30,8 +30,7 @@ namespace Params
     public static ParameterInfos ReadJsonStructureFromFile(string filePath)
     {
       // JSON keys missing from the file keep the defaults the constructors set.
-      var pl = JsonConvert.DeserializeObject<ParameterInfos>(File.ReadAllText(filePath));
-      return pl;
+      return JsonConvert.DeserializeObject<ParameterInfos>(File.ReadAllText(filePath));
     }
     public static void WriteStructureToCSVFile(string fileName, ParameterInfos pis)
     {
