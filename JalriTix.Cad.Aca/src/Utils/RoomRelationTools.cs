@@ -13,7 +13,7 @@ namespace JalriTix.Cad.Aca.Utils
         /// Rounded value of pi; delta() uses it to bring each angle step back into the range
         /// -pi..pi.
         /// </summary>
-        private const double pi = 3.141592653589793;
+        private const double pi = Math.PI;
         /// <summary>
         /// Step, in curve parameter units, between sampled points in isPointInside. A smaller step
         /// costs more samples and follows tight bends more closely.
