@@ -148,7 +148,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public virtual bool Closed { get => false; set => throw new Runtime.Exception(ErrorStatus.NotApplicable, GetType().Name + " cannot be closed"); }
         public virtual double StartParam => 0;
         public virtual double EndParam => 1;
-        public virtual Vector3d GetFirstDerivative(double value) => EndPoint - StartPoint;
         public virtual Point3d GetPointAtParameter(double value) => value <= 0 ? StartPoint : EndPoint;
         public virtual Point3d GetClosestPointTo(Point3d givenPoint, bool extend) => throw new Runtime.Exception(ErrorStatus.NotApplicable, "not supported for " + GetType().Name);
         public virtual double GetParameterAtPoint(Point3d point) => throw new Runtime.Exception(ErrorStatus.NotApplicable, "not supported for " + GetType().Name);
@@ -199,7 +198,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override void TransformBy(Matrix3d transform) => vertices = vertices.Select(transform.Apply).ToList();
 
         /// <summary>Parameter i lies at vertex i; the derivative is the direction of the segment the parameter falls in.</summary>
-        public override Vector3d GetFirstDerivative(double value)
+        public Vector3d GetFirstDerivative(double value)
         {
             int i = Math.Max(0, Math.Min((int)Math.Floor(value), vertices.Count - 2));
             return vertices[i + 1] - vertices[i];
