@@ -1,6 +1,6 @@
 // Stand-in for BimQ.Revit.AIA.AIAModel: the AIA model over a guideline file read by the Guideline.Model
 // stand-in; finds a classification by name or id anywhere in the tree, its properties and mappings, the
-// parameter a property maps to and its property set. Only the members the AIA editor (007, Belmevex.Suite.RVT) calls.
+// parameter a property maps to and its property set. Only the members the AIA editor (JalriTix.Rvt.AIA.Editor.UI, Belmevex.Suite.RVT) calls.
 using System.Collections.Generic;
 using System.Linq;
 using Guideline.Model.Model;
