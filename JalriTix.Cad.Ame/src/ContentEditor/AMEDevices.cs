@@ -507,14 +507,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 {
                   double red = blockReference.Rotation;
                   double rad = Mathematics.GeoLib.Angel.DegreeToRad(AMEDevObj.AddOnForRotation);
-                  if (rad > 0.0f)
-                  {
-                    red = red + rad;
-                  }
-                  else
-                  {
-                    red = red + rad;
-                  }
+                  red = red + rad;
                   device.Rotation = red;
                 }
                 else

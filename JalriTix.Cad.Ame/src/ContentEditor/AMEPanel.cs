@@ -259,14 +259,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 {
                   double newRot = bRef.Rotation;
                   double addRot = Angel.DegreeToRad(obj.AddOnForRotation);
-                  if (addRot > 0)
-                  {
-                    newRot += addRot;
-                  }
-                  else
-                  {
-                    newRot += addRot;
-                  }
+                  newRot += addRot;
                   newPanel.Rotation = newRot;
                 }
                 else
@@ -433,14 +426,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                 {
                   double newRot = bRef.Rotation;
                   double addRot = Angel.DegreeToRad(obj.AddOnForRotation);
-                  if (addRot > 0)
-                  {
-                    newRot += addRot;
-                  }
-                  else
-                  {
-                    newRot += addRot;
-                  }
+                  newRot += addRot;
                   newPanel.Rotation = newRot;
                 }
                 else
