@@ -320,13 +320,8 @@ namespace JalriTix.Cad.Ame.ContentEditor
                         BlockTableRecord mySpace = (BlockTableRecord)oTr.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForRead, false);
 
                         BlockTableRecord blSymbol = (BlockTableRecord)oTr.GetObject(myId, OpenMode.ForWrite, false);
-                        // The scales follow AnnotationScaleOn here as well, so the origin shift is
-                        // divided by TextHeight * DwgScale only when annotation scaling is on.
-                        if (oViewStyle.AnnotationScaleOn == true)
-                        {
-                            dAnnoScale = oDwgSetVars.DwgScale;
-                            AnddScale = oDwgSetVars.TextHeight;
-                        }
+                        // The scales set above from AnnotationScaleOn divide the origin shift too,
+                        // so it is divided by TextHeight * DwgScale only when annotation scaling is on.
                         // Z of the origin is forced to 0. The shift accumulates with every
                         // connector in the loop.
                         Point3d oPt2 = new Point3d((blSymbol.Origin.X + (ppResult.Value.X - oDevice.Location.X) / (AnddScale * dAnnoScale)), (blSymbol.Origin.Y + (ppResult.Value.Y - oDevice.Location.Y) / (AnddScale * dAnnoScale)), 0.0);
