@@ -359,33 +359,27 @@ namespace Belmevex.Suite.Tests
         [Fact]
         public void WallIsGeneratedBetweenTwoParallelLines()
         {
-            var lines = new[] { new Line(new Point3d(0, 0, 0), new Point3d(5000, 0, 0)), new Line(new Point3d(0, 240, 0), new Point3d(5000, 240, 0)) };
-            var doc = NewDrawing((db, tr, ms) => { foreach (var l in lines) ms.AppendEntity(l); });
-            var settings = new JalriTix.Cad.Aca.GeoLib.Settings();
-            var borders = new JalriTix.Cad.Aca.GeoLib.Borders();
-            var neighbours = new JalriTix.Cad.Aca.GeoLib.Neighbours();
-            var handler = new JalriTix.Cad.Aca.BuildingEditor.BuildingHandler();
-            foreach (var l in lines) handler.CollectLines(l, borders, neighbours, settings);
-            var geo = new JalriTix.Cad.Aca.GeoLib.GeoUtils { MySettings = settings };
-            geo.FindNeighboursFromBorders(borders, neighbours);
-            geo.FindColinearNeighbours(neighbours);
-            geo.ExtendMasterNeighbours(neighbours);
+            var wall = GeneratedWalls(new Line(new Point3d(0, 0, 0), new Point3d(5000, 0, 0)), new Line(new Point3d(0, 240, 0), new Point3d(5000, 240, 0))).Single();
+            Assert.Equal(240, wall.InstanceWidth);
+            Assert.Equal(new[] { 120.0, 120.0, 5000.0 }, new[] { wall.StartPoint.Y, wall.EndPoint.Y, wall.Length });
 
-            handler.GenerateWalls(neighbours, settings);
-
-            using (var tr = doc.Database.TransactionManager.StartTransaction())
-            {
-                var ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(doc.Database), OpenMode.ForRead);
-                var wall = ms.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<Wall>().Single();
-                Assert.Equal(240, wall.InstanceWidth);
-                Assert.Equal(new[] { 120.0, 120.0, 5000.0 }, new[] { wall.StartPoint.Y, wall.EndPoint.Y, wall.Length });
-            }
+            // A second wall whose lines and midline have the same coordinate sums as the first one's
+            var walls = GeneratedWalls(new Line(new Point3d(0, 0, 0), new Point3d(5000, 0, 0)), new Line(new Point3d(0, 240, 0), new Point3d(5000, 240, 0)),
+                new Line(new Point3d(6000, -7000, 0), new Point3d(6000, 0, 0)), new Line(new Point3d(6240, -7000, 0), new Point3d(6240, 0, 0)));
+            Assert.Equal(new[] { 0.0, 6120.0 }, walls.Select(w => w.StartPoint.X).OrderBy(x => x));
         }
 
         [Fact]
         public void WallIsGeneratedBetweenTwoParallelLinesSlopingDown()
         {
-            var lines = new[] { new Line(new Point3d(0, 3000, 0), new Point3d(4000, 0, 0)), new Line(new Point3d(144, 3192, 0), new Point3d(4144, 192, 0)) };
+            var wall = GeneratedWalls(new Line(new Point3d(0, 3000, 0), new Point3d(4000, 0, 0)), new Line(new Point3d(144, 3192, 0), new Point3d(4144, 192, 0))).Single();
+            Assert.Equal(240, wall.InstanceWidth, 6);
+            Assert.Equal(new[] { 72.0, 3096.0, 4072.0, 96.0 }, new[] { wall.StartPoint.X, wall.StartPoint.Y, wall.EndPoint.X, wall.EndPoint.Y }.Select(v => Math.Round(v, 6)));
+        }
+
+        /// <summary>The wall generator's steps on a drawing of the given lines; the walls it adds.</summary>
+        static Wall[] GeneratedWalls(params Line[] lines)
+        {
             var doc = NewDrawing((db, tr, ms) => { foreach (var l in lines) ms.AppendEntity(l); });
             var settings = new JalriTix.Cad.Aca.GeoLib.Settings();
             var borders = new JalriTix.Cad.Aca.GeoLib.Borders();
@@ -402,9 +396,7 @@ namespace Belmevex.Suite.Tests
             using (var tr = doc.Database.TransactionManager.StartTransaction())
             {
                 var ms = (BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(doc.Database), OpenMode.ForRead);
-                var wall = ms.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<Wall>().Single();
-                Assert.Equal(240, wall.InstanceWidth, 6);
-                Assert.Equal(new[] { 72.0, 3096.0, 4072.0, 96.0 }, new[] { wall.StartPoint.X, wall.StartPoint.Y, wall.EndPoint.X, wall.EndPoint.Y }.Select(v => Math.Round(v, 6)));
+                return ms.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<Wall>().ToArray();
             }
         }
 

@@ -139,12 +139,13 @@ namespace JalriTix.Cad.Aca.GeoLib
         }
 
         /// <summary>
-        /// Sum of both end points' coordinates. A segment from (2,1) to (4,3) gives 10. Different
-        /// segments can share a key, and Borders then keeps only the first of them.
+        /// Sum of each end point's X plus pi times its Y, and of their squares, so that different
+        /// segments get different keys; Borders keeps only the first segment of a key.
         /// </summary>
         public double GetKey()
         {
-            return (MyStartPoint.X + MyEndPoint.X + MyStartPoint.Y + MyEndPoint.Y);
+            double a = MyStartPoint.X + Math.PI * MyStartPoint.Y, b = MyEndPoint.X + Math.PI * MyEndPoint.Y;
+            return a + b + a * a + b * b;
         }
         public LineSegment2d My2DLine
         {

@@ -73,13 +73,14 @@ namespace JalriTix.Cad.Aca.GeoLib
         public double MasterKey { get => this.dMasterKey; set => this.dMasterKey = value; }
 
         /// <summary>
-        /// Sum of both coordinates of both points. For example, (0,120)-(1000,120) gives 1240.
-        /// Different lines with the same sum share a key, and the key changes whenever
+        /// Sum of each point's X plus pi times its Y, and of their squares: the same for both
+        /// directions of a line, different for different lines. The key changes whenever
         /// SetStartPoint or SetEndPoint is called.
         /// </summary>
         public double GetKey()
         {
-            return this.ptStart.X + this.ptEnd.X + this.ptStart.Y + this.ptEnd.Y;
+            double a = this.ptStart.X + Math.PI * this.ptStart.Y, b = this.ptEnd.X + Math.PI * this.ptEnd.Y;
+            return a + b + a * a + b * b;
         }
 
         public LineSegment2d My2DLine
