@@ -133,8 +133,13 @@ namespace Belmevex.Suite.Tests
             Assert.Contains($"KR;Rectangular duct;{doc.GetElement(new ElementId(111)).UniqueId};A=400;B=300;L=3000", imp);
 
             var command = Command(doc);
-            Assert.Equal(Result.Succeeded, new privaRoExportworker().ExecuteImport(command, "", FileFormat.IMPXML, new Belmevex.Tracker.LogManager()));
+            // A project shown in centimetres hands centimetres to the mapping
+            doc.GetUnits().SetFormatOptions(UnitType.UT_Length, new FormatOptions(DisplayUnitType.DUT_CENTIMETERS));
+            var worker = new privaRoExportworker();
+            Assert.Equal(Result.Succeeded, worker.ExecuteImport(command, "", FileFormat.IMPXML, new Belmevex.Tracker.LogManager()));
             Assert.Equal("CADexported", doc.GetElement(new ElementId(111)).LookupParameter("ALG_OrderState").AsString());
+            var used = (ExportManager)typeof(privaRoExportworker).GetField("m_exportWorker", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(worker);
+            Assert.IsType<UnitCentimeter>(used.MappingBuiltIn.Unit);
         }
 
         /// <summary>Runs a command's work behind its licence gate.</summary>

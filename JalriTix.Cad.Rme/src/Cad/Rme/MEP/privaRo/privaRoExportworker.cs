@@ -389,9 +389,8 @@ namespace JalriTix.Cad.Rme.MEP.privaRo
         {
             switch (un.GetFormatOptions(UnitType.UT_Length).DisplayUnits)
             {
-                // Centimetre display maps to the decimetre unit.
                 case DisplayUnitType.DUT_CENTIMETERS:
-                    m_lUnit = new JalriTix.Mathematics.Units.UnitDecimeter();
+                    m_lUnit = new JalriTix.Mathematics.Units.UnitCentimeter();
                     break;
                 case DisplayUnitType.DUT_MILLIMETERS:
                     m_lUnit = new JalriTix.Mathematics.Units.UnitMillimeter();
