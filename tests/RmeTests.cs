@@ -136,6 +136,10 @@ namespace Belmevex.Suite.Tests
             var dutch = new MEPMemberCollectionObject();
             ParamprivaRoSupport.GetPrivaRoInformation(Open(new Application { Language = LanguageType.Dutch }).GetElement(new ElementId(110)), ref dutch, SourceManufacturerEnum.RME);
             Assert.Equal(3048.0, dutch.MEPDataFields["Int_Length"]);
+
+            // A German Revit whose duct has no parameter named "Länge": the failed step reaches the caller, which logs it
+            var german = new MEPMemberCollectionObject();
+            Assert.Throws<InvalidOperationException>(() => ParamprivaRoSupport.GetPrivaRoInformation(Open(new Application { Language = LanguageType.German }).GetElement(new ElementId(110)), ref german, SourceManufacturerEnum.RME));
         }
 
         [Fact]

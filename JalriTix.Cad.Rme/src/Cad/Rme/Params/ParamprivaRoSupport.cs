@@ -82,8 +82,8 @@ namespace JalriTix.Cad.Rme.Params
                 return;
             }
 
-            // Any exception aborts the remaining steps without a trace, so objMEP may be partly
-            // filled when a later step throws.
+            // Any exception aborts the remaining steps and goes on to the caller, which leaves the
+            // partly filled objMEP out.
             try
             {
                 // Common fields go first so that ProcessRMEPart and ProcessFABPart can overwrite
@@ -107,6 +107,7 @@ namespace JalriTix.Cad.Rme.Params
             }
             catch (Exception)
             {
+                throw;
             }
         }
 
