@@ -162,12 +162,11 @@ namespace JalriTix.Cad.Rme.MEP.Vob {
                 WriteIndex(runcounter, partcounter, item, prefix, suffix);
                 partcounter++;
             }
-            // The run counter rises once for each element that owns branches, not once per branch
-            // list. Each branch list restarts parts at 1.
+            // Each branch list gets the next run and restarts parts at 1.
             foreach (MEPElement item in _myMepelements) {
                 if (item.MySubElements.Count > 0) {
-                    runcounter++;
                     foreach (SubMEPElements l1ChildElements in item.MySubElements) {
+                        runcounter++;
                         partcounter = 1;
                         //Write Index of First Element
                         foreach (MEPElement listelement in l1ChildElements) {
@@ -191,8 +190,8 @@ namespace JalriTix.Cad.Rme.MEP.Vob {
         /// </summary>
         private void CalcIndexSub(MEPElement item, ref int run, int part, string prefix, string suffix, Document doc, List<MEPElement> list) {
             if (item.MySubElements.Count > 0) {
-                run = run + 1;
                 foreach (SubMEPElements subelement in item.MySubElements) {
+                    run = run + 1;
                     part = 1;
                     foreach (MEPElement element in subelement) {
                         WriteIndex(run, part, element, prefix, suffix);
