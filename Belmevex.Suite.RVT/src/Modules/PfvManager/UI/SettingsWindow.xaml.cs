@@ -351,14 +351,11 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager.UI
 				genericInputFrm.Text = "Slit Offset";
 				genericInputFrm.InputLabel = "Please enter slit offset";
 			}
-			// On cancel, or when TryParse fails, the chosen offset still gets overwritten. Cancel
-			// leaves value at 50. A failed parse sets it to 0, because TryParse writes 0 to its
-			// out argument on failure.
-			if (genericInputFrm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+			// On cancel, or when the entry is no number, the chosen offset keeps its value. Parsing
+			// uses the invariant culture, as the display does.
+			if (genericInputFrm.ShowDialog() != System.Windows.Forms.DialogResult.OK || !double.TryParse(genericInputFrm.Input, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 			{
-				// Parsing uses the current culture, while display uses the invariant culture. On a
-				// comma-decimal locale, "12.5" may parse differently from how it is shown.
-				double.TryParse(genericInputFrm.Input, out value);
+				return;
 			}
 			if (button.Name == SetSlittOffset.Name)
 			{
@@ -450,7 +447,7 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager.UI
 		}
 
 		/// <summary>
-		/// Same input flow as setOffset_Click: cancel stores 50 and an unparsable entry stores 0.
+		/// Same input flow as setOffset_Click: cancel or an unparsable entry keeps the offset.
 		/// </summary>
 		private void SetEquipmentOffset_Click(object sender, RoutedEventArgs e)
 		{
@@ -461,9 +458,9 @@ namespace Belmevex.Suite.RVT.Modules.PfvManager.UI
 				Text = JalriTix.Localizator.TranslationProvider.GetTranslation("Offset"),
 				Input = value.ToString()
 			};
-			if (genericInputFrm.ShowDialog() == System.Windows.Forms.DialogResult.OK)
+			if (genericInputFrm.ShowDialog() != System.Windows.Forms.DialogResult.OK || !double.TryParse(genericInputFrm.Input, NumberStyles.Float, CultureInfo.InvariantCulture, out value))
 			{
-				double.TryParse(genericInputFrm.Input, out value);
+				return;
 			}
 			EquipmentOffset = value;
 			EquipmentOffsetText = EquipmentOffset.ToString(CultureInfo.InvariantCulture);
