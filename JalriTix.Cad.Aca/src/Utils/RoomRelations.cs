@@ -100,10 +100,11 @@ namespace JalriTix.Cad.Aca.Utils {
 												if (spaceP != null & bRefIsInBounding) {
 													bool pointIsInside = false;
 
-													// A point on the boundary counts as inside.
-													if (RoomRelationTools.isPointInside(bRefPos, spaceP) ==
+													// A point on the boundary counts as inside. The test
+													// takes the point in the current UCS.
+													if (RoomRelationTools.isPointInside(RoomRelationTools.Wcs2Ucs(bRefPos), spaceP) ==
 													    PointResult.PointInsideCurve ||
-													    RoomRelationTools.isPointInside(bRefPos, spaceP) == PointResult.PointOnCurve) {
+													    RoomRelationTools.isPointInside(RoomRelationTools.Wcs2Ucs(bRefPos), spaceP) == PointResult.PointOnCurve) {
 														pointIsInside = true;
 													} else if (usePlus) {
 														Acd.Extents3d blkExt = bRef.GeometricExtents;
@@ -111,8 +112,8 @@ namespace JalriTix.Cad.Aca.Utils {
 															(blkExt.MaxPoint.X + blkExt.MinPoint.X)/2;
 														double bRefCenter_Y =
 															(blkExt.MaxPoint.Y + blkExt.MinPoint.Y)/2;
-														Acg.Point3d blkRefPos = new Acg.Point3d(bRefCenter_X, bRefCenter_Y,
-														                                        0);
+														Acg.Point3d blkRefPos = RoomRelationTools.Wcs2Ucs(new Acg.Point3d(bRefCenter_X, bRefCenter_Y,
+														                                        0));
 
 														if (RoomRelationTools.isPointInside(blkRefPos, spaceP) ==
 														    PointResult.PointInsideCurve ||
