@@ -454,17 +454,16 @@ namespace JalriTix.Cad.Rme.Utils
 		public static FamilySymbol GetFamilySymbolByName(Family family, string symbolName)
 		{
 			FamilySymbol symbol = null;
-			// If no type matches, the last type visited is returned, not null; an empty family
-			// returns null.
+			// If no type matches, null is returned.
 			foreach (ElementId id in family.GetFamilySymbolIds())
 			{
 				symbol = family?.Document.GetElement(id) as FamilySymbol;
 				if (symbol?.Name == symbolName)
 				{
-					break;
+					return symbol;
 				}
 			}
-			return symbol;
+			return null;
 		}
 
 		/// <summary>
