@@ -642,10 +642,9 @@ namespace JalriTix.Cad.Ame.ContentEditor
                     _sTranslationName = pr.StringResult;
                     if (General.FileIsOpen(_sFilename))
                     {
-                        // The import reads the schema-symbol file when the SchemaStyleDefs flag is
-                        // set, and SymbolDefs is not consulted. There is no import branch for
-                        // schema styles.
-                        if (SchemaStyleDefs)
+                        // The import reads the schema-symbol file when the SymbolDefs flag is set.
+                        // There is no import branch for schema styles.
+                        if (SymbolDefs)
                         {
                             ImportReadTranslationDatas(ref _mySymbolStyleHash, TranslatorExtensions.SCHEMA_SYMBOLS.ToString());
                         }
