@@ -292,8 +292,8 @@ namespace JalriTix.Cad.Ame.ContentEditor
                     Device oDevice = (Device)oMemb;
                     Autodesk.Aec.Building.Elec.DatabaseServices.DeviceStyle oDeviceStyle = (Autodesk.Aec.Building.Elec.DatabaseServices.DeviceStyle)tm.GetObject(oDevice.StyleId, OpenMode.ForWrite, false);
                     oDevice.Highlight();
-                    // For a device, one point is prompted per connector. Each pick shifts the
-                    // origin of the first view's block rather than the connector itself.
+                    // For a device, one point is prompted per connector, and the pick moves that
+                    // connector, as "move" does for a schematic symbol.
                     foreach (Autodesk.Aec.Building.DatabaseServices.MultiViewPartConnector oConn in oDeviceStyle.MultiViewPartConnectors)
                     {
                         PromptPointResult ppResult = ContentUtils.getPointOnObject("\nSelect A Connector placement");
@@ -315,17 +315,7 @@ namespace JalriTix.Cad.Ame.ContentEditor
                         // 0.1 give (12 - 10) / 0.1 = 20 style units.
                         Point3d oPt = new Point3d((ppResult.Value.X / (AnddScale * dAnnoScale) - (oDevice.Location.X / (AnddScale * dAnnoScale))), (ppResult.Value.Y / (AnddScale * dAnnoScale) - (oDevice.Location.Y / (AnddScale * dAnnoScale))), ((ppResult.Value.Z / (AnddScale * dAnnoScale)) - (oDevice.Location.Z / (AnddScale * dAnnoScale))));
 
-                        ObjectId myId = oDeviceStyle.MultiViewPartViewDefinitions[0].BlockId;
-                        BlockTable blockTable = (BlockTable)oTr.GetObject(oDb.BlockTableId, OpenMode.ForWrite, false);
-                        BlockTableRecord mySpace = (BlockTableRecord)oTr.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForRead, false);
-
-                        BlockTableRecord blSymbol = (BlockTableRecord)oTr.GetObject(myId, OpenMode.ForWrite, false);
-                        // The scales set above from AnnotationScaleOn divide the origin shift too,
-                        // so it is divided by TextHeight * DwgScale only when annotation scaling is on.
-                        // Z of the origin is forced to 0. The shift accumulates with every
-                        // connector in the loop.
-                        Point3d oPt2 = new Point3d((blSymbol.Origin.X + (ppResult.Value.X - oDevice.Location.X) / (AnddScale * dAnnoScale)), (blSymbol.Origin.Y + (ppResult.Value.Y - oDevice.Location.Y) / (AnddScale * dAnnoScale)), 0.0);
-                        blSymbol.Origin = oPt2;
+                        oConn.ConnectionPoint = oPt;
                     }
                     oDevice.Draw();
                 }
