@@ -221,10 +221,9 @@ namespace JalriTix.Cad.Ame
         {
             string g = "Connector Profile ";
             Autodesk.Aec.Building.DatabaseServices.DictionaryProfileDefinition cp = new Autodesk.Aec.Building.DatabaseServices.DictionaryProfileDefinition(m_db);
-            string strName = g + index.ToString();
-            // Profiles are named only by connector index ("Connector Profile 1", "Connector
-            // Profile 2", ...). If a record with that name already exists it is returned
-            // unchanged, whatever shape and size this port has. Only a missing name creates a new
+            string strName = g + index.ToString() + " " + port.ConnectionSize.Shape + " " + port.ConnectionSize.NominalDiameter + " " + port.ConnectionSize.NominalWidth + "x" + port.ConnectionSize.NominalHeight;
+            // Profiles are named by connector index, shape and size ("Connector Profile 1 Circle
+            // 100 0x0", ...). A record with that name is reused; only a missing name creates a new
             // profile.
             if (!cp.Has(strName, m_tx))
             {
@@ -436,7 +435,7 @@ namespace JalriTix.Cad.Ame
                 rec.DataFields.Add(fld);
 
                 // Index 0 holds the part-level catalog fields. Indices 1 and 2 describe two
-                // connections with the same domain, type and size, however many connectors the
+                // connections with the first port's domain and size, however many connectors the
                 // style has.
                 fld = new Autodesk.Aec.Building.ApplicationServices.DataField(Context.ConnectionCategory, 1);
                 fld.ValueString = Autodesk.Aec.Building.DatabaseServices.Utility.GetGlobalString(m_connectionDomain);
@@ -545,6 +544,13 @@ namespace JalriTix.Cad.Ame
             m_manufacturer = data.Manufacturer;
             m_partGuid = catMgr.CreateGuid();
             m_partType = getPartType(data);
+            // The catalog's connection fields take the domain and size of the first port.
+            foreach (JalriTix.Cad.Mep.MvPartImport.MagiCadProductDataConnectionPort port in data.ConnectionPort)
+            {
+                m_connectionDomain = getConnectorDomain(port);
+                m_diameter = port.ConnectionSize.NominalDiameter;
+                break;
+            }
             // The classification looked up is the part type's global string. It only attaches when
             // a child of the classification tree carries exactly that name.
             m_classification = Autodesk.Aec.Building.DatabaseServices.Utility.GetGlobalString(m_partType);
