@@ -36,6 +36,7 @@ namespace JalriTix.Windows.Forms.Replacement
       this.splitContainer = new System.Windows.Forms.SplitContainer();
       this.buttonOk = new System.Windows.Forms.Button();
       this.buttonCancel = new System.Windows.Forms.Button();
+      this.buttonLoadFromBlocks = new System.Windows.Forms.Button();
       this.folderBrowserDialog = new System.Windows.Forms.FolderBrowserDialog();
       this.buttonClear = new System.Windows.Forms.Button();
       this.buttonRemove = new System.Windows.Forms.Button();
@@ -76,6 +77,7 @@ namespace JalriTix.Windows.Forms.Replacement
       this.splitContainer.Panel1.Controls.Add(this.propertyGrid);
       this.splitContainer.Panel1.Controls.Add(this.buttonOk);
       this.splitContainer.Panel1.Controls.Add(this.buttonCancel);
+      this.splitContainer.Panel1.Controls.Add(this.buttonLoadFromBlocks);
       // 
       // splitContainer.Panel2
       // 
@@ -109,6 +111,15 @@ namespace JalriTix.Windows.Forms.Replacement
       this.buttonCancel.Text = "Abbrechen";
       this.buttonCancel.UseVisualStyleBackColor = true;
       this.buttonCancel.Click += new System.EventHandler(this.ButtonCancel_Click);
+      // 
+      // buttonLoadFromBlocks
+      // 
+      this.buttonLoadFromBlocks.Location = new System.Drawing.Point(8, 9);
+      this.buttonLoadFromBlocks.Name = "buttonLoadFromBlocks";
+      this.buttonLoadFromBlocks.Size = new System.Drawing.Size(120, 33);
+      this.buttonLoadFromBlocks.TabIndex = 3;
+      this.buttonLoadFromBlocks.Text = "Aus Blöcken laden";
+      this.buttonLoadFromBlocks.UseVisualStyleBackColor = true;
       // 
       // buttonClear
       // 
@@ -175,6 +186,7 @@ namespace JalriTix.Windows.Forms.Replacement
     private System.Windows.Forms.ListView listViewReplacements;
     private System.Windows.Forms.PropertyGrid propertyGrid;
     private System.Windows.Forms.Button buttonCancel;
+    private System.Windows.Forms.Button buttonLoadFromBlocks;
     private System.Windows.Forms.FolderBrowserDialog folderBrowserDialog;
     private System.Windows.Forms.SplitContainer splitContainer;
     private System.Windows.Forms.Button buttonClear;
@@ -188,7 +200,7 @@ namespace JalriTix.Windows.Forms.Replacement
     {
       get
       {
-        return this.buttonCancel;
+        return this.buttonLoadFromBlocks;
       }
     }
   }
