@@ -109,7 +109,9 @@ namespace JalriTix.Cad.Acd.Utilities
         ///<param name="id">This is ObjectId of the DBObject.</param>	
         public static void OpenObjectForRead(out DBObject myObj, ObjectId id)
         {
-            // Requires an active document; the id must belong to its database.
+            // Requires an active document; the id must belong to its database. The transaction is
+            // committed, so inside the caller's transaction the object stays open until that one
+            // ends.
             TransactionManager tm = Application.DocumentManager.MdiActiveDocument.Database.TransactionManager;
             Document doc = Application.DocumentManager.MdiActiveDocument;
             myObj = null;
@@ -124,7 +126,7 @@ namespace JalriTix.Cad.Acd.Utilities
                 {
                     myObj = null;
                 }
-                tr.Dispose();
+                tr.Commit();
             }
         }
 
