@@ -22,8 +22,8 @@ namespace JalriTix.Cad.Aca.GeoLib
                 bo.IsFromSpace = false;
                 try
                 {
-                    // Hashtable.Add throws on a duplicate key, so the first border with a given
-                    // coordinate sum is the one kept.
+                    // Hashtable.Add throws on a duplicate key, so of a segment drawn twice the
+                    // first border is the one kept.
                     base.Add(bo.GetKey(), bo);
                 }
                 catch (System.Exception )
