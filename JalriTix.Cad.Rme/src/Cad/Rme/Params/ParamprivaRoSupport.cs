@@ -84,30 +84,24 @@ namespace JalriTix.Cad.Rme.Params
 
             // Any exception aborts the remaining steps and goes on to the caller, which leaves the
             // partly filled objMEP out.
-            try
+
+            // Common fields go first so that ProcessRMEPart and ProcessFABPart can overwrite
+            // PartUniqueID and Handle with source-specific values.
+            FillMEPData(objMEP, elem);
+
+            if (source == SourceManufacturerEnum.RME)
             {
-                // Common fields go first so that ProcessRMEPart and ProcessFABPart can overwrite
-                // PartUniqueID and Handle with source-specific values.
-                FillMEPData(objMEP, elem);
-
-                if (source == SourceManufacturerEnum.RME)
-                {
-                    ProcessRMEPart(objMEP, elem);
-                }
-                else if (source == SourceManufacturerEnum.FABTRAOL)
-                {
-                    ProcessFABPart(objMEP, elem);
-                }
-
-                // All element parameters are appended last, after the source-specific fields.
-                foreach (Parameter param in elem.Parameters)
-                {
-                    Parameters.GetParameterInformation(param, elem.Document, ref objMEP, true);
-                }
+                ProcessRMEPart(objMEP, elem);
             }
-            catch (Exception)
+            else if (source == SourceManufacturerEnum.FABTRAOL)
             {
-                throw;
+                ProcessFABPart(objMEP, elem);
+            }
+
+            // All element parameters are appended last, after the source-specific fields.
+            foreach (Parameter param in elem.Parameters)
+            {
+                Parameters.GetParameterInformation(param, elem.Document, ref objMEP, true);
             }
         }
 
