@@ -102,9 +102,10 @@ namespace JalriTix.Cad.Aca.Utils {
 
 													// A point on the boundary counts as inside. The test
 													// takes the point in the current UCS.
-													if (RoomRelationTools.isPointInside(RoomRelationTools.Wcs2Ucs(bRefPos), spaceP) ==
+													Acg.Point3d bRefPosUcs = RoomRelationTools.Wcs2Ucs(bRefPos);
+													if (RoomRelationTools.isPointInside(bRefPosUcs, spaceP) ==
 													    PointResult.PointInsideCurve ||
-													    RoomRelationTools.isPointInside(RoomRelationTools.Wcs2Ucs(bRefPos), spaceP) == PointResult.PointOnCurve) {
+													    RoomRelationTools.isPointInside(bRefPosUcs, spaceP) == PointResult.PointOnCurve) {
 														pointIsInside = true;
 													} else if (usePlus) {
 														Acd.Extents3d blkExt = bRef.GeometricExtents;
